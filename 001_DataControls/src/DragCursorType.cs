@@ -11,6 +11,7 @@ namespace DataControls
 	{
 		None=0,
 		DragIcon=1,
-		Custom=2
+		Custom=2,
+		Preset=3
 	}
 }

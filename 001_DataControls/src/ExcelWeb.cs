@@ -27,8 +27,8 @@ namespace DataControls
 			if (R1C1style)
 				a += "R" + row.index.ToString() + "C" + index.ToString();
 			else
-                if (index > 27)
-                    a += (Char)(64 + index / 27) + (Char)(65 + (index - 1) % 27) + row.index.ToString();
+                if (index > 26)
+                    a += (Char)(64 + (index - 1) / 26) + "" + (Char)(65 + (index - 1) % 26) + row.index.ToString();
                 else
                     a += (Char)(64 + index) + row.index.ToString();
 			return a;
@@ -122,7 +122,7 @@ namespace DataControls
                     // Single letters map A=1 to Z=26; any other length gives 0, which the indexers
                     // then reject.
                     case 1: return (Char)column.ToUpper()[0] - 64;
-                    case 2: return (Char)(column.ToLower()[0] - 64) * 27 + (Char)column.ToUpper()[0] - 64;
+                    case 2: return (column.ToUpper()[0] - 64) * 26 + column.ToUpper()[1] - 64;
                     default: return 0;
                 }
         }

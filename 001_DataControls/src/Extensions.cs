@@ -11,7 +11,7 @@ namespace DataControls
 		/// <summary>
 		/// Clear all the check boxes of the given tree.
 		/// </summary>
-		public static void ClearAllCheckboxes(TreeList tree)
+		public static void ClearAllCheckboxes(this TreeList tree)
 		{
 			// An empty tree changes nothing. Each root clears its own subtree.
 			foreach (TreeListNode node in tree.Nodes) { 

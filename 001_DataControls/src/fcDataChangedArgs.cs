@@ -8,5 +8,6 @@ namespace DataControls
 	public class fcDataChangedArgs : EventArgs
 	{
 		public fcBinding binding;
+		public string message;
 	}
 }

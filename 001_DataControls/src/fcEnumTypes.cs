@@ -48,6 +48,7 @@ namespace DataControls
 	public enum ExcelHorizontalAlignment
 	{
 		None = 0,
+		Automatic = None,
 		Left = 1,
 		Center = 2,
 		Right = 3,
@@ -57,6 +58,7 @@ namespace DataControls
 	public enum ExcelVerticalAlignment
 	{
 		None = 0,
+		Automatic = None,
 		Top = 1,
 		Center = 2,
 		Bottom = 3
@@ -66,6 +68,7 @@ namespace DataControls
 	{
 		NoValue = 0,
 		Alphanumeric = 1,
+		Text = Alphanumeric,
 		Multiline = 2,
 		Numeric = 3,
 		Date = 4,
@@ -105,6 +108,7 @@ namespace DataControls
         taskPlanned,
         taskActual,
 		taskOther,
-		dependency
+		dependency,
+		manualBackground
     }
 }

@@ -23,8 +23,8 @@ namespace DataControls
 		public ArrayList itemSelection;
 		public ArrayList insertPrecedingTaskIndices = new ArrayList(); // tasks will be inserted in insertIndex position
 		public int dropIndex;
-		public fcScheduleTabPage dragFromTabPage = null;	// tab page where items were selected
-		public fcScheduleTabPage dragToTabPage   = null;
+		public fcTabPage dragFromTabPage = null;	// tab page where items were selected
+		public fcTabPage dragToTabPage   = null;
 	}
 	
 	/// <summary>
@@ -37,9 +37,5 @@ namespace DataControls
 		public bool neverRunRestriction = false;
 	}
 	
-	public class fcDataChangedArgs
-	{
-		public string message;		
-	}
 	
 }

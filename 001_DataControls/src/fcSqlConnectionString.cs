@@ -761,10 +761,15 @@ namespace DataControls
                             lastQuote = true;
                         }
                     }
-                    else if (c == ';' && !quote && !lastQuote)
+                    else if (c == ';' && (!quote || lastQuote))
                     {
+                        // A quoted value ends at its closing quote, which was taken in as a
+                        // literal one.
+                        if (quote)
+                            val = val.Substring(0, val.Length - 1);
                         this[key] = val;
                         colon = true;
+                        quote = lastQuote = false;
                         key = string.Empty;
                     }
                     else
@@ -775,7 +780,7 @@ namespace DataControls
                 }
                 // Stores a final pair that has no trailing ';'.
                 if (!colon)
-                    this[key] = val;
+                    this[key] = quote && lastQuote ? val.Substring(0, val.Length - 1) : val;
 
                 this.EndUpdate();
             }
@@ -883,7 +888,7 @@ namespace DataControls
         /// </summary>
         private string GetApplicationName()
         {
-            var asm = Assembly.GetEntryAssembly();
+            var asm = Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly();
             foreach (var attr in asm.GetCustomAttributes(true))
             {
                 if (attr is AssemblyProductAttribute)

@@ -8,7 +8,7 @@ namespace DataControls
  using System.Collections;
  using System.Runtime.CompilerServices;
 
- [DefaultProperty("TabPages"), ToolboxBitmap(typeof(fcOutlookBar), "OutlookBar.ico"), Designer(typeof(fcTabControlDesigner)), DesignTimeVisible(true), ToolboxItem(true), DefaultEvent("SelectedIndexChanged")]
+ [DefaultProperty("TabPages"), ToolboxBitmap(typeof(fcTabControl), "OutlookBar.ico"), Designer(typeof(fcTabControlDesigner)), DesignTimeVisible(true), ToolboxItem(true), DefaultEvent("SelectedIndexChanged")]
  public class fcTabControl : UserControl
  {
    private TabAlignment alignment;

@@ -48,7 +48,7 @@ namespace DataControls
         {
             // Information lines are skipped while Suspended; unlike LogError, this does not set
             // HasErrors.
-            if (Suspended) return;
+            if (Suspended || Level == LoggingLevel.Release) return;
             if (errors == null) InitLog();
             errors.Append("\r\n------------------------------------------\r\n");
             errors.AppendFormat(format, parameters);
@@ -144,6 +144,30 @@ namespace DataControls
 
         }
 
+        /// <summary>
+        /// How much is logged: at Release only errors. Read from the fcTracing attribute of the
+        /// entry assembly; Info where it has none.
+        /// </summary>
+        public enum LoggingLevel
+        {
+            Info,
+            Release
+        }
+        private static LoggingLevel? level;
+        public static LoggingLevel Level
+        {
+            get
+            {
+                if (level == null)
+                {
+                    System.Reflection.Assembly entry = System.Reflection.Assembly.GetEntryAssembly();
+                    object[] found = entry == null ? new object[0] : entry.GetCustomAttributes(typeof(fcTracingAttribute), false);
+                    level = found.Length > 0 ? ((fcTracingAttribute)found[0]).Level : LoggingLevel.Info;
+                }
+                return level.Value;
+            }
+            set { level = value; }
+        }
         /// <summary>
         /// Stops error logging from doing anything.
         /// </summary>
@@ -267,5 +291,14 @@ namespace DataControls
             LogError(new Exception("Assert failed"));
         }
         #endregion
+    }
+
+    /// <summary>
+    /// Sets the logging level of the assembly that carries it (fcTracing.Level).
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Assembly)]
+    public class fcTracingAttribute : Attribute
+    {
+        public fcTracing.LoggingLevel Level { get; set; }
     }
 }

@@ -19,19 +19,6 @@ namespace DataControls
 
 	#region Internal Classes
 
-	enum fcGanttZoneType
-	{
-		yearHeading,
-		quarterHeading,
-		weekHeading,
-		dayHeading,
-		taskPlanned,
-		taskActual,
-		dependency,
-		treeNodeBox,
-		treeNodeLabel,
-		manualBackground
-	}
 
 	class fcGanttZone
 	{

@@ -2695,12 +2695,12 @@ namespace SelveVik
             if (tag_ReportDatabaseInfo.ParentColumn != null)
             {
                 return db.Execute(string.Format(@"
-Delete {0} where {1} in (Select {2} from {0} where {1}='{3}')	-- grandchildren
-Delete {0} where {1}='{3}'	-- children
-Delete {0} where {2}='{3}'	-- the node itself", tag_ReportDatabaseInfo.ReportsTableName, tag_ReportDatabaseInfo.ParentColumn, tag_ReportDatabaseInfo.IDColumn, ID));
+Delete {0} where {1} in (Select {2} from {0} where {1}={3})	-- grandchildren
+Delete {0} where {1}={3}	-- children
+Delete {0} where {2}={3}	-- the node itself", tag_ReportDatabaseInfo.ReportsTableName, tag_ReportDatabaseInfo.ParentColumn, tag_ReportDatabaseInfo.IDColumn, fcSql.ToString(ID)));
             }
             return  db.Execute(string.Format(@"
-	Delete {0} where {1}='{2}'", tag_ReportDatabaseInfo.ReportsTableName, tag_ReportDatabaseInfo.IDColumn, ID));
+	Delete {0} where {1}={2}", tag_ReportDatabaseInfo.ReportsTableName, tag_ReportDatabaseInfo.IDColumn, fcSql.ToString(ID)));
 		}
 
         /// <summary>
