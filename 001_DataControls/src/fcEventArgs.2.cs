@@ -25,6 +25,9 @@ namespace DataControls
 		public int dropIndex;
 		public fcTabPage dragFromTabPage = null;	// tab page where items were selected
 		public fcTabPage dragToTabPage   = null;
+		public TreeNode Node;		// the node being dragged
+		public TreeNode OverNode;	// the node under the pointer
+		public bool Allow = true;	// whether the node may be dropped there
 	}
 	
 	/// <summary>
@@ -35,6 +38,11 @@ namespace DataControls
 		public string message;	
 		public ArrayList draggedItems = new ArrayList();	// fcDraggedTask list
 		public bool neverRunRestriction = false;
+		public TreeNode DragNode;	// the node as dropped: the node itself, or its copy
+		public TreeNode TargetNode;	// the node it was dropped on
+		public TreeNode SourceNode;	// the node the drag started from
+		public bool Copying;
+		public bool Cancel;		// undoes the drop
 	}
 	
 	

@@ -603,7 +603,6 @@ namespace DataControls
 		internal void ComputeDependencies(fcGanttTaskLayout e)
 		{
 			Point[] dependencyPath = new Point[3];
-			bounds = e.rcExtents;
 
 			for(int i = 0; i < this.Dependants.Count; i++)
 			{
