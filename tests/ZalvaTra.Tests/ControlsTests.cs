@@ -311,5 +311,27 @@ namespace ZalvaTra.Tests
             Assert.Equal(new Point(160, 10), diagram.Controls[1].Location);
             Assert.Equal(new Point(10, 160), diagram.Controls[2].Location);
         }
+
+        [Fact]
+        public void PropertyViewEditsTheSelectedValue()
+        {
+            var view = Show(new fcPropertyView { Size = new Size(300, 200) });
+            var name = view.Add(null, "Name", fcPropertyCellTypes.Alphanumeric);
+            var count = view.Add(null, "Count", fcPropertyCellTypes.Numeric);
+            object changed = null;
+            view.ItemChanged += (s, e) => changed = s;
+            Paint(view);
+
+            Raise(view, "OnMouseDown", Left(100, count.Container.Font.Height + 8));
+            Assert.Same(count, view.SelectedItem);
+            var number = System.Linq.Enumerable.First(System.Linq.Enumerable.OfType<NumericUpDown>(view.Controls));
+            Assert.True(number.Visible);
+            number.Value = 7;
+            Assert.Equal(7m, count.Value);
+            Assert.Same(count, changed);
+
+            view.SelectedItem = name;
+            Assert.False(number.Visible);
+        }
     }
 }
