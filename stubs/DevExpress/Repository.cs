@@ -21,6 +21,9 @@ namespace DevExpress.XtraEditors.Repository
         public event ChangingEventHandler EditValueChanging;
         public event EventHandler EditValueChanged;
         public event MouseEventHandler MouseWheel;
+        public event CancelEventHandler Validating;
+        public event ConvertEditValueEventHandler FormatEditValue;
+        public event ConvertEditValueEventHandler ParseEditValue;
         internal event EventHandler Changed;
 
         private BorderStyles borderStyle;
@@ -66,11 +69,24 @@ namespace DevExpress.XtraEditors.Repository
             if (MouseWheel != null) MouseWheel(sender, e);
         }
 
+        internal void RaiseValidating(object sender, CancelEventArgs e)
+        {
+            if (Validating != null) Validating(sender, e);
+        }
+
+        internal void RaiseParseEditValue(object sender, ConvertEditValueEventArgs e)
+        {
+            if (ParseEditValue != null) ParseEditValue(sender, e);
+        }
+
         /// <summary>
-        /// The text a cell shows for the value.
+        /// The text a cell shows for the value: FormatEditValue's, else the display format's.
         /// </summary>
         public virtual string GetDisplayText(object value)
         {
+            ConvertEditValueEventArgs e = new ConvertEditValueEventArgs(value);
+            if (FormatEditValue != null) FormatEditValue(this, e);
+            if (e.Handled) return e.Value == null ? "" : e.Value.ToString();
             return DisplayFormat.GetDisplayText(value);
         }
 
