@@ -83,9 +83,36 @@ namespace SelveVik
             msg.Attachments.Add(a);
         }
 
+        /// <summary>
+        /// The text that Send writes after the header lines: the body, base64 encoded, and with
+        /// attachments a multipart/mixed message of the body and each attachment. The MIME
+        /// headers that describe it are added to msg.Headers.
+        /// </summary>
         private string SetupEmailAttachments()
         {
-            return null;
+            string type = (msg.IsBodyHtml ? "text/html" : "text/plain") + "; charset=" + msg.BodyEncoding.WebName;
+            string body = Convert.ToBase64String(msg.BodyEncoding.GetBytes(msg.Body ?? ""), Base64FormattingOptions.InsertLineBreaks);
+            msg.Headers["MIME-Version"] = "1.0";
+            if (msg.Attachments.Count == 0)
+            {
+                msg.Headers["Content-Type"] = type;
+                msg.Headers["Content-Transfer-Encoding"] = "base64";
+                return body;
+            }
+            string boundary = "=_" + Guid.NewGuid().ToString("N");
+            msg.Headers["Content-Type"] = "multipart/mixed; boundary=\"" + boundary + "\"";
+            StringBuilder sb = new StringBuilder();
+            sb.AppendFormat("--{0}\r\nContent-Type: {1}\r\nContent-Transfer-Encoding: base64\r\n\r\n{2}\r\n", boundary, type, body);
+            foreach (Attachment a in msg.Attachments)
+            {
+                MemoryStream ms = new MemoryStream();
+                a.ContentStream.Position = 0;
+                a.ContentStream.CopyTo(ms);
+                sb.AppendFormat("--{0}\r\nContent-Type: {1}; name=\"{2}\"\r\nContent-Transfer-Encoding: base64\r\nContent-Disposition: attachment; filename=\"{2}\"\r\n\r\n{3}\r\n",
+                    boundary, a.ContentType.MediaType, SingleLine(a.Name), Convert.ToBase64String(ms.ToArray(), Base64FormattingOptions.InsertLineBreaks));
+            }
+            sb.Append("--" + boundary + "--");
+            return sb.ToString();
         }
         
         /// <summary>

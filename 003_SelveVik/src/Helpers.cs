@@ -15,6 +15,12 @@ namespace SelveVik {
         {
             float diameter = radius * 2;
             GraphicsPath path = new GraphicsPath();
+            // A radius of 0 gives sharp corners; GDI+ takes no arc of zero size.
+            if (diameter <= 0)
+            {
+                path.AddRectangle(rectangle);
+                return path;
+            }
 
             // top-left
             path.AddArc(rectangle.X, rectangle.Y, diameter, diameter, 180, 90);

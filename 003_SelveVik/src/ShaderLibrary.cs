@@ -16,6 +16,7 @@ namespace SelveVik
     /// </summary>
     public enum fcShaderType
     {
+        None = 0,
         Horizontal = 1,
         Vertical,
         ForwardDiagonal,

@@ -1013,7 +1013,7 @@ namespace SelveVik
 			{
 				// An unnamed row is removed from the list. The duplicate scan below still runs,
 				// comparing against the null or empty value.
-				this.Columns.RemoveAt(e.RowHandle);
+				this.Columns.RemoveAt(this.gridView1.GetDataSourceRowIndex(e.RowHandle));
 			}
 
 			//-------- ensure unique column names --------

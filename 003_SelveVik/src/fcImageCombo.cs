@@ -1044,9 +1044,9 @@ namespace SelveVik
 						bool ab = shouldSwap(a, b);
 						bool bc = shouldSwap(b, c);
 						bool ac = shouldSwap(a, c);
-						// Bit 1 is a>b, bit 2 a>c, bit 4 b>c; e.g. 5 means a>b and b>c are true,
-						// a>c false, giving b, c, a.
-						int number = (ab ? 1 : 0) + (ac ? 2 : 0) + (bc ? 4 : 0);
+						// Bit 1 is a>b, bit 2 b>c, bit 4 a>c; e.g. 5 means a>b and a>c are true,
+						// b>c false, giving b, c, a.
+						int number = (ab ? 1 : 0) + (bc ? 2 : 0) + (ac ? 4 : 0);
 
 						switch (number)
 						{

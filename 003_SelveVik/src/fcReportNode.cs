@@ -622,9 +622,9 @@ namespace SelveVik
 			{
 				col = new fcReportColumn();
 				col.Deserialize(source_table_aliases, sr);
-				col.Sequence = n;
+				col.Sequence = n++;
+				if (cColumns.Append(col) < 0) return null;
 			}
-			if (cColumns.Append(col) < 0) return null;
 			return col;
 		}
 		#endregion
@@ -966,7 +966,7 @@ namespace SelveVik
                         {
                             parms[kvp.Key - 1] = kvp.Value.Value == "" ? "default" : kvp.Value.Value;
                         }
-                        s = string.Join(" ", parms);
+                        return " " + string.Join(", ", parms);
 					}
 					foreach (KeyValuePair<int,FuncParam> kvp in funcParams)
 					{
@@ -1033,6 +1033,7 @@ namespace SelveVik
                 link.rightTableName = sourceName;
                 link.rightTableAlias = alias;
                 link.rightFieldName = rightField;
+                link.JoinType = joinType;
                 if (rightField != null && leftField != null)
                 {
                     foreach (fcReportColumn col in columns)
@@ -1490,6 +1491,8 @@ namespace SelveVik
 				double number;
 				DateTime date;
 				xr.MoveToFirstAttribute();
+				do
+				{
 				DataColumn column = table.Columns["@" + xr.Name];
 				if (column == null)
 				{
@@ -1510,14 +1513,12 @@ namespace SelveVik
 					|| (column.DataType == typeof(DateTime) && !DateTime.TryParse(xr.Value, out date)))
 				{
 					changeColumnDataTypeToString(table, column);
+					column = table.Columns["@" + xr.Name];
 				}
-				else
-				{
-					row[column] = xr.Value;
+				row[column] = xr.Value;
 				}
-				while (xr.MoveToNextAttribute())
-				{
-				}
+				while (xr.MoveToNextAttribute());
+				xr.MoveToElement();
 			}
 			if (xr.Value != null && xr.Value.Length > 0)
 			{
@@ -2116,7 +2117,7 @@ namespace SelveVik
                     System.Xml.Linq.XElement xele = xdoc.Element("drabetroReport");
                     this.Name = xele.Attribute("name").Value;
                     this.BaseTable = xele.Attribute("baseTable").Value;
-                    dbOwner = xele.Attribute("owner").Value;
+                    dbOwner = (string)xele.Attribute("owner");
 
                     System.Xml.Linq.XElement xele_reportLayout = xele.Element("reportLayout");
                     ReportLayoutStringRepx = xele_reportLayout.Value.Trim();
@@ -2656,12 +2657,36 @@ namespace SelveVik
 				();
 		}
 
+		private object hookedReport;
+
 		private void HookUpEvents()
 		{
+			if (report == null || hookedReport == report) return;
+			hookedReport = report;
+			AddReportBeforePrint(new PrintEventHandler(BeforePrint));
+			ReportStartPrint(new PrintDocumentEventHandler(StartPrint));
 		}
 
+		/// <summary>
+		/// Subreports without data of their own print from this report's data.
+		/// </summary>
 		private void HookUpSubReports()
 		{
+			XtraReport xtraReport = report as XtraReport;
+			if (xtraReport == null) return;
+			foreach (Band band in xtraReport.Bands)
+				HookUpSubReports(band.Controls);
+		}
+
+		private void HookUpSubReports(XRControlCollection controls)
+		{
+			foreach (XRControl control in controls)
+			{
+				XRSubreport subreport = control as XRSubreport;
+				if (subreport != null && subreport.ReportSource != null && subreport.ReportSource.DataSource == null)
+					subreport.ReportSource.DataSource = ReportDataSource;
+				HookUpSubReports(control.Controls);
+			}
 		}
 
 		private void StartPrint (object sender, DevExpress.XtraPrinting.PrintDocumentEventArgs e)
@@ -2841,7 +2866,7 @@ order by	{6}",
 					child.SetTreeIcon();
                     child.tag_ReportDatabaseInfo = tag_ReportDatabaseInfo;
                     child.Text = row [1].ToString();
-					if (child.ParentID == null || fcRowGuid.Empty.Equals(child.ParentID) || (object)child.ParentID == ID)
+					if (child.ParentID == null || fcRowGuid.Empty.Equals(child.ParentID) || child.ParentID.Equals(ID))
 					{
 						if (existingNodes.ContainsKey (child.ID))
 						{

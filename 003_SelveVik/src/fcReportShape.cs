@@ -8,18 +8,6 @@ using System.ComponentModel;
 namespace SelveVik
 {
     /// <summary>
-    /// Interface for shadings
-    /// </summary>
-    interface IShaded
-    {
-        /// <summary>
-        /// Paints the shaded shape into rc on g. The shape's own implementation always returns
-        /// true, even when it draws nothing.
-        /// </summary>
-        bool Draw(VisualBrick brick, IGraphics g, RectangleF rc);
-    }
-
-    /// <summary>
     /// Extended shape class. Provides gradient and texture fill options
     /// </summary>
     public class fcReportShape : XRShape, IShaded

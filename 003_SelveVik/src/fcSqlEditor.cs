@@ -2378,9 +2378,9 @@ order by	name",
 			}
 			catch (Exception e)
 			{
-				// Fill errors are appended to the message text instead of being thrown, so the
-				// caller still shows any partial results.
-				err += "\r\n" + e.Message + "\r\n";
+				// Fill errors are kept in db.LastError instead of being thrown, so the caller
+				// reports them and still shows any partial results.
+				db.LastError = e;
 			}
 
 			da.Dispose();

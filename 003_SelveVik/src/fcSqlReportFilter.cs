@@ -1714,7 +1714,7 @@ namespace SelveVik
                     if( pos < end )
                     {
                         string func= t.Substring(0, pos).ToLower();
-                        t= t.Substring(pos,end-pos-1).ToLower();
+                        t= t.Substring(pos+1,end-pos-1).ToLower();
                         fcReportColumn dm= safe[ t ] as fcReportColumn;
                         if( dm != null )
                         switch( func )

@@ -248,9 +248,8 @@ namespace SelveVik
             {
                 controlList.Add(control);
             }
-            // The second OrderBy re-sorts the whole list, so Left is the primary key. Because LINQ
-            // ordering is stable, Top only breaks ties between controls with equal Left.
-            controlList = controlList.OrderBy(o => o.Top).OrderBy(o => o.Left).ToList();
+            // Top is the primary key; Left only breaks ties between controls with equal Top.
+            controlList = controlList.OrderBy(o => o.Top).ThenBy(o => o.Left).ToList();
             int lastTop = -1;
             foreach (XRControl control in controlList)
             {
@@ -744,9 +743,11 @@ namespace SelveVik
                                 fcXmlElement ifElem = new fcXmlElement("xsl:if", forEach);
                                 ifElem.AddAttribute("test", valuePath);
                                 fcXmlElement valuef = new fcXmlElement("xsl:value-of", ifElem);
-                                // Pie pairs get no trailing comma, so consecutive rows are written
-                                // without a separator between them.
                                 valuef.AddAttribute("select", "concat('&quot;', " + labelPath + @", '&quot;', ' : ', " + valuePath + ")");
+                                // A comma follows each pair but the last.
+                                fcXmlElement comma = new fcXmlElement("xsl:if", ifElem);
+                                comma.AddAttribute("test", "last() > position()");
+                                comma.Value = ",";
 
                                 if (i > 0)
                                 {
@@ -851,7 +852,7 @@ namespace SelveVik
 
 
                         //text decoration
-                        Font font = (control as XRLabel).Font;
+                        Font font = control.Font;
                         StringBuilder fontAttribute = new StringBuilder();
                         // Underline and strikeout share one text-decoration declaration, because a
                         // second declaration would override the first.
@@ -1350,22 +1351,21 @@ namespace SelveVik
                                 controlXPath = "count(" + controlXPath + ")";
                                 break;
                             case SummaryFunc.DAvg:
-                                // distinct-values, max and min are XPath 2.0 functions, while the
-                                // stylesheet declares version 1.0. A 1.0 processor can run these
-                                // only if it supports them as extensions.
-                                controlXPath = "sum(distinct-values(" + controlXPath + ")) div count(distinct-values(" + controlXPath + "))";
+                                controlXPath = "sum(" + distinctXPath(controlXPath) + ") div count(" + distinctXPath(controlXPath) + ")";
                                 break;
                             case SummaryFunc.DCount:
-                                controlXPath = "count(distinct-values(" + controlXPath + "))";
+                                controlXPath = "count(" + distinctXPath(controlXPath) + ")";
                                 break;
                             case SummaryFunc.DSum:
-                                controlXPath = "sum(distinct-values(" + controlXPath + "))";
+                                controlXPath = "sum(" + distinctXPath(controlXPath) + ")";
                                 break;
+                            // XPath 1.0 has no max or min: the largest node is the one that no node
+                            // of the set exceeds.
                             case SummaryFunc.Max:
-                                controlXPath = "max(" + controlXPath + ")";
+                                controlXPath = controlXPath + "[not(. &lt; " + nodesOf(controlXPath) + ")][1]";
                                 break;
                             case SummaryFunc.Min:
-                                controlXPath = "min(" + controlXPath + ")";
+                                controlXPath = controlXPath + "[not(. > " + nodesOf(controlXPath) + ")][1]";
                                 break;
                             case SummaryFunc.Sum:
                                 controlXPath = "sum(" + controlXPath + ")";
@@ -1484,13 +1484,31 @@ namespace SelveVik
         /// "Orders/Lines/Qty" and "Orders/Lines/Item" give "Orders/Lines". No shared first segment
         /// gives "". The loop walks x1's segments and reads the same index in x2.
         /// </summary>
+        /// <summary>
+        /// The nodes of path whose value no earlier node of path has, in XPath 1.0, which has no
+        /// distinct-values.
+        /// </summary>
+        private static string distinctXPath(string path)
+        {
+            string all = nodesOf(path);
+            return path + "[not(. = (preceding::* | preceding::*/@*)[count(. | " + all + ") = count(" + all + ")])]";
+        }
+
+        /// <summary>
+        /// The nodes a path selects, written for use inside a predicate.
+        /// </summary>
+        private static string nodesOf(string path)
+        {
+            return path.StartsWith("/") ? path : "current()/" + path;
+        }
+
         private static string getSharedXPath(string x1, string x2)
         {
             string[] x1arr = x1.Split('/');
             string[] x2arr = x2.Split('/');
             string shared = "";
 
-            for (int i = 0; i < x1arr.Length; i++)
+            for (int i = 0; i < x1arr.Length && i < x2arr.Length; i++)
             {
                 if (x1arr[i] != x2arr[i])
                     break;
@@ -1822,7 +1840,7 @@ function barChart(items) {
     svgString += getRectStringsForValues(values)
     svgString += getStringForGuidelines(labels, values)
     svgString += getAxesStringForValues(values)
-    svgString += ""<\svg>""
+    svgString += ""</svg>""
     
     hiddenSpan.parentElement.removeChild(hiddenSpan)
     
@@ -2234,7 +2252,7 @@ function lineChart(color1, values1, color2, values2) {
     if (values2.length > 0)
         svgString += getPathForValues(values2, color2)
     svgString += getForegroundString()
-    svgString += ""<\svg>""
+    svgString += ""</svg>""
     
     hiddenSpan.parentElement.removeChild(hiddenSpan)
     

@@ -202,7 +202,7 @@ namespace ActiproSoftware.SyntaxEditor.Commands
     /// </summary>
     public abstract class EditCommand : ActiproSoftware.WinUICore.Commands.ICommand
     {
-        public virtual string Name { get { return GetType().Name.Replace("Command", ""); } }
+        public virtual string Name { get { return GetType().Name; } }
         public abstract void Execute(EditCommandContext context);
         public override string ToString() { return Name; }
     }
@@ -329,6 +329,7 @@ namespace ActiproSoftware.WinUICore.Commands
 {
     public interface ICommand
     {
+        string Name { get; }
     }
 
     public class KeyBinding

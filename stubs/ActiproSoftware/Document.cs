@@ -88,11 +88,11 @@ namespace ActiproSoftware.SyntaxEditor
     /// <summary>
     /// The indicators of one line.
     /// </summary>
-    public class LineIndicatorCollection : IEnumerable
+    public class IndicatorCollection : IEnumerable
     {
         private readonly Document document;
         private readonly int line;
-        internal LineIndicatorCollection(Document document, int line) { this.document = document; this.line = line; }
+        internal IndicatorCollection(Document document, int line) { this.document = document; this.line = line; }
 
         private IEnumerable<Indicator> Own { get { return document.Indicators.list.Where(i => i.Line == line); } }
         public int Count { get { return Own.Count(); } }
@@ -113,7 +113,7 @@ namespace ActiproSoftware.SyntaxEditor
         public int Length { get; private set; }
         public int EndOffset { get { return StartOffset + Length; } }
         public string Text { get { return document.GetSubstring(StartOffset, Length); } }
-        public LineIndicatorCollection Indicators { get { return new LineIndicatorCollection(document, Index); } }
+        public IndicatorCollection Indicators { get { return new IndicatorCollection(document, Index); } }
         public bool Modified { get { return document.modifiedLines.Contains(Index); } }
     }
 

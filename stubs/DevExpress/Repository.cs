@@ -35,6 +35,7 @@ namespace DevExpress.XtraEditors.Repository
         }
 
         public string Name { get; set; }
+        public object Tag { get; set; }
         public bool AutoHeight { get; set; } = true;
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public AppearanceObject AppearanceFocused { get; } = new AppearanceObject();
@@ -263,7 +264,8 @@ namespace DevExpress.XtraEditors.Repository
     {
         public DateTime MinValue { get; set; } = DateTimePicker.MinimumDateTime;
         public DateTime MaxValue { get; set; } = DateTimePicker.MaximumDateTime;
-        public RepositoryItemTimeEdit VistaTimeProperties { get; } = new RepositoryItemTimeEdit();
+        private RepositoryItemTimeEdit vistaTimeProperties;
+        public RepositoryItemTimeEdit VistaTimeProperties { get { return vistaTimeProperties ?? (vistaTimeProperties = new RepositoryItemTimeEdit()); } }
 
         protected virtual string PickerFormat
         {
@@ -333,6 +335,7 @@ namespace DevExpress.XtraEditors.Repository
         public bool WordWrap { get; set; } = true;
         public bool AcceptsTab { get; set; }
         public bool ValidateOnEnterKey { get; set; }
+        public bool ShowIcon { get; set; } = true;
 
         public override Control CreateEditor()
         {

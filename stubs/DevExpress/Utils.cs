@@ -181,7 +181,7 @@ namespace DevExpress.Utils
         }
     }
 
-    public class ImageCollectionImages : System.Collections.ObjectModel.Collection<Image>
+    public class Images : System.Collections.ObjectModel.Collection<Image>
     {
         private readonly System.Collections.Generic.Dictionary<int, string> keys = new System.Collections.Generic.Dictionary<int, string>();
 
@@ -205,12 +205,15 @@ namespace DevExpress.Utils
     /// <summary>
     /// A list of images of one size, filled from a resource strip or one by one.
     /// </summary>
-    public class ImageCollection : Component
+    public class ImageCollection : Component, ISupportInitialize
     {
+        public void BeginInit() { }
+        public void EndInit() { }
+
         public ImageCollection() { }
         public ImageCollection(IContainer container) { if (container != null) container.Add(this); }
 
-        public ImageCollectionImages Images { get; } = new ImageCollectionImages();
+        public Images Images { get; } = new Images();
         public Size ImageSize { get; set; } = new Size(16, 16);
         public Color TransparentColor { get; set; }
 

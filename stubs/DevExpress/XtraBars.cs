@@ -545,8 +545,11 @@ namespace DevExpress.XtraBars
     {
     }
 
-    public class BarAndDockingController : Component
+    public class BarAndDockingController : Component, ISupportInitialize
     {
+        public void BeginInit() { }
+        public void EndInit() { }
+
         public BarAndDockingController() { }
         public BarAndDockingController(IContainer container) { if (container != null) container.Add(this); }
         public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel();

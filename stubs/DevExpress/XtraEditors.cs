@@ -154,8 +154,11 @@ namespace DevExpress.XtraEditors
     /// <summary>
     /// A panel whose border is given in DevExpress' terms.
     /// </summary>
-    public class PanelControl : Panel
+    public class PanelControl : Panel, ISupportInitialize
     {
+        public void BeginInit() { }
+        public void EndInit() { }
+
         private BorderStyles borderStyle;
 
         public new BorderStyles BorderStyle
@@ -184,6 +187,7 @@ namespace DevExpress.XtraEditors
     /// </summary>
     public class GroupControl : PanelControl
     {
+
         private bool showCaption = true;
 
         public GroupControl()
@@ -235,6 +239,12 @@ namespace DevExpress.XtraEditors
 
         public AppearanceObject Appearance { get; } = new AppearanceObject();
 
+        public new BorderStyles BorderStyle
+        {
+            get { return base.BorderStyle == System.Windows.Forms.BorderStyle.None ? BorderStyles.NoBorder : BorderStyles.Simple; }
+            set { base.BorderStyle = value == BorderStyles.NoBorder ? System.Windows.Forms.BorderStyle.None : System.Windows.Forms.BorderStyle.FixedSingle; }
+        }
+
         public new LabelAutoSizeMode AutoSizeMode
         {
             get { return autoSizeMode; }
@@ -252,10 +262,20 @@ namespace DevExpress.XtraEditors
         public new AppearanceObject Appearance { get; } = new AppearanceObject();
         public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel();
         public ToolTipController ToolTipController { get; set; }
+        public bool AllowFocus { get { return GetStyle(ControlStyles.Selectable); } set { SetStyle(ControlStyles.Selectable, value); } }
+        public ImageLocation ImageLocation { get { return ImageAlign == ContentAlignment.MiddleCenter ? ImageLocation.MiddleCenter : ImageLocation.Default; } set { ImageAlign = value == ImageLocation.MiddleCenter ? ContentAlignment.MiddleCenter : ContentAlignment.MiddleLeft; } }
     }
+
+    public enum ImageLocation { Default, MiddleCenter }
 
     public class SplitterControl : Splitter
     {
+        public SplitterControl()
+        {
+            Appearance.Changed += delegate { Appearance.ApplyTo(this); };
+        }
+
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
     }
 
     /// <summary>
@@ -468,8 +488,11 @@ namespace DevExpress.XtraEditors
     /// <summary>
     /// A list box that draws the ImageList image of each item before its text.
     /// </summary>
-    public class ImageListBoxControl : ListBox
+    public class ImageListBoxControl : ListBox, ISupportInitialize
     {
+        public void BeginInit() { }
+        public void EndInit() { }
+
         public ImageListBoxControl()
         {
             DrawMode = DrawMode.OwnerDrawFixed;

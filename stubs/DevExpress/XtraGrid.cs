@@ -48,6 +48,8 @@ namespace DevExpress.XtraGrid.Columns
         public FixedStyle Fixed { get; set; }
         public int VisibleIndex { get; set; }
         public int MinWidth { get; set; } = 20;
+        public int MaxWidth { get; set; }
+        internal int ClampWidth(int value) { value = Math.Max(MinWidth, value); return MaxWidth > 0 ? Math.Min(MaxWidth, value) : value; }
         public FormatInfo DisplayFormat { get; } = new FormatInfo();
         public OptionsColumn OptionsColumn { get; } = new OptionsColumn();
         public AppearanceObject AppearanceCell { get; } = new AppearanceObject();
@@ -80,7 +82,7 @@ namespace DevExpress.XtraGrid.Columns
         public int Width
         {
             get { return dataColumn != null ? dataColumn.Width : width; }
-            set { width = value; if (dataColumn != null) dataColumn.Width = Math.Max(MinWidth, value); }
+            set { width = value; if (dataColumn != null) dataColumn.Width = ClampWidth(value); }
         }
 
         public void BestFit()
@@ -223,6 +225,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public bool EnableAppearanceEvenRow { get; set; }
         public bool EnableAppearanceOddRow { get; set; }
         public NewItemRowPosition NewItemRowPosition { get; set; }
+        public bool ShowDetailButtons { get; set; } = true;
     }
 
     public class GridOptionsCustomization
@@ -232,6 +235,17 @@ namespace DevExpress.XtraGrid.Views.Grid
         public bool AllowGroup { get; set; } = true;
         public bool AllowColumnMoving { get; set; } = true;
         public bool AllowColumnResizing { get; set; } = true;
+        public bool AllowRowSizing { get; set; }
+    }
+
+    public class GridOptionsFilter
+    {
+        public bool UseNewCustomFilterDialog { get; set; }
+    }
+
+    public class GridOptionsNavigation
+    {
+        public bool UseTabKey { get; set; } = true;
     }
 
     public class GridOptionsSelection
@@ -249,6 +263,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public bool ReadOnly { get; set; }
         public DefaultBoolean AllowAddRows { get; set; }
         public DefaultBoolean AllowDeleteRows { get; set; }
+        public bool AllowIncrementalSearch { get; set; }
     }
 
     public class GridViewAppearances
@@ -257,6 +272,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public AppearanceObject EvenRow { get; } = new AppearanceObject();
         public AppearanceObject OddRow { get; } = new AppearanceObject();
         public AppearanceObject FocusedRow { get; } = new AppearanceObject();
+        public AppearanceObject FocusedCell { get; } = new AppearanceObject();
         public AppearanceObject SelectedRow { get; } = new AppearanceObject();
         public AppearanceObject HeaderPanel { get; } = new AppearanceObject();
     }
@@ -298,6 +314,8 @@ namespace DevExpress.XtraGrid.Views.Grid
         public GridColumnSortInfoCollection SortInfo { get; } = new GridColumnSortInfoCollection();
         public GridOptionsView OptionsView { get; } = new GridOptionsView();
         public GridOptionsCustomization OptionsCustomization { get; } = new GridOptionsCustomization();
+        public GridOptionsFilter OptionsFilter { get; } = new GridOptionsFilter();
+        public GridOptionsNavigation OptionsNavigation { get; } = new GridOptionsNavigation();
         public GridOptionsSelection OptionsSelection { get; } = new GridOptionsSelection();
         public GridOptionsBehavior OptionsBehavior { get; } = new GridOptionsBehavior();
         public GridViewAppearances Appearance { get; } = new GridViewAppearances();
@@ -496,7 +514,7 @@ namespace DevExpress.XtraGrid.Views.Grid
                 column.Frozen = c.Fixed == FixedStyle.Left;
                 c.dataColumn = column;
                 dataGrid.Columns.Add(column);
-                column.Width = Math.Max(c.MinWidth, c.Width);
+                column.Width = c.ClampWidth(c.Width);
             }
             dataGrid.AutoSizeColumnsMode = OptionsView.ColumnAutoWidth ? DataGridViewAutoSizeColumnsMode.Fill : DataGridViewAutoSizeColumnsMode.None;
             dataGrid.AllowUserToAddRows = OptionsView.NewItemRowPosition != NewItemRowPosition.None && OptionsBehavior.AllowAddRows != DefaultBoolean.False;

@@ -285,9 +285,13 @@ namespace DevExpress.XtraReports.UI
             StringBuilder xml = new StringBuilder();
             foreach (string line in text.Split('\n'))
                 if (!line.TrimStart().StartsWith("///")) xml.Append(line).Append('\n');
-            if (xml.ToString().Trim().Length == 0) return null;
+            // A layout, like code, may open with block comments before the report itself.
+            string body = xml.ToString().Trim();
+            while (body.StartsWith("/*") && body.IndexOf("*/") > 0)
+                body = body.Substring(body.IndexOf("*/") + 2).Trim();
+            if (body.Length == 0) return null;
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml(xml.ToString());
+            doc.LoadXml(body);
             return doc;
         }
 
@@ -479,7 +483,7 @@ namespace DevExpress.XtraReports.UI
                     case "Summary": ReadProperties(child, ((XRLabel)control).Summary); break;
                     case "Binding":
                         control.DataBindings.Add(new XRBinding(child.GetAttribute("PropertyName"), null, child.GetAttribute("DataMember"),
-                            child.HasAttribute("FormatString") ? child.GetAttribute("FormatString") : null));
+                            child.HasAttribute("FormatString") ? child.GetAttribute("FormatString") : ""));
                         break;
                     case "OnBeforePrint": control.Scripts.OnBeforePrint = child.InnerText; break;
                     case "OnAfterPrint": control.Scripts.OnAfterPrint = child.InnerText; break;

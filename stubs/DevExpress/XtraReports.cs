@@ -71,7 +71,7 @@ namespace DevExpress.XtraCharts
         public string Name { get; set; }
         public ViewType View { get; set; }
         public string ArgumentDataMember { get; set; }
-        public string[] ValueDataMembers { get; set; } = new string[0];
+        public List<string> ValueDataMembers { get; } = new List<string>();
         public object DataSource { get; set; }
         public override string ToString() { return Name; }
     }
@@ -114,7 +114,7 @@ namespace DevExpress.XtraReports.UI
     public class XRBinding
     {
         public XRBinding() { }
-        public XRBinding(string propertyName, object dataSource, string dataMember) : this(propertyName, dataSource, dataMember, null) { }
+        public XRBinding(string propertyName, object dataSource, string dataMember) : this(propertyName, dataSource, dataMember, "") { }
         public XRBinding(string propertyName, object dataSource, string dataMember, string formatString)
         {
             PropertyName = propertyName; DataSource = dataSource; DataMember = dataMember; FormatString = formatString;
@@ -123,7 +123,7 @@ namespace DevExpress.XtraReports.UI
         public string PropertyName { get; set; }
         public object DataSource { get; set; }
         public string DataMember { get; set; }
-        public string FormatString { get; set; }
+        public string FormatString { get; set; } = "";
         public XRControl Control { get; internal set; }
 
         public void Assign(object dataSource, string dataMember)
@@ -701,6 +701,20 @@ namespace DevExpress.XtraReports.UI
 
         public void BeginInit() { }
         public void EndInit() { Arrange(); }
+
+        /// <summary>
+        /// Puts a row of as many cells, of the same widths, under baseRow and returns it.
+        /// </summary>
+        public XRTableRow InsertRowBelow(XRTableRow baseRow)
+        {
+            XRTableRow row = new XRTableRow { Height = baseRow.Height };
+            foreach (XRControl cell in baseRow.Controls)
+                row.Controls.Add(new XRTableCell { Width = cell.Width });
+            Controls.Insert(Controls.IndexOf(baseRow) + 1, row);
+            Height += row.Height;
+            Arrange();
+            return row;
+        }
 
         internal void Arrange()
         {
