@@ -3075,7 +3075,7 @@ namespace BusinessRules
         /// <remarks></remarks>
         private static IsolatedStorageFile GetUserStore()
         {
-            return IsolatedStorageFile.GetStore(IsolatedStorageScope.Roaming,
+            return IsolatedStorageFile.GetStore(IsolatedStorageScope.User | IsolatedStorageScope.Assembly | IsolatedStorageScope.Roaming,
                 null, null);
         }
         private static IsolatedStorageFileStream GetUserStream(string sKey, string sString, bool forWriting)

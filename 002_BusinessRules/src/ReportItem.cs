@@ -202,6 +202,7 @@ namespace BusinessRules
                                         userName = userName.Replace("¿", FieldName.Replace(".", "_"));
                                         enterCriteriaFieldName = enterCriteriaFieldName + " AND " + userName;
                                     }
+                                }
                                     computedCriteria = Conversions.ToByte(row["rcSort"]);
                                     switch (computedCriteria)
                                     {
@@ -222,7 +223,6 @@ namespace BusinessRules
                                             searchCriteria = searchCriteria + "," + pivotField + "(" + strFieldParts + ")";
                                         }
                                     }
-                                }
                             }
                             cr = new fcSqlReportFilter();
                             CopyTo(cr);
@@ -270,7 +270,7 @@ namespace BusinessRules
         {
             //Replaces the Hex string characters with their ascii alternatives. For example 0x41 would become 65.
             int strLen = hex.Length;
-            byte[] arr = new byte[(int)(System.Math.Round((double)strLen / (double)2)+(double)1)];
+            byte[] arr = new byte[(int)(System.Math.Round((double)strLen / (double)2))];
             for (int i = 0; i <= (int)(System.Math.Round((double)strLen / (double)2 - (double)1)); i++)
             {
                 arr[i] = Convert.ToByte(hex.Substring(i * 2, 2), 16);

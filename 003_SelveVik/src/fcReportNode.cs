@@ -2204,7 +2204,7 @@ namespace SelveVik
             }
         }
 		
-		public virtual bool Save(fcSql db, bool createTableIfMissing)
+		public virtual bool Save(fcSql db = null, bool createTableIfMissing = true)
 		{
 		    try
 		    {
