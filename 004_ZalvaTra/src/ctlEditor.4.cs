@@ -15,13 +15,6 @@ using ActiproSoftware.SyntaxEditor;
 using ActiproSoftware.SyntaxEditor.Commands;
 using ActiproSoftware.WinUICore;
 using ActiproSoftware.WinUICore.Commands;
-using BusinessRules.Basics;
-using BusinessRules.Data;
-using BusinessRules.Data.DropDowns;
-using BusinessRules.Exceptions;
-using BusinessRules.DictionaryLibrary;
-using BusinessRules.Reports;
-using BusinessRules.Security;
 
 
 namespace ZalvaTra
@@ -533,6 +526,40 @@ namespace ZalvaTra
 		{
 			ExecuteAppAction(AppAction.SearchReplace);
 		}
+
+		private void btnReplace_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
+		{
+			searchReplaceMenuItem_Click(sender, e);
+		}
+
+		private void editToggleBookmarkButton_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
+		{
+			editToggleBookmarkMenuItem_Click(sender, e);
+		}
+
+		private void mainMenu_BeforePopup(object sender, CancelEventArgs e)
+		{
+			// The edit commands are offered only when they can act.
+			btnUndo.Enabled = editor.Document.UndoRedo.CanUndo;
+			btnRedo.Enabled = editor.Document.UndoRedo.CanRedo;
+			btnCut.Enabled = btnCopy.Enabled = editor.SelectedView.Selection.Length > 0;
+		}
+
+		private void subOutlining_Popup(object sender, System.EventArgs e)
+		{
+			bool automatic = editor.Document.Outlining.Mode == OutliningMode.Automatic;
+			btnStartAutomaticOutlining.Enabled = !automatic;
+			btnStopOutlining.Enabled = automatic;
+			btnHideSelection.Enabled = editor.SelectedView.Selection.Length > 0;
+		}
+
+		private void subWindow_Popup(object sender, System.EventArgs e)
+		{
+			btnNoSplits.Down = editor.SplitType == SyntaxEditorSplitType.None;
+			btnSplitHorizontally.Down = editor.SplitType == SyntaxEditorSplitType.DualHorizontal;
+			btnSplitVertically.Down = editor.SplitType == SyntaxEditorSplitType.DualVertical;
+			btnSplitFourWay.Down = editor.SplitType == SyntaxEditorSplitType.FourWay;
+		}
 		#endregion
 
 		#region "Properties"
@@ -624,6 +651,63 @@ namespace ZalvaTra
 			get
 			{
 				return this.reportControlCombobox.Items;
+			}
+		}
+
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public int EventBarEventSelectedIndex
+		{
+			get
+			{
+				return this.eventBox.Items.IndexOf(this.cbEvent.EditValue);
+			}
+			set
+			{
+				if (value < 0 || value >= this.eventBox.Items.Count)
+				{
+					this.cbEvent.EditValue = null;
+				}
+				else
+				{
+					this.cbEvent.EditValue = this.eventBox.Items[value];
+				}
+			}
+		}
+
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public object EventBarSelectedEvent
+		{
+			get
+			{
+				return this.cbEvent.EditValue;
+			}
+			set
+			{
+				this.cbEvent.EditValue = value;
+			}
+		}
+
+		public DevExpress.XtraEditors.Controls.ComboBoxItemCollection EventBarEventList
+		{
+			get
+			{
+				return this.eventBox.Items;
+			}
+		}
+
+		/// <summary>
+		/// The text of the editor's document.
+		/// </summary>
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public override string Text
+		{
+			get
+			{
+				return this.editor.Text;
+			}
+			set
+			{
+				this.editor.Text = value;
 			}
 		}
 

@@ -9,7 +9,7 @@ namespace ZalvaTra
 {
 	public partial class ctlEditor : System.Windows.Forms.UserControl
 	{
-		private const int encryptionKey = 5800141;
+		private const int EncryptionKey = 5800141;
 		private System.ComponentModel.IContainer components;
 		private System.Windows.Forms.ImageList imageList;
 		private System.Windows.Forms.OpenFileDialog openFileDialog;

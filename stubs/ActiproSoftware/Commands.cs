@@ -209,7 +209,13 @@ namespace ActiproSoftware.SyntaxEditor.Commands
 
     public class CopyToClipboardCommand : EditCommand { public override void Execute(EditCommandContext c) { c.View.CopyToClipboard(); } }
     public class CutToClipboardCommand : EditCommand { public override void Execute(EditCommandContext c) { c.View.CutToClipboard(); } }
-    public class PasteFromClipboardCommand : EditCommand { public override void Execute(EditCommandContext c) { c.View.PasteFromClipboard(); } }
+    public class PasteFromClipboardCommand : EditCommand
+    {
+        private readonly IDataObject data;
+        public PasteFromClipboardCommand() { }
+        public PasteFromClipboardCommand(IDataObject data) { this.data = data; }
+        public override void Execute(EditCommandContext c) { c.View.PasteFromClipboard(data ?? Clipboard.GetDataObject()); }
+    }
     public class UndoCommand : EditCommand { public override void Execute(EditCommandContext c) { c.Document.UndoRedo.Undo(); } }
     public class RedoCommand : EditCommand { public override void Execute(EditCommandContext c) { c.Document.UndoRedo.Redo(); } }
     public class SelectAllCommand : EditCommand { public override void Execute(EditCommandContext c) { c.Selection.SelectAll(); } }
@@ -385,7 +391,7 @@ namespace ActiproSoftware.Drawing
 {
     public enum SimpleBorderStyle { None, Solid, Inset, Outset, Flat }
     public enum TwoColorLinearGradientStyle { Horizontal, Vertical, ForwardDiagonal, BackwardDiagonal }
-    public enum BackgroundFillRotationType { NoRotation, Rotate }
+    public enum BackgroundFillRotationType { None, NoRotation, Rotate }
 
     public class SimpleBorder
     {

@@ -49,6 +49,10 @@ namespace ActiproSoftware.SyntaxEditor
     {
         public const string DefaultName = "Bookmark";
         public BookmarkIndicator() : base(DefaultName) { }
+        /// <summary>
+        /// False leaves the bookmark out of next/previous bookmark navigation.
+        /// </summary>
+        public bool CanNavigateTo { get; set; } = true;
     }
 
     public class IndicatorEventArgs : EventArgs
@@ -82,6 +86,11 @@ namespace ActiproSoftware.SyntaxEditor
         public void Clear()
         {
             foreach (Indicator i in list.ToArray()) Remove(i);
+        }
+
+        public void Clear(string name)
+        {
+            foreach (Indicator i in list.Where(x => x.Name == name).ToArray()) Remove(i);
         }
     }
 
@@ -170,6 +179,21 @@ namespace ActiproSoftware.SyntaxEditor
     /// <summary>
     /// A foldable range of the document.
     /// </summary>
+    public class InvalidLanguageDefinitionException : Exception
+    {
+        public InvalidLanguageDefinitionException(string message, Exception inner) : base(message, inner) { }
+    }
+
+    /// <summary>
+    /// A span of offsets.
+    /// </summary>
+    public class Range
+    {
+        public Range(int startOffset, int endOffset) { Min = Math.Min(startOffset, endOffset); Max = Math.Max(startOffset, endOffset); }
+        public int Min { get; private set; }
+        public int Max { get; private set; }
+    }
+
     public class OutliningNode : IEnumerable
     {
         internal readonly List<OutliningNode> children = new List<OutliningNode>();
@@ -359,7 +383,10 @@ namespace ActiproSoftware.SyntaxEditor
             for (int l = line; l <= lastLine; l++) modifiedLines.Add(l);
         }
 
-        public void ChangeLineModificationMarkColor(Color color) { LineModificationMarkingColor = color; }
+        /// <summary>
+        /// Lines marked in oldColor are marked in newColor from now on.
+        /// </summary>
+        public void ChangeLineModificationMarkColor(Color oldColor, Color newColor) { if (LineModificationMarkingColor == oldColor) LineModificationMarkingColor = newColor; }
 
         public void Reparse()
         {
@@ -447,13 +474,14 @@ namespace ActiproSoftware.SyntaxEditor
             File.WriteAllText(path, sb.ToString());
         }
 
-        public void SaveFileAsRtf(string path)
+        public void SaveFileAsRtf(string path, Font font, LineEndStyle lineEnds)
         {
-            StringBuilder sb = new StringBuilder("{\\rtf1\\ansi\\deff0{\\fonttbl{\\f0 Courier New;}}\\f0\\fs20\r\n");
+            string eol = lineEnds == LineEndStyle.Newline ? "\n" : lineEnds == LineEndStyle.CarriageReturn ? "\r" : "\r\n";
+            StringBuilder sb = new StringBuilder("{\\rtf1\\ansi\\deff0{\\fonttbl{\\f0 " + font.Name + ";}}\\f0\\fs" + (int)Math.Round(font.SizeInPoints * 2) + eol);
             foreach (char c in text)
             {
                 if (c == '\\' || c == '{' || c == '}') sb.Append('\\').Append(c);
-                else if (c == '\n') sb.Append("\\par\r\n");
+                else if (c == '\n') sb.Append("\\par").Append(eol);
                 else if (c == '\r') continue;
                 else if (c == '\t') sb.Append("\\tab ");
                 else if (c > 127) sb.Append("\\u").Append((int)c).Append('?');
@@ -468,7 +496,14 @@ namespace ActiproSoftware.SyntaxEditor
             byte[] data;
             using (MemoryStream ms = new MemoryStream()) { stream.CopyTo(ms); data = ms.ToArray(); }
             XmlDocument doc = new XmlDocument();
-            doc.LoadXml(Encoding.UTF8.GetString(Scramble(data, encryptionKey)).TrimStart('\uFEFF'));
+            try
+            {
+                doc.LoadXml(Encoding.UTF8.GetString(Scramble(data, encryptionKey)).TrimStart('\uFEFF'));
+            }
+            catch (XmlException ex)
+            {
+                throw new InvalidLanguageDefinitionException(ex.Message, ex);
+            }
             Language = SyntaxLanguage.FromXml(doc);
         }
 

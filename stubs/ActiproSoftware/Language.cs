@@ -165,14 +165,6 @@ namespace ActiproSoftware.SyntaxEditor
         public SemanticParser SemanticParser { get; set; }
 
         /// <summary>
-        /// The delimiter of a comment that runs to the end of the line, such as "--" or "//".
-        /// </summary>
-        public string LineCommentDelimiter
-        {
-            get { var c = comments.FirstOrDefault(x => x.Value[1] == null); return c.Value == null ? null : c.Value[0]; }
-        }
-
-        /// <summary>
         /// The languages a document's language is made of: the language itself here.
         /// </summary>
         public static SyntaxLanguageCollection GetLanguageCollection(SyntaxLanguage language)

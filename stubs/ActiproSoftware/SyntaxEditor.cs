@@ -85,6 +85,7 @@ namespace ActiproSoftware.SyntaxEditor
     {
         public ContextMenuRequestEventArgs(Point location) { Location = location; }
         public Point Location { get; private set; }
+        public Point MenuLocation { get { return Location; } }
         public ContextMenu Menu { get; set; }
     }
     public delegate void ContextMenuRequestEventHandler(object sender, ContextMenuRequestEventArgs e);
@@ -147,7 +148,14 @@ namespace ActiproSoftware.SyntaxEditor
         private readonly SyntaxEditor editor;
         internal Selection(SyntaxEditor editor) { this.editor = editor; }
 
-        public int StartOffset { get { return editor.box.SelectionStart; } }
+        /// <summary>
+        /// Setting it moves the caret there with nothing selected.
+        /// </summary>
+        public int StartOffset
+        {
+            get { return editor.box.SelectionStart; }
+            set { editor.box.Select(Math.Max(0, Math.Min(value, editor.box.TextLength)), 0); }
+        }
         public int EndOffset { get { return editor.box.SelectionStart + editor.box.SelectionLength; } }
         public int FirstOffset { get { return StartOffset; } }
         public int LastOffset { get { return EndOffset; } }
@@ -346,9 +354,10 @@ namespace ActiproSoftware.SyntaxEditor
         public void CopyToClipboard() { if (Selection.Length > 0) { editor.OnCutCopyDrag(SelectedText); Clipboard.SetText(SelectedText); } }
         public void CutToClipboard() { if (Selection.Length > 0) { CopyToClipboard(); Replace(Selection.StartOffset, Selection.Length, "", DocumentModificationType.Cut, false); } }
 
-        public void PasteFromClipboard()
+        public void PasteFromClipboard() { PasteFromClipboard(Clipboard.GetDataObject()); }
+
+        internal void PasteFromClipboard(IDataObject data)
         {
-            IDataObject data = Clipboard.GetDataObject();
             string text = data != null && data.GetDataPresent(DataFormats.UnicodeText) ? (string)data.GetData(DataFormats.UnicodeText) : null;
             PasteDragDropEventArgs e = new PasteDragDropEventArgs(data ?? new DataObject(), PasteDragDropSource.Paste, text);
             editor.OnPasteDragDrop(e);
@@ -377,17 +386,13 @@ namespace ActiproSoftware.SyntaxEditor
             Replace(lines.Key, joined.Length, result, type, true);
         }
 
-        private string CommentDelimiter { get { return editor.Document.Language.LineCommentDelimiter ?? "//"; } }
-
-        public void CommentLines()
+        public void CommentLines(string mark)
         {
-            string mark = CommentDelimiter;
             EditLines(l => l.Trim().Length == 0 ? l : mark + l, DocumentModificationType.CommentLines);
         }
 
-        public void UncommentLines()
+        public void UncommentLines(string mark)
         {
-            string mark = CommentDelimiter;
             EditLines(l =>
             {
                 int i = l.IndexOf(mark, StringComparison.Ordinal);
@@ -429,7 +434,7 @@ namespace ActiproSoftware.SyntaxEditor
         private void GotoLineIndicator(string name, int step)
         {
             Document d = editor.Document;
-            List<int> lines = d.Indicators.list.Where(i => i.Name == name).Select(i => i.Line).Distinct().OrderBy(l => l).ToList();
+            List<int> lines = d.Indicators.list.Where(i => i.Name == name && !(i is BookmarkIndicator && !((BookmarkIndicator)i).CanNavigateTo)).Select(i => i.Line).Distinct().OrderBy(l => l).ToList();
             if (lines.Count == 0) return;
             int current = editor.Caret.Position.Line;
             int target = step > 0 ? lines.FirstOrDefault(l => l > current) : lines.LastOrDefault(l => l < current);
@@ -440,7 +445,10 @@ namespace ActiproSoftware.SyntaxEditor
         public void GotoNextLineIndicator(string name) { GotoLineIndicator(name, 1); }
         public void GotoPreviousLineIndicator(string name) { GotoLineIndicator(name, -1); }
 
-        public OutliningNode CreateOutliningNodeFromSelection()
+        /// <summary>
+        /// A collapsible node over the selection; data is not used here.
+        /// </summary>
+        public OutliningNode CreateOutliningNodeFromSelection(object data)
         {
             if (Selection.Length == 0) return null;
             editor.Document.Outlining.Mode = OutliningMode.Manual;
@@ -453,6 +461,7 @@ namespace ActiproSoftware.SyntaxEditor
         }
 
         public void ScrollToCaret() { editor.box.ScrollToCaret(); }
+        public bool Focus() { return editor.box.Focus(); }
     }
 
     public class EditorViewCollection : List<EditorView>
@@ -855,6 +864,8 @@ namespace ActiproSoftware.SyntaxEditor
             document.Outlining.Build();
             Invalidate();
         }
+
+        public void RefreshOutlining(int startOffset, int endOffset) { Invalidate(); }
 
         public void ShowAboutForm()
         {

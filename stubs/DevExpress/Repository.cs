@@ -47,12 +47,25 @@ namespace DevExpress.XtraEditors.Repository
         public BorderStyles BorderStyle { get { return borderStyle; } set { borderStyle = value; OnChanged(); } }
         public bool ReadOnly { get { return readOnly; } set { readOnly = value; OnChanged(); } }
 
+        private int updateLock;
+
         public void BeginInit() { }
         public void EndInit() { OnChanged(); }
 
+        /// <summary>
+        /// Changes between BeginUpdate and EndUpdate reach the editors once, at EndUpdate.
+        /// </summary>
+        public void BeginUpdate() { updateLock++; }
+        public void EndUpdate() { if (--updateLock == 0) OnChanged(); }
+
+        /// <summary>
+        /// The editor last made from these properties.
+        /// </summary>
+        public Control OwnerEdit { get; internal set; }
+
         internal void OnChanged()
         {
-            if (Changed != null) Changed(this, EventArgs.Empty);
+            if (updateLock == 0 && Changed != null) Changed(this, EventArgs.Empty);
         }
 
         internal void RaiseEditValueChanging(object sender, ChangingEventArgs e)

@@ -60,6 +60,11 @@ namespace DevExpress.Utils
         public Color ForeColor { get { return foreColor; } set { foreColor = value; Options.UseForeColor = true; OnChanged(); } }
         public Color BorderColor { get { return borderColor; } set { borderColor = value; Options.UseBorderColor = true; OnChanged(); } }
         public Font Font { get { return font; } set { font = value; Options.UseFont = value != null; OnChanged(); } }
+        /// <summary>
+        /// With BackColor, the two ends of a gradient background in GradientMode's direction.
+        /// </summary>
+        public Color BackColor2 { get; set; }
+        public System.Drawing.Drawing2D.LinearGradientMode GradientMode { get; set; }
 
         private void OnChanged()
         {
@@ -72,7 +77,12 @@ namespace DevExpress.Utils
         /// </summary>
         public void ApplyTo(Control control)
         {
-            if (Options.UseBackColor && !backColor.IsEmpty) control.BackColor = backColor;
+            // A see-through colour is kept off controls that cannot paint one; they keep their own.
+            if (Options.UseBackColor && !backColor.IsEmpty)
+            {
+                try { control.BackColor = backColor; }
+                catch (ArgumentException) { }
+            }
             if (Options.UseForeColor && !foreColor.IsEmpty) control.ForeColor = foreColor;
             if (Options.UseFont && font != null) control.Font = font;
         }

@@ -358,6 +358,7 @@ namespace DevExpress.XtraBars
         protected override ToolStripItem MakeView(bool inMenu, bool large)
         {
             Control editor = edit == null ? new TextBox() : edit.CreateEditor();
+            if (edit != null) edit.OwnerEdit = editor;
             editor.Width = Width;
             if (edit != null) edit.Appearance.ApplyTo(editor);
             ToolStripControlHost host = new ToolStripControlHost(editor) { AutoSize = false, Width = Width };
@@ -491,6 +492,7 @@ namespace DevExpress.XtraBars
 
         public string BarName { get; set; }
         public string Text { get; set; }
+        public DevExpress.Utils.AppearanceObject Appearance { get; } = new DevExpress.Utils.AppearanceObject();
         public int DockCol { get; set; }
         public int DockRow { get; set; }
         public BarDockStyle DockStyle { get; set; } = BarDockStyle.Top;
@@ -534,10 +536,25 @@ namespace DevExpress.XtraBars
     /// </summary>
     public class BarDockControl : Panel
     {
+        public DevExpress.Utils.AppearanceObject Appearance { get; } = new DevExpress.Utils.AppearanceObject();
+
         public BarDockControl()
         {
+            Appearance.Changed += delegate { Appearance.ApplyTo(this); };
             AutoSize = true;
             AutoSizeMode = AutoSizeMode.GrowAndShrink;
+        }
+
+        protected override void OnPaintBackground(PaintEventArgs e)
+        {
+            Color from = Appearance.BackColor, to = Appearance.BackColor2;
+            if (from.IsEmpty || to.IsEmpty || Width == 0 || Height == 0)
+            {
+                base.OnPaintBackground(e);
+                return;
+            }
+            using (var brush = new System.Drawing.Drawing2D.LinearGradientBrush(ClientRectangle, from, to, Appearance.GradientMode))
+                e.Graphics.FillRectangle(brush, ClientRectangle);
         }
     }
 
@@ -651,6 +668,7 @@ namespace DevExpress.XtraBars
                 bar.strip.GripStyle = ToolStripGripStyle.Hidden;
                 bar.strip.Visible = bar.Visible;
                 bar.strip.Text = bar.Text;
+                bar.Appearance.ApplyTo(bar.strip);
                 dock.Controls.Add(bar.strip);
                 // Rows are laid from the top: the last control added docks first.
                 dock.Controls.SetChildIndex(bar.strip, 0);

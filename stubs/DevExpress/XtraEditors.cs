@@ -149,6 +149,12 @@ namespace DevExpress.XtraEditors
 
     public class XtraUserControl : UserControl
     {
+        public XtraUserControl()
+        {
+            Appearance.Changed += delegate { Appearance.ApplyTo(this); };
+        }
+
+        public AppearanceObject Appearance { get; } = new AppearanceObject();
     }
 
     /// <summary>
@@ -304,6 +310,13 @@ namespace DevExpress.XtraEditors
         public RepositoryItemTextEdit Properties { get { return properties; } }
 
         public SuperToolTip SuperTip { get; set; }
+
+        private System.Windows.Forms.ToolTip toolTip;
+        public string ToolTip
+        {
+            get { return toolTip == null ? "" : toolTip.GetToolTip(this); }
+            set { if (toolTip == null) toolTip = new System.Windows.Forms.ToolTip(); toolTip.SetToolTip(this, value); }
+        }
         public DevExpress.LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new DevExpress.LookAndFeel.UserLookAndFeel();
         public string ErrorText { get; set; }
 
@@ -364,6 +377,11 @@ namespace DevExpress.XtraEditors
 
     public class MemoEdit : TextEdit
     {
+        /// <summary>
+        /// The bar manager or ribbon whose look the editor's menus take; kept, not used here.
+        /// </summary>
+        public object MenuManager { get; set; }
+
         public MemoEdit()
         {
             Multiline = true;

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Threading;
 using SelveVik;
 using DataControls;
-using BusinessRules.Reports;
 
 namespace ZalvaTra.Controls
 {

@@ -38,13 +38,13 @@ namespace ZalvaTra.HtmlPreview
             this.htmlTabControl = new System.Windows.Forms.TabControl();
             this.internetExplorerView = new System.Windows.Forms.TabPage();
             this.ExcelSource = new System.Windows.Forms.TabPage();
-            this.excelEditor = new ctlXmlEditor();
+            this.excelEditor = new ctlEditor();
             this.ExcelXslView = new System.Windows.Forms.TabPage();
-            this.excelXslEditor = new ctlXmlEditor();
+            this.excelXslEditor = new ctlEditor();
             this.HTMLSource = new System.Windows.Forms.TabPage();
-            this.htmlEditor = new ctlXmlEditor();
+            this.htmlEditor = new ctlEditor();
             this.HtmlXslView = new System.Windows.Forms.TabPage();
-            this.htmlXslEditor = new ctlXmlEditor();
+            this.htmlXslEditor = new ctlEditor();
             this.fcSyntaxEditor1 = new SelveVik.fcSyntaxEditor();
             this.fcSyntaxEditor2 = new SelveVik.fcSyntaxEditor();
             this.htmlTabControl.SuspendLayout();
@@ -211,10 +211,10 @@ namespace ZalvaTra.HtmlPreview
         private System.Windows.Forms.TabPage ExcelSource;
         private SelveVik.fcSyntaxEditor fcSyntaxEditor2;
         private System.Windows.Forms.TabPage ExcelXslView;
-        private ctlXmlEditor excelEditor;
-        private ctlXmlEditor excelXslEditor;
-        private ctlXmlEditor htmlEditor;
-        private ctlXmlEditor htmlXslEditor;
+        private ctlEditor excelEditor;
+        private ctlEditor excelXslEditor;
+        private ctlEditor htmlEditor;
+        private ctlEditor htmlXslEditor;
 
     } // End of Class HtmlPreview
 } // End of namespace HtmlPreview
