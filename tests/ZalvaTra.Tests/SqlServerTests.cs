@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using DataControls;
+using SelveVik;
+using Xunit;
+
+namespace ZalvaTra.Tests
+{
+    /// <summary>
+    /// Starts the SQL Server stand-in on a free loopback port with an empty data folder.
+    /// </summary>
+    public class SqlServerFixture : IDisposable
+    {
+        private readonly Process server;
+        public readonly int Port;
+
+        public SqlServerFixture()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(root, "stubs", "SqlServer"))) root = Path.GetDirectoryName(root);
+            string data = Path.Combine(Path.GetTempPath(), "sqlstandin-" + Guid.NewGuid().ToString("N"));
+            server = Process.Start(new ProcessStartInfo("dotnet", string.Format("\"{0}\" {1} \"{2}\"", Path.Combine(root, "stubs", "SqlServer", "bin", "Debug", "net10.0", "SqlServer.dll"), Port, data)) { UseShellExecute = false, RedirectStandardOutput = true });
+            server.StandardOutput.ReadLine();
+        }
+
+        public string ConnectionString(string database)
+        {
+            return string.Format("Server=127.0.0.1,{0};Database={1};User ID=reporter;Password=secret;Connect Timeout=10", Port, database);
+        }
+
+        public void Dispose()
+        {
+            if (!server.HasExited) server.Kill();
+        }
+    }
+
+    public class SqlServerTests : IClassFixture<SqlServerFixture>
+    {
+        private readonly SqlServerFixture server;
+
+        public SqlServerTests(SqlServerFixture server) { this.server = server; }
+
+        private fcSql Database(string name)
+        {
+            new fcSql(server.ConnectionString("master")).Execute("create database " + name);
+            return new fcSql(server.ConnectionString(name));
+        }
+
+        [Fact]
+        public void ConnectingListsTheDatabases()
+        {
+            Database("Listing");
+            Assert.Contains("listing", new fcSql(server.ConnectionString("master")).EnumDatabases(true).Select(n => n.ToLower()));
+            Assert.Contains("listing", new fcSql(server.ConnectionString("master")).EnumDatabases(false).Select(n => n.ToLower()));
+        }
+
+        [Fact]
+        public void MetaDataHoldsTablesColumnsAndRelations()
+        {
+            fcSql db = Database("Shop");
+            db.Execute("create table Customers(Id int primary key, Name nvarchar(40))");
+            db.Execute("create table Orders(Id int primary key, CustomerId int references Customers(Id), Total int)");
+            DataSet meta = new fcSql(server.ConnectionString("Shop")).MetaData;
+            DataTable orders = meta.Tables.Cast<DataTable>().Single(t => (string)t.ExtendedProperties["name"] == "Orders");
+            Assert.Equal(new[] { "Id", "CustomerId", "Total" }, orders.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(typeof(int), orders.Columns["Total"].DataType);
+            Assert.Contains(meta.Relations.Cast<DataRelation>(), r => r.ParentTable.ExtendedProperties["name"].Equals("Customers") && r.ChildColumns[0].ColumnName == "CustomerId");
+        }
+
+        [Fact]
+        public void ReportQueryReturnsJoinedFilteredRows()
+        {
+            fcSql db = Database("Sales");
+            db.Execute("create table Customers(Id int primary key, Name nvarchar(40))");
+            db.Execute("create table Orders(Id int primary key, CustomerId int, Total int)");
+            db.Execute("insert Customers(Id, Name) values (1, 'Ann')\r\ninsert Customers(Id, Name) values (2, 'Bob')");
+            db.Execute("insert Orders(Id, CustomerId, Total) values (1, 1, 50)\r\ninsert Orders(Id, CustomerId, Total) values (2, 2, 150)\r\ninsert Orders(Id, CustomerId, Total) values (3, 1, 250)");
+            fcReportNode node = new fcReportNode { SqlConnection = server.ConnectionString("Sales") };
+            node.DataSpec = "Orders:Total,(CustomerId·Customers·Id)Name";
+            node.Columns[0].Min = "100";
+            node.Columns[0].Order = fcReportColumn.SortOrder.Descending;
+            DataTable rows = node.GenerateData(10);
+            Assert.Equal(new object[] { 250, "Ann", 150, "Bob" }, rows.Rows.Cast<DataRow>().SelectMany(r => new[] { r[0], r[1] }).ToArray());
+        }
+    }
+}
