@@ -39,7 +39,7 @@ namespace ZalvaTra
 					break;
 
 				case AppAction.EditCommentSelection:
-					editor.SelectedView.CommentLines("--");
+					editor.SelectedView.CommentLines("//");
 					break;
 
 				case AppAction.EditCopy:

@@ -499,7 +499,7 @@ namespace ZalvaTra
                 // was.
                 if (validName >= 0)
                 {
-                    this.fileNameEditBox.ToolTip = "Don't use " + Path.GetInvalidPathChars() + " in a file name" ;
+                    this.fileNameEditBox.ToolTip = "Don't use " + new string(pathChars) + " in a file name" ;
                     btnOK.Enabled = false;
                     return;
                 }

@@ -824,7 +824,7 @@ namespace ZalvaTra
                 inner = (inner as DataSet).Tables[0];
 
             // Only DataView, DataSet or DataTable sources give a DataTable to map.
-            if (inner != null)
+            if (inner is DataTable)
                 MyFieldDragHandler.MapColumns(inner as DataTable);
         }
 
@@ -1030,6 +1030,7 @@ namespace ZalvaTra
 
             ToolboxItem toolBoxItem2 = new System.Drawing.Design.ToolboxItem(typeof(SelveVik.fcReportShape))
             { DisplayName = "Shaded Shape" };
+            toolBox.AddToolboxItem(toolBoxItem2);
 
             ToolboxItem toolBoxItem3 = new ToolboxItem(typeof(fcReportRichText))
                                            {DisplayName = "Shaded RichText"};

@@ -1472,7 +1472,6 @@ namespace ZalvaTra
 			this.cbReportControl.Id = 36;
 			this.cbReportControl.Name = "cbReportControl";
 			this.cbReportControl.Width = 250;
-			this.cbReportControl.EditValueChanged += new System.EventHandler(this.cbReportControl_EditValueChanged);
 			// 
 			// reportControlCombobox
 			// 
@@ -1508,7 +1507,6 @@ namespace ZalvaTra
 			this.cbEvent.Id = 38;
 			this.cbEvent.Name = "cbEvent";
 			this.cbEvent.Width = 250;
-			this.cbEvent.EditValueChanged += new System.EventHandler(this.cbEvent_EditValueChanged);
 			// 
 			// eventBox
 			// 

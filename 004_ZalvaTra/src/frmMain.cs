@@ -1779,9 +1779,9 @@ namespace ZalvaTra
                 currentControl = cw;
                 currentProperty = null;
             }
-            if (cw == null) { return; }
+            if (cw == null) { ignoreEditorEventBar = false; return; }
             DevExpress.XtraEditors.Controls.ComboBoxItemCollection coll = sourceEditor.EventBarEventList;
-            PropertyInfo oldPi = sourceEditor.EventBarSelectedEvent as PropertyInfo;
+            PropertyInfo oldPi = sourceEditor.EventBarSelectedEvent is PropertyWrapper ? (sourceEditor.EventBarSelectedEvent as PropertyWrapper).property : null;
             coll.Clear();
             if (cw == null || cw.control == null)
             {
@@ -2087,6 +2087,7 @@ namespace ZalvaTra
                 || dv.Table == null
                 || dv.Table.Columns == null ) {
                 ri.DataView = ri.GenerateData(0).DefaultView;
+                dv = ri.DataView;
             }
             if ( dv != null ) {
 		        foreach (DataColumn col in dv.Table.Columns)
@@ -2434,7 +2435,7 @@ namespace ZalvaTra
                 sub.ReportSource = newreport;
                 if (openSaveControl == null)
                 {
-                    CreateOpenSaveControl();
+                    CreateOpenSaveControl(false);
                 }
                 openSaveControl.ReportFileName = subrep.Name;
                 openSaveControl.SelectedReport = subrep;
@@ -2590,6 +2591,8 @@ namespace ZalvaTra
             if ( e == null || e.ReportSaved ) {
                 if ( currentTab != dataFilterTab ) { SelectDataFilterTab(); }
                 dataFilter.Reset();
+                ri.ID = Guid.Empty;
+                ri.Text = "New Report";
                 ri.Report = CreateNewReport( ri.DataConnector );
                 OnDifferentReport();
             }
@@ -2654,9 +2657,10 @@ namespace ZalvaTra
         /// Shows the data filter tab and locks the workbench; openSave_Close unlocks it. The panel
         /// is created once and reused until openSave_Close clears it.
         /// </summary>
-        private void CreateOpenSaveControl()
+        private void CreateOpenSaveControl(bool selectDataTab = true)
         {
-            if (this.currentTab != this.dataFilterTab)
+            // A subreport dropped in the designer keeps the designer open under the panel.
+            if (selectDataTab && this.currentTab != this.dataFilterTab)
             {
                 this.SelectDataFilterTab();
             }
@@ -2980,7 +2984,8 @@ namespace ZalvaTra
                         len = new byte[totLen];
                         using (System.IO.Compression.GZipStream gzStream = new System.IO.Compression.GZipStream(isoStream, System.IO.Compression.CompressionMode.Decompress))
                         {
-                            gzStream.Read(len, 0, len.Length);
+                            for (int read = 0, n = 1; read < len.Length && n > 0; read += n)
+                                n = gzStream.Read(len, read, len.Length - read);
                         }
 
                         // BaseTable is cleared before the recovered layout is assigned, the same
@@ -3023,13 +3028,13 @@ namespace ZalvaTra
                         // kept.
                         byte[] len = new byte[] {(byte)(uncompressedLen >> 24), (byte)(uncompressedLen >> 16), (byte)(uncompressedLen >> 8), (byte)uncompressedLen };
                         isoStream.Write(len, 0, len.Length);
-                        using (System.IO.Compression.GZipStream gzStream = new System.IO.Compression.GZipStream(isoStream, System.IO.Compression.CompressionMode.Compress))
+                        using (System.IO.Compression.GZipStream gzStream = new System.IO.Compression.GZipStream(isoStream, System.IO.Compression.CompressionMode.Compress, true))
                         {
                             ms.WriteTo(gzStream);
                             gzStream.Flush();
+                            gzStream.Close();
                             len = Encoding.ASCII.GetBytes("THE END");
                             isoStream.Write(len, 0, len.Length);
-                            gzStream.Close();
                         }
                         isoStream.Close();
                     }

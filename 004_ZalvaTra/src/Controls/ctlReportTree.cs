@@ -554,12 +554,14 @@ namespace ZalvaTra.Controls
         /// <param name="destParent"></param>
         private bool MoveNode(fcReportNode source, fcReportNode destParent)
         {
+            if (source.Parent != destParent) { source.Remove(); destParent.Nodes.Add(source); }
             SaveReportNode(source, true);       // update containing database
             return true;
         }
 
         private bool MoveNode(fcReportNode source, DatabaseNode destParent)
         {
+            if (source.Parent != destParent) { source.Remove(); destParent.Nodes.Add(source); }
             SaveReportNode(source, true);      // update original database
             return true;
         }
