@@ -2378,9 +2378,10 @@ order by	name",
 			}
 			catch (Exception e)
 			{
-				// Fill errors are kept in db.LastError instead of being thrown, so the caller
-				// reports them and still shows any partial results.
-				db.LastError = e;
+				// Fill errors are kept as the connection's last error (ConnectionError sets what
+				// LastError reads) instead of being thrown, so the caller reports them and still
+				// shows any partial results.
+				db.ConnectionError = e;
 			}
 
 			da.Dispose();

@@ -222,7 +222,7 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
             {
                 if (File.Exists(FileOf(m.Groups[1].Value))) throw new SqlError(1801, "Database '" + m.Groups[1].Value + "' already exists.");
                 using (var c = new SqliteConnection("Data Source=" + FileOf(m.Groups[1].Value))) c.Open();
-                w.Done(0x10, 0, 0xFD);
+                w.Done(0x01, 0, 0xFD);
                 return;
             }
             if (Regex.IsMatch(statement, @"^(exec(ute)?\s+)?(master\.\.)?sp_databases\b", RegexOptions.IgnoreCase))
@@ -248,7 +248,7 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
             var columns = names.Select((n, i) => new KeyValuePair<string, TdsWriter.Kind>(n, list.Select(r => r[i]).FirstOrDefault(v => v != null) is long ? TdsWriter.Kind.BigInt : TdsWriter.Kind.Text)).ToList();
             w.ColumnMetadata(columns);
             foreach (var r in list) w.Row(columns, r);
-            w.Done(0x10, list.Count, 0xFF);
+            w.Done(0x11, list.Count, 0xFD);
         }
 
         private object Scalar(string sql, Dictionary<string, object> parameters)
@@ -277,7 +277,7 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
             {
                 if (r.FieldCount == 0)
                 {
-                    w.Done(0x10, Math.Max(0, r.RecordsAffected), 0xFF);
+                    w.Done(0x11, Math.Max(0, r.RecordsAffected), 0xFD);
                     return;
                 }
                 var columns = new List<KeyValuePair<string, TdsWriter.Kind>>();
@@ -293,7 +293,7 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
                     columns.Add(new KeyValuePair<string, TdsWriter.Kind>(r.GetName(i), KindOf(r.GetDataTypeName(i), rows.Select(v => v[i]).Where(v => !(v is DBNull)).ToList())));
                 w.ColumnMetadata(columns);
                 foreach (var row in rows) w.Row(columns, row);
-                w.Done(0x10, rows.Count, 0xFF);
+                w.Done(0x11, rows.Count, 0xFD);
             }
         }
 

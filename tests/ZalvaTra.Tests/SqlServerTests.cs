@@ -79,6 +79,20 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
+        public void SqlEditorShowsPrintAndTheFailingLine()
+        {
+            fcSqlEditor editor = new fcSqlEditor { Database = Database("Editor") };
+            var txtSQL = (ActiproSoftware.SyntaxEditor.SyntaxEditor)typeof(fcSqlEditor).GetField("txtSQL", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(editor);
+            txtSQL.Text = "print 'hello'\r\nselect 1 as one\r\nselect * from missing";
+            txtSQL.SelectedView.Selection.StartOffset = 0;
+            ControlsTests.Raise(editor, "ExecuteQuery");
+            string messages = ((System.Windows.Forms.RichTextBox)typeof(fcSqlEditor).GetField("txtError", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(editor)).Text;
+            Assert.Contains("hello", messages);
+            Assert.Contains("no such table: missing", messages);
+            Assert.Contains("Line: 3", messages);
+        }
+
+        [Fact]
         public void ReportQueryReturnsJoinedFilteredRows()
         {
             fcSql db = Database("Sales");
