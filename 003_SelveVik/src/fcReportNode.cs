@@ -2712,7 +2712,7 @@ namespace SelveVik
 			{
 				return true;
 			}
-            tag_ReportDatabaseInfo = fcReportNode.ReportDatabaseInfo.Get(sqlConnection, false);
+            tag_ReportDatabaseInfo = fcReportNode.ReportDatabaseInfo.Get(db.ConnectionString, false);
             if (tag_ReportDatabaseInfo == null)
             {
                 return true;

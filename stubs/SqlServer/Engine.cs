@@ -19,6 +19,8 @@ namespace SqlServerStandIn
         private SqliteConnection connection;
         private string database;
         private int rowCount;
+        private int lastRowCount;
+        private static readonly bool Trace = Environment.GetEnvironmentVariable("SQLSTANDIN_TRACE") != null;
 
         public Engine(string folder) { this.folder = folder; }
 
@@ -47,7 +49,7 @@ namespace SqlServerStandIn
         private void Functions()
         {
             connection.CreateFunction("getdate", () => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"));
-            connection.CreateFunction("newid", () => Guid.NewGuid().ToString().ToUpperInvariant());
+            connection.CreateFunction("newid", () => Guid.NewGuid().ToString());
             connection.CreateFunction("left", (string s, long n) => s == null ? null : s.Substring(0, (int)Math.Min(n, s.Length)));
             connection.CreateFunction("right", (string s, long n) => s == null ? null : s.Substring(s.Length - (int)Math.Min(n, s.Length)));
             connection.CreateFunction("charindex", (string find, string s) => s == null || find == null ? 0L : s.IndexOf(find, StringComparison.OrdinalIgnoreCase) + 1L);
@@ -76,9 +78,12 @@ DELETE FROM temp.sysobjects; INSERT INTO temp.sysobjects
   UNION ALL SELECT 1000000 + rowid, name, 'P', 'P', 1, 0 FROM main.__procedures;
 DELETE FROM temp.syscolumns; INSERT INTO temp.syscolumns
   SELECT m.rowid, p.cid + 1, p.name,
-    CASE WHEN lower(p.type) LIKE 'bigint%' THEN 127 WHEN lower(p.type) LIKE '%int%' THEN 56 WHEN lower(p.type) LIKE 'nvarchar%' OR lower(p.type) LIKE 'nchar%' THEN 231 WHEN lower(p.type) LIKE '%char%' OR lower(p.type) LIKE '%text%' THEN 167
-      WHEN lower(p.type) LIKE '%date%' THEN 61 WHEN lower(p.type) LIKE 'uniqueidentifier%' THEN 36 WHEN lower(p.type) LIKE 'bit%' THEN 104
-      WHEN lower(p.type) LIKE '%binary%' OR lower(p.type) LIKE 'image%' THEN 165 WHEN lower(p.type) LIKE 'money%' THEN 60 WHEN lower(p.type) LIKE 'decimal%' OR lower(p.type) LIKE 'numeric%' THEN 106 ELSE 62 END,
+    CASE WHEN lower(p.type) LIKE 'bigint%' THEN 127 WHEN lower(p.type) LIKE 'smallint%' THEN 52 WHEN lower(p.type) LIKE 'tinyint%' THEN 48 WHEN lower(p.type) LIKE 'int%' THEN 56
+      WHEN lower(p.type) LIKE 'nvarchar%' THEN 231 WHEN lower(p.type) LIKE 'nchar%' THEN 239 WHEN lower(p.type) LIKE 'varchar%' THEN 167 WHEN lower(p.type) LIKE 'char%' THEN 175
+      WHEN lower(p.type) LIKE 'ntext%' THEN 99 WHEN lower(p.type) LIKE 'text%' THEN 35 WHEN lower(p.type) LIKE 'image%' THEN 34 WHEN lower(p.type) LIKE 'varbinary%' THEN 165 WHEN lower(p.type) LIKE 'binary%' THEN 173
+      WHEN lower(p.type) LIKE 'smalldatetime%' THEN 58 WHEN lower(p.type) LIKE '%date%' THEN 61 WHEN lower(p.type) LIKE 'uniqueidentifier%' THEN 36 WHEN lower(p.type) LIKE 'bit%' THEN 104
+      WHEN lower(p.type) LIKE 'money%' THEN 60 WHEN lower(p.type) LIKE 'decimal%' THEN 106 WHEN lower(p.type) LIKE 'numeric%' THEN 108 WHEN lower(p.type) LIKE 'real%' THEN 59
+      WHEN lower(p.type) LIKE 'sql_variant%' THEN 98 WHEN lower(p.type) LIKE 'xml%' THEN 241 WHEN lower(p.type) LIKE 'integer%' THEN 56 ELSE 62 END,
     CASE WHEN p.type LIKE '%(%' THEN CAST(substr(p.type, instr(p.type, '(') + 1) AS INTEGER) * (CASE WHEN lower(p.type) LIKE 'n%' THEN 2 ELSE 1 END) ELSE 8 END,
     CASE WHEN p.""notnull"" OR p.pk THEN 0 ELSE 8 END, 0
   FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type IN ('table','view') AND m.name NOT LIKE 'sqlite%';
@@ -99,6 +104,7 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
             {
                 try
                 {
+                    if (Trace) Console.Error.WriteLine("> " + statement.Value);
                     Run(statement.Value, parameters, w);
                 }
                 catch (SqlError e)
@@ -230,6 +236,21 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
                 Rows(w, new[] { "DATABASE_NAME", "DATABASE_SIZE", "REMARKS" }, Directory.GetFiles(folder, "*.db").Where(f => Path.GetFileNameWithoutExtension(f) != "master").Select(f => new object[] { Path.GetFileNameWithoutExtension(f), new FileInfo(f).Length / 1024, null }).Prepend(new object[] { "master", 0L, null }));
                 return;
             }
+            if (Regex.IsMatch(statement, @"^(exec(ute)?\s+)?(sys\.)?sp_addextendedproperty\b", RegexOptions.IgnoreCase)) return;
+            if ((m = Regex.Match(statement, @"^(create|alter)\s+proc(edure)?\s+(?:\[?[^\]\.]+\]?\.)?\[?(\w+)\]?\s*(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
+            {
+                using (var c = Command("INSERT OR REPLACE INTO main.__procedures VALUES (@name, @body)", new Dictionary<string, object> { { "@name", m.Groups[3].Value }, { "@body", m.Groups[4].Value } })) c.ExecuteNonQuery();
+                return;
+            }
+            if ((m = Regex.Match(statement, @"^drop\s+proc(edure)?\s+(?:\[?[^\]\.]+\]?\.)?\[?(\w+)\]?", RegexOptions.IgnoreCase)).Success)
+            {
+                using (var c = Command("DELETE FROM main.__procedures WHERE name = @name", new Dictionary<string, object> { { "@name", m.Groups[2].Value } })) c.ExecuteNonQuery();
+                return;
+            }
+            if ((m = Regex.Match(statement, @"^(?:exec(?:ute)?\s+)?(?:@\w+\s*=\s*)?(?:\[?[^\]\.\s]+\]?\.)?\[?(sp_\w+|\w+)\]?(?:;\d+)?(\s+.*)?$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success
+                && (lower.StartsWith("exec") || m.Groups[1].Value.StartsWith("sp_", StringComparison.OrdinalIgnoreCase) || Procedures().Any(p => p[0].Equals(m.Groups[1].Value, StringComparison.OrdinalIgnoreCase)))
+                && SystemProcedure(m.Groups[1].Value, Arguments(m.Groups[2].Value, parameters), parameters, w))
+                return;
             if (Regex.IsMatch(lower, @"\bsys(objects|columns|users|foreignkeys)\b"))
                 Execute(RefreshSystemTables);
             if (lower.Contains("sysdatabases"))
@@ -240,6 +261,216 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
                     using (var c = Command("INSERT INTO temp.sysdatabases VALUES (@name, @id)", new Dictionary<string, object> { { "@name", name }, { "@id", id++ } })) c.ExecuteNonQuery();
             }
             Query(Translate(statement), parameters, w);
+        }
+
+        /// <summary>
+        /// The arguments of an EXEC: "@name=value" or positional values, each evaluated.
+        /// </summary>
+        private List<KeyValuePair<string, object>> Arguments(string text, Dictionary<string, object> parameters)
+        {
+            var result = new List<KeyValuePair<string, object>>();
+            foreach (string part in SplitTop(text))
+            {
+                Match a = Regex.Match(part, @"^\s*(@\w+)\s*=\s*(.*)$", RegexOptions.Singleline);
+                string value = a.Success ? a.Groups[2].Value.Trim() : part.Trim();
+                if (value.Length == 0) continue;
+                result.Add(new KeyValuePair<string, object>(a.Success ? a.Groups[1].Value : null,
+                    value.Equals("default", StringComparison.OrdinalIgnoreCase) ? (object)Default.Value : Scalar("select " + Translate(value), parameters)));
+            }
+            return result;
+        }
+
+        enum Default { Value }
+
+        /// <summary>
+        /// Splits at commas outside brackets, quotes and parentheses.
+        /// </summary>
+        private static List<string> SplitTop(string text)
+        {
+            var parts = new List<string>();
+            if (string.IsNullOrWhiteSpace(text)) return parts;
+            int depth = 0, start = 0;
+            for (int i = 0; i < text.Length; i++)
+            {
+                char c = text[i];
+                if (c == '\'') { i = text.IndexOf('\'', i + 1); while (i + 1 < text.Length && text[i + 1] == '\'') i = text.IndexOf('\'', i + 2); if (i < 0) break; }
+                else if (c == '[') i = text.IndexOf(']', i);
+                else if (c == '(') depth++;
+                else if (c == ')') depth--;
+                else if (c == ',' && depth == 0) { parts.Add(text.Substring(start, i - start)); start = i + 1; }
+                if (i < 0) break;
+            }
+            parts.Add(text.Substring(start));
+            return parts;
+        }
+
+        private List<string[]> Procedures()
+        {
+            var list = new List<string[]>();
+            using (var c = Command("SELECT name, body FROM main.__procedures", null))
+            using (var r = c.ExecuteReader())
+                while (r.Read()) list.Add(new[] { r.GetString(0), r.GetString(1) });
+            return list;
+        }
+
+        /// <summary>
+        /// A procedure's parameters: name, type and default, from the text before "as".
+        /// </summary>
+        private List<string[]> Declarations(string body, out string code)
+        {
+            Match m = Regex.Match(body, @"^\s*\(?(.*?)\)?\s*\bas\b(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            code = m.Groups[2].Value;
+            var list = new List<string[]>();
+            foreach (string part in SplitTop(m.Groups[1].Value))
+            {
+                Match d = Regex.Match(part, @"^\s*(@\w+)\s+(.*?)(?:\s*=\s*(.*?))?\s*(output|out)?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+                if (d.Success) list.Add(new[] { d.Groups[1].Value, d.Groups[2].Value, d.Groups[3].Success ? d.Groups[3].Value : null });
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// The system procedures the program calls, and the procedures it created, run with
+        /// their arguments.
+        /// </summary>
+        private bool SystemProcedure(string name, List<KeyValuePair<string, object>> args, Dictionary<string, object> parameters, TdsWriter w)
+        {
+            Func<int, string, string> arg = (index, key) =>
+            {
+                foreach (var a in args) if (a.Key != null && a.Key.Equals(key, StringComparison.OrdinalIgnoreCase)) return Convert.ToString(a.Value);
+                var positional = args.Where(a => a.Key == null).ToList();
+                return index < positional.Count ? Convert.ToString(positional[index].Value) : null;
+            };
+            string lower = name.ToLowerInvariant();
+            if (lower == "sp_tables")
+            {
+                string table = arg(0, "@table_name");
+                Execute(RefreshSystemTables);
+                Rows(w, new[] { "TABLE_QUALIFIER", "TABLE_OWNER", "TABLE_NAME", "TABLE_TYPE", "REMARKS" },
+                    Table("SELECT name, xtype FROM temp.sysobjects WHERE xtype IN ('U','V') AND (@t IS NULL OR name LIKE @t) ORDER BY name", new Dictionary<string, object> { { "@t", table } })
+                    .Select(r => new object[] { database, "dbo", r[0], (string)r[1] == "U" ? "TABLE" : "VIEW", null }));
+                return true;
+            }
+            if (lower == "sp_columns")
+            {
+                Execute(RefreshSystemTables);
+                Rows(w, new[] { "TABLE_QUALIFIER", "TABLE_OWNER", "TABLE_NAME", "COLUMN_NAME", "DATA_TYPE", "TYPE_NAME", "LENGTH", "ORDINAL_POSITION" },
+                    Table("SELECT o.name, c.name, c.xtype, c.length, c.colid FROM temp.sysobjects o JOIN temp.syscolumns c ON c.id = o.id WHERE o.name LIKE @t AND (@c IS NULL OR c.name LIKE @c) ORDER BY c.colid",
+                        new Dictionary<string, object> { { "@t", arg(0, "@table_name") }, { "@c", arg(3, "@column_name") } })
+                    .Select(r => new object[] { database, "dbo", r[0], r[1], r[2], Convert.ToString(r[2]), r[3], r[4] }));
+                return true;
+            }
+            var procedures = Procedures();
+            if (lower == "sp_stored_procedures")
+            {
+                string filter = arg(0, "@sp_name");
+                Rows(w, new[] { "PROCEDURE_QUALIFIER", "PROCEDURE_OWNER", "PROCEDURE_NAME", "NUM_INPUT_PARAMS", "NUM_OUTPUT_PARAMS", "NUM_RESULT_SETS", "REMARKS", "PROCEDURE_TYPE" },
+                    procedures.Where(p => filter == null || Regex.IsMatch(p[0], "^" + Regex.Escape(filter).Replace("%", ".*") + "$", RegexOptions.IgnoreCase))
+                        .Select(p => new object[] { database, "dbo", p[0] + ";1", -1L, -1L, -1L, null, 2L }));
+                return true;
+            }
+            if (lower == "sp_sproc_columns")
+            {
+                string[] procedure = procedures.FirstOrDefault(p => p[0].Equals(arg(0, "@procedure_name"), StringComparison.OrdinalIgnoreCase));
+                string code;
+                var rows = new List<object[]>();
+                if (procedure != null)
+                {
+                    rows.Add(new object[] { database, "dbo", procedure[0] + ";1", "@RETURN_VALUE", 5L, "int" });
+                    foreach (var d in Declarations(procedure[1], out code)) rows.Add(new object[] { database, "dbo", procedure[0] + ";1", d[0], 1L, d[1] });
+                }
+                Rows(w, new[] { "PROCEDURE_QUALIFIER", "PROCEDURE_OWNER", "PROCEDURE_NAME", "COLUMN_NAME", "COLUMN_TYPE", "TYPE_NAME" }, rows);
+                return true;
+            }
+            string[] own = procedures.FirstOrDefault(p => p[0].Equals(name, StringComparison.OrdinalIgnoreCase));
+            if (own == null) return false;
+            string body;
+            var values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+            var declarations = Declarations(own[1], out body);
+            for (int i = 0; i < declarations.Count; i++)
+            {
+                string given = arg(i, declarations[i][0]);
+                object value = args.FirstOrDefault(a => a.Key != null && a.Key.Equals(declarations[i][0], StringComparison.OrdinalIgnoreCase)).Value
+                    ?? (i < args.Count && args[i].Key == null ? args[i].Value : Default.Value);
+                if (value is Default) value = declarations[i][2] == null ? null : Scalar("select " + Translate(declarations[i][2]), parameters);
+                values[declarations[i][0]] = value is DBNull ? null : value;
+            }
+            RunBody(body, values, w);
+            w.ReturnStatus(0);
+            return true;
+        }
+
+        private List<object[]> Table(string sql, Dictionary<string, object> parameters)
+        {
+            var rows = new List<object[]>();
+            using (var c = Command(sql, parameters))
+            using (var r = c.ExecuteReader())
+                while (r.Read()) { object[] v = new object[r.FieldCount]; r.GetValues(v); rows.Add(v.Select(x => x is DBNull ? null : x).ToArray()); }
+            return rows;
+        }
+
+        private static readonly string[] BodyStarters = { "select", "insert", "update", "delete", "set", "exec", "execute", "if", "else", "begin", "end", "print", "return", "declare", "drop", "create" };
+
+        /// <summary>
+        /// Runs a procedure's code: IF conditions with ELSE, BEGIN ... END blocks and plain
+        /// statements; @@rowCount is the count of the statement before.
+        /// </summary>
+        private void RunBody(string code, Dictionary<string, object> values, TdsWriter w)
+        {
+            List<string> tokens = new List<string>();
+            foreach (Match t in Regex.Matches(code, @"\s+|--[^\n]*|/\*.*?\*/|'(?:[^']|'')*'|\[[^\]]*\]|@@?\w+|[A-Za-z_]\w*|\d+|.", RegexOptions.Singleline)) tokens.Add(t.Value);
+            int pos = 0;
+            while (Skip(tokens, ref pos)) RunOne(tokens, ref pos, values, w, true);
+        }
+
+        private static bool Skip(List<string> tokens, ref int pos)
+        {
+            while (pos < tokens.Count && (char.IsWhiteSpace(tokens[pos][0]) || tokens[pos].StartsWith("--") || tokens[pos].StartsWith("/*") || tokens[pos] == ";")) pos++;
+            return pos < tokens.Count;
+        }
+
+        private static int StatementEnd(List<string> tokens, int pos, bool condition)
+        {
+            int depth = 0;
+            string first = tokens[pos].ToLowerInvariant();
+            for (int i = condition ? pos : pos + 1; i < tokens.Count; i++)
+            {
+                string t = tokens[i].ToLowerInvariant();
+                if (t == "(") depth++;
+                else if (t == ")") depth--;
+                else if (depth == 0 && BodyStarters.Contains(t) && !(t == "set" && first == "update") && !(t == "select" && first == "insert")) return i;
+            }
+            return tokens.Count;
+        }
+
+        private void RunOne(List<string> tokens, ref int pos, Dictionary<string, object> values, TdsWriter w, bool run)
+        {
+            if (!Skip(tokens, ref pos)) return;
+            string word = tokens[pos].ToLowerInvariant();
+            if (word == "if")
+            {
+                int start = ++pos;
+                int end = StatementEnd(tokens, pos, true);
+                string condition = string.Concat(tokens.Skip(start).Take(end - start));
+                pos = end;
+                bool yes = run && Convert.ToInt64(Scalar("select case when " + Translate(Regex.Replace(condition, "@@rowcount", lastRowCount.ToString(), RegexOptions.IgnoreCase)) + " then 1 else 0 end", values)) != 0;
+                RunOne(tokens, ref pos, values, w, run && yes);
+                int save = pos;
+                if (Skip(tokens, ref pos) && tokens[pos].ToLowerInvariant() == "else") { pos++; RunOne(tokens, ref pos, values, w, run && !yes); }
+                else pos = save;
+                return;
+            }
+            if (word == "begin")
+            {
+                pos++;
+                while (Skip(tokens, ref pos) && tokens[pos].ToLowerInvariant() != "end") RunOne(tokens, ref pos, values, w, run);
+                pos++;
+                return;
+            }
+            int stop = StatementEnd(tokens, pos, false);
+            string statement = string.Concat(tokens.Skip(pos).Take(stop - pos)).Trim();
+            pos = stop;
+            if (run && !word.Equals("return")) Run(Regex.Replace(statement, "@@rowcount", lastRowCount.ToString(), RegexOptions.IgnoreCase), values, w);
         }
 
         private void Rows(TdsWriter w, string[] names, IEnumerable<object[]> rows)
@@ -263,7 +494,7 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
             if (parameters != null)
                 foreach (var p in parameters)
                     if (sql.IndexOf(p.Key, StringComparison.OrdinalIgnoreCase) >= 0)
-                        c.Parameters.AddWithValue(p.Key, p.Value is Guid g ? g.ToString().ToUpperInvariant() : p.Value is DateTime d ? d.ToString("yyyy-MM-dd HH:mm:ss.fff") : p.Value ?? DBNull.Value);
+                        c.Parameters.AddWithValue(p.Key, p.Value is Guid g ? g.ToString() : p.Value is DateTime d ? d.ToString("yyyy-MM-dd HH:mm:ss.fff") : p.Value ?? DBNull.Value);
             return c;
         }
 
@@ -277,6 +508,7 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
             {
                 if (r.FieldCount == 0)
                 {
+                    lastRowCount = Math.Max(0, r.RecordsAffected);
                     w.Done(0x11, Math.Max(0, r.RecordsAffected), 0xFD);
                     return;
                 }
@@ -293,6 +525,7 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
                     columns.Add(new KeyValuePair<string, TdsWriter.Kind>(r.GetName(i), KindOf(r.GetDataTypeName(i), rows.Select(v => v[i]).Where(v => !(v is DBNull)).ToList())));
                 w.ColumnMetadata(columns);
                 foreach (var row in rows) w.Row(columns, row);
+                lastRowCount = rows.Count;
                 w.Done(0x11, rows.Count, 0xFD);
             }
         }
@@ -322,12 +555,24 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
             return TdsWriter.Kind.Text;
         }
 
+        private HashSet<string> Objects()
+        {
+            var names = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            using (var c = Command("SELECT name FROM main.sqlite_master UNION SELECT name FROM main.__procedures", null))
+            using (var r = c.ExecuteReader())
+                while (r.Read()) names.Add(r.GetString(0));
+            return names;
+        }
+
         /// <summary>
         /// T-SQL forms that SQLite writes differently.
         /// </summary>
-        private static string Translate(string sql)
+        private string Translate(string sql)
         {
             sql = Regex.Replace(sql, @"(?<![\w\]])(\[dbo\]|dbo)\.", "", RegexOptions.IgnoreCase);
+            // A two-part name [schema].[object] reaches the object; the schema is not kept.
+            HashSet<string> objects = Objects();
+            sql = Regex.Replace(sql, @"(?<![\w\]\.])(\[[^\]]+\]|[A-Za-z_]\w*)\.(\[([^\]]+)\]|([A-Za-z_]\w*))", m => objects.Contains(m.Groups[3].Success ? m.Groups[3].Value : m.Groups[4].Value) ? m.Groups[2].Value : m.Value);
             sql = Regex.Replace(sql, @"\bmaster\.\.", "", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"^\s*insert\s+(?!into\b)", "insert into ", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"^\s*delete\s+(?!from\b)", "delete from ", RegexOptions.IgnoreCase);
@@ -335,11 +580,12 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
             sql = Regex.Replace(sql, @"\blen\s*\(", "length(", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\bdefault\s+(\w+\s*\(\s*\))", "default ($1)", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\b(rowguidcol|clustered|nonclustered|not\s+for\s+replication)\b|\bidentity\s*(\(\s*\d+\s*,\s*\d+\s*\))?|\bwith\s*\(\s*tablockx\s*\)|\bon\s+\[primary\]|\bcollate\s+\w+", "", RegexOptions.IgnoreCase);
-            if (Regex.IsMatch(sql, @"^\s*select\b", RegexOptions.IgnoreCase))
-                sql = Regex.Replace(sql, @"(,|\bselect\b)(\s*)\[([^\]]+)\]\s*=\s*([^,]+?)(?=\s*(,|\bfrom\b|$))", "$1$2$4 as [$3]", RegexOptions.IgnoreCase | RegexOptions.Singleline);
-            Match top = Regex.Match(sql, @"^\s*select\s+top\s+\(?(\d+)\)?\s+", RegexOptions.IgnoreCase);
-            if (top.Success) sql = "select " + sql.Substring(top.Length) + " limit " + top.Groups[1].Value;
-            return sql;
+            sql = Regex.Replace(sql, @"\(\s*max\s*\)", "", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"(?<![\w'])N'", "'");
+            sql = Regex.Replace(sql, @"(?<![\w'])0x([0-9A-Fa-f]*)\b", m => "X'" + m.Groups[1].Value + "'");
+            sql = Regex.Replace(sql, @"\bconvert\s*\(\s*datetime\s*,\s*('[^']*')\s*,\s*\d+\s*\)", "replace($1, '/', '-')", RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"'\{?([0-9A-Fa-f]{8}-[0-9A-Fa-f]{4}-[0-9A-Fa-f]{4}-[0-9A-Fa-f]{4}-[0-9A-Fa-f]{12})\}?'", m => "'" + m.Groups[1].Value.ToLowerInvariant() + "'");
+            return Rewrite.Selects(sql);
         }
     }
 }

@@ -79,6 +79,30 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
+        public void ReportsAreSavedListedLoadedRenamedAndDeleted()
+        {
+            Database("ReportSequel");
+            string cs = server.ConnectionString("ReportSequel");
+            fcReportNode node = new fcReportNode { SqlConnection = cs, Text = "Sales" };
+            node.DataSpec = "Orders:Total,(CustomerId·Customers·Id)Name";
+            node.LoadAll();
+            Assert.True(node.Save(new fcSql(cs), true));
+
+            var item = (BusinessRules.ReportItem)fcReportNode.EnumerateReports(new fcSql(cs), typeof(BusinessRules.ReportItem))[0];
+            item.SqlConnection = cs;
+            item.LoadAll();
+            Assert.Equal("Sales", item.Text);
+            Assert.Equal(node.SelectStatement(), item.SelectStatement());
+
+            item.Text = "Renamed";
+            Assert.True(item.Save(new fcSql(cs), true));
+            var listed = (fcReportNode)fcReportNode.EnumerateReports(new fcSql(cs), typeof(BusinessRules.ReportItem))[0];
+            Assert.Equal("Renamed", listed.Text);
+            Assert.True(listed.DeleteReport(new fcSql(cs)));
+            Assert.Equal(0, fcReportNode.EnumerateReports(new fcSql(cs), typeof(BusinessRules.ReportItem)).Count);
+        }
+
+        [Fact]
         public void SqlEditorShowsPrintAndTheFailingLine()
         {
             fcSqlEditor editor = new fcSqlEditor { Database = Database("Editor") };
