@@ -528,11 +528,6 @@ namespace DevExpress.XtraEditors
 
         internal ObjectCollection BaseItems { get { return base.Items; } }
 
-        public new object SelectedItem
-        {
-            get { ImageListBoxItem item = base.SelectedItem as ImageListBoxItem; return item == null ? null : item.Value; }
-        }
-
         protected override void OnDrawItem(DrawItemEventArgs e)
         {
             e.DrawBackground();

@@ -368,7 +368,16 @@ namespace DevExpress.XtraGrid.Views.Grid
             if (dataGrid == null || rowHandle < 0 || rowHandle >= dataGrid.Rows.Count) return -1;
             object item = dataGrid.Rows[rowHandle].DataBoundItem;
             IList list = List;
-            return item == null || list == null ? rowHandle : list.IndexOf(item);
+            return item == null || list == null ? rowHandle : IndexIn(list, item);
+        }
+
+        /// <summary>
+        /// The item's place, found through the indexer alone, as lists may serve no IndexOf.
+        /// </summary>
+        private static int IndexIn(IList list, object item)
+        {
+            for (int i = 0; i < list.Count; i++) if (Equals(list[i], item)) return i;
+            return -1;
         }
 
         public int GetRowHandle(int dataSourceIndex)
@@ -765,9 +774,9 @@ namespace DevExpress.XtraGrid.Views.Grid
             if (list == null || !list.AllowNew) return;
             object item = list.AddNew();
             ICancelAddNew cancel = list as ICancelAddNew;
-            if (cancel != null) cancel.EndNew(list.IndexOf(item));
+            if (cancel != null) cancel.EndNew(IndexIn(list, item));
             RefreshData();
-            int handle = GetRowHandle(list.IndexOf(item));
+            int handle = GetRowHandle(IndexIn(list, item));
             if (InitNewRow != null) InitNewRow(this, new InitNewRowEventArgs(handle));
             RefreshData();
             FocusedRowHandle = handle;
