@@ -63,8 +63,19 @@ namespace SqlServerStandIn
         private const string SystemViews = @"
 CREATE TABLE IF NOT EXISTS main.__procedures (name TEXT PRIMARY KEY COLLATE NOCASE, body TEXT);
 CREATE TEMP TABLE IF NOT EXISTS sysusers (uid smallint, name nvarchar);
-CREATE TEMP TABLE IF NOT EXISTS sysobjects (id int, name nvarchar, xtype nchar, type nchar, uid smallint, parent_obj int);
-CREATE TEMP TABLE IF NOT EXISTS syscolumns (id int, colid smallint, name nvarchar, xtype tinyint, length smallint, status tinyint, iscomputed int);
+CREATE TEMP TABLE IF NOT EXISTS sysobjects (id int, name nvarchar, xtype nchar COLLATE RTRIM, type nchar COLLATE RTRIM, uid smallint, parent_obj int, status int);
+CREATE TEMP TABLE IF NOT EXISTS syscolumns (id int, colid smallint, name nvarchar, xtype tinyint, length smallint, status tinyint, iscomputed int, xusertype smallint, cdefault int, domain int, isnullable int);
+CREATE TEMP TABLE IF NOT EXISTS systypes (name nvarchar, xtype tinyint, xusertype smallint, length smallint, variable bit);
+CREATE TEMP TABLE IF NOT EXISTS sysconstraints (constid int, id int, colid smallint, status int);
+CREATE TEMP TABLE IF NOT EXISTS syscomments (id int, colid smallint, text nvarchar);
+CREATE TEMP TABLE IF NOT EXISTS sysindexes (id int, indid smallint, name nvarchar, status int);
+CREATE TEMP TABLE IF NOT EXISTS sysindexkeys (id int, indid smallint, colid smallint, keyno smallint);
+INSERT INTO systypes SELECT * FROM (SELECT 'int', 56, 56, 4, 0 UNION ALL SELECT 'nvarchar', 231, 231, 8000, 1 UNION ALL SELECT 'varchar', 167, 167, 8000, 1 UNION ALL SELECT 'datetime', 61, 61, 8, 0
+  UNION ALL SELECT 'uniqueidentifier', 36, 36, 16, 0 UNION ALL SELECT 'bit', 104, 104, 1, 0 UNION ALL SELECT 'image', 34, 34, 16, 0 UNION ALL SELECT 'ntext', 99, 99, 16, 0 UNION ALL SELECT 'text', 35, 35, 16, 0
+  UNION ALL SELECT 'float', 62, 62, 8, 0 UNION ALL SELECT 'money', 60, 60, 8, 0 UNION ALL SELECT 'decimal', 106, 106, 17, 0 UNION ALL SELECT 'numeric', 108, 108, 17, 0 UNION ALL SELECT 'bigint', 127, 127, 8, 0
+  UNION ALL SELECT 'smallint', 52, 52, 2, 0 UNION ALL SELECT 'tinyint', 48, 48, 1, 0 UNION ALL SELECT 'char', 175, 175, 8000, 0 UNION ALL SELECT 'nchar', 239, 239, 8000, 0 UNION ALL SELECT 'varbinary', 165, 165, 8000, 1
+  UNION ALL SELECT 'binary', 173, 173, 8000, 0 UNION ALL SELECT 'real', 59, 59, 4, 0 UNION ALL SELECT 'smalldatetime', 58, 58, 4, 0 UNION ALL SELECT 'sql_variant', 98, 98, 8016, 0 UNION ALL SELECT 'xml', 241, 241, -1, 0)
+  WHERE NOT EXISTS (SELECT 1 FROM systypes);
 CREATE TEMP TABLE IF NOT EXISTS sysforeignkeys (constid int, fkeyid int, rkeyid int, fkey smallint, rkey smallint, keyno smallint);";
 
         /// <summary>
@@ -73,9 +84,20 @@ CREATE TEMP TABLE IF NOT EXISTS sysforeignkeys (constid int, fkeyid int, rkeyid 
         private const string RefreshSystemTables = @"
 DELETE FROM temp.sysusers; INSERT INTO temp.sysusers VALUES (1, 'dbo'), (4, 'sys');
 DELETE FROM temp.sysobjects; INSERT INTO temp.sysobjects
-  SELECT rowid, name, CASE type WHEN 'table' THEN 'U' ELSE 'V' END, CASE type WHEN 'table' THEN 'U' ELSE 'V' END, 1, 0
+  SELECT rowid, name, CASE type WHEN 'table' THEN 'U ' ELSE 'V ' END, CASE type WHEN 'table' THEN 'U ' ELSE 'V ' END, 1, 0, 0
   FROM main.sqlite_master WHERE type IN ('table','view') AND name NOT LIKE 'sqlite%' AND name <> '__procedures'
-  UNION ALL SELECT 1000000 + rowid, name, 'P', 'P', 1, 0 FROM main.__procedures;
+  UNION ALL SELECT 1000000 + rowid, name, 'P ', 'P ', 1, 0, 0 FROM main.__procedures
+  UNION ALL SELECT 2000000 + m.rowid, 'PK_' || m.name, 'PK', 'K ', 1, m.rowid, 0 FROM main.sqlite_master m WHERE m.type = 'table' AND EXISTS (SELECT 1 FROM pragma_table_info(m.name) p WHERE p.pk > 0)
+  UNION ALL SELECT m.rowid * 1000 + f.id, 'FK_' || m.name || '_' || f.""table"", 'F ', 'F ', 1, m.rowid, 0 FROM main.sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table' AND f.seq = 0;
+DELETE FROM temp.sysconstraints; INSERT INTO temp.sysconstraints
+  SELECT 2000000 + m.rowid, m.rowid, 0, 1 FROM main.sqlite_master m WHERE m.type = 'table' AND EXISTS (SELECT 1 FROM pragma_table_info(m.name) p WHERE p.pk > 0)
+  UNION ALL SELECT m.rowid * 1000 + f.id, m.rowid, 0, 3 FROM main.sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table' AND f.seq = 0;
+DELETE FROM temp.syscomments; INSERT INTO temp.syscomments
+  SELECT rowid, 1, sql FROM main.sqlite_master WHERE type = 'view' UNION ALL SELECT 1000000 + rowid, 1, 'create procedure ' || name || ' ' || body FROM main.__procedures;
+DELETE FROM temp.sysindexes; INSERT INTO temp.sysindexes
+  SELECT m.rowid, 1, 'PK_' || m.name, 0 FROM main.sqlite_master m WHERE m.type = 'table' AND EXISTS (SELECT 1 FROM pragma_table_info(m.name) p WHERE p.pk > 0);
+DELETE FROM temp.sysindexkeys; INSERT INTO temp.sysindexkeys
+  SELECT m.rowid, 1, p.cid + 1, p.pk FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type = 'table' AND p.pk > 0;
 DELETE FROM temp.syscolumns; INSERT INTO temp.syscolumns
   SELECT m.rowid, p.cid + 1, p.name,
     CASE WHEN lower(p.type) LIKE 'bigint%' THEN 127 WHEN lower(p.type) LIKE 'smallint%' THEN 52 WHEN lower(p.type) LIKE 'tinyint%' THEN 48 WHEN lower(p.type) LIKE 'int%' THEN 56
@@ -85,8 +107,9 @@ DELETE FROM temp.syscolumns; INSERT INTO temp.syscolumns
       WHEN lower(p.type) LIKE 'money%' THEN 60 WHEN lower(p.type) LIKE 'decimal%' THEN 106 WHEN lower(p.type) LIKE 'numeric%' THEN 108 WHEN lower(p.type) LIKE 'real%' THEN 59
       WHEN lower(p.type) LIKE 'sql_variant%' THEN 98 WHEN lower(p.type) LIKE 'xml%' THEN 241 WHEN lower(p.type) LIKE 'integer%' THEN 56 ELSE 62 END,
     CASE WHEN p.type LIKE '%(%' THEN CAST(substr(p.type, instr(p.type, '(') + 1) AS INTEGER) * (CASE WHEN lower(p.type) LIKE 'n%' THEN 2 ELSE 1 END) ELSE 8 END,
-    CASE WHEN p.""notnull"" OR p.pk THEN 0 ELSE 8 END, 0
+    CASE WHEN p.""notnull"" OR p.pk THEN 0 ELSE 8 END, 0, 0, 0, 0, CASE WHEN p.""notnull"" OR p.pk THEN 0 ELSE 1 END
   FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type IN ('table','view') AND m.name NOT LIKE 'sqlite%';
+UPDATE temp.syscolumns SET xusertype = xtype;
 DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
   SELECT m.rowid * 1000 + f.id, m.rowid, (SELECT r.rowid FROM main.sqlite_master r WHERE r.name = f.""table"" COLLATE NOCASE),
     (SELECT c.cid + 1 FROM pragma_table_info(m.name) c WHERE c.name = f.""from""),
@@ -251,7 +274,7 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
                 && (lower.StartsWith("exec") || m.Groups[1].Value.StartsWith("sp_", StringComparison.OrdinalIgnoreCase) || Procedures().Any(p => p[0].Equals(m.Groups[1].Value, StringComparison.OrdinalIgnoreCase)))
                 && SystemProcedure(m.Groups[1].Value, Arguments(m.Groups[2].Value, parameters), parameters, w))
                 return;
-            if (Regex.IsMatch(lower, @"\bsys(objects|columns|users|foreignkeys)\b"))
+            if (Regex.IsMatch(lower, @"\bsys(objects|columns|users|foreignkeys|constraints|comments|indexes|indexkeys)\b"))
                 Execute(RefreshSystemTables);
             if (lower.Contains("sysdatabases"))
             {
@@ -348,7 +371,7 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
                 Execute(RefreshSystemTables);
                 Rows(w, new[] { "TABLE_QUALIFIER", "TABLE_OWNER", "TABLE_NAME", "TABLE_TYPE", "REMARKS" },
                     Table("SELECT name, xtype FROM temp.sysobjects WHERE xtype IN ('U','V') AND (@t IS NULL OR name LIKE @t) ORDER BY name", new Dictionary<string, object> { { "@t", table } })
-                    .Select(r => new object[] { database, "dbo", r[0], (string)r[1] == "U" ? "TABLE" : "VIEW", null }));
+                    .Select(r => new object[] { database, "dbo", r[0], ((string)r[1]).Trim() == "U" ? "TABLE" : "VIEW", null }));
                 return true;
             }
             if (lower == "sp_columns")

@@ -103,6 +103,24 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
+        public void SchemaScriptsATableWithItsKeys()
+        {
+            fcSql db = Database("Script");
+            db.Execute("create table Customers(Id int primary key, Name nvarchar(40) not null)");
+            db.Execute("create table Orders(Id int primary key, CustomerId int references Customers(Id), Total money)");
+            using (var connection = new System.Data.SqlClient.SqlConnection(server.ConnectionString("Script")))
+            {
+                connection.Open();
+                fcSchema schema = new fcSchema(connection);
+                string script = schema.tables["Customers"].ToString();
+                Assert.Contains("Create Table [Customers]", script);
+                Assert.Contains("Name nvarchar(40)", script);
+                Assert.Contains("Constraint PK_Customers  Primary key clustered", script);
+                Assert.Contains("Constraint FK_Orders_Customers", schema.tables["Orders"].ToString());
+            }
+        }
+
+        [Fact]
         public void SqlEditorShowsPrintAndTheFailingLine()
         {
             fcSqlEditor editor = new fcSqlEditor { Database = Database("Editor") };
