@@ -454,7 +454,8 @@ namespace ZalvaTra.Controls
                 NewChild
                 );
             // The queue is keyed by node, so adding the same node twice throws ArgumentException.
-            processQueue.Add(NewChild,
+            lock (this)
+                processQueue.Add(NewChild,
                     tvFolders.Nodes
                     );
         }
