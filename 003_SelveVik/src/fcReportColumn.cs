@@ -338,18 +338,18 @@ namespace SelveVik
 			StringBuilder fields, StringBuilder from, StringBuilder where, StringBuilder sort, StringBuilder group,
 			StringBuilder innerWhere, StringBuilder innerSort, StringBuilder innerGroup, StringBuilder customFields)
 		{
-			string output = "[" + Name.Replace("]", "]]") + "]";
+			string output = Quoted(Name);
 			string source;
 			if (!string.IsNullOrEmpty(CustomSqlExpression))
 			{
 				source = "(" + CustomSqlExpression + ")";
 				if (Visible)
-					AppendList(customFields.Length == 0 ? customFields.Append("results.*") : customFields, source + " as " + output);
+					AppendCustom(customFields, source + " as " + output);
 				AppendCriteria(where, source, Type);
 			}
 			else
 			{
-				source = JoinTables(aliases, linkage, from) + ".[" + (sourceName ?? "").Replace("]", "]]") + "]";
+				source = JoinTables(aliases, linkage, from) + "." + Quoted(sourceName);
 				if (Visible)
 					AppendList(fields, (GroupBy || IsStatic() ? source : pivot + "(" + source + ")") + " as " + output);
 				AppendCriteria(innerWhere, source, Type);
@@ -371,15 +371,15 @@ namespace SelveVik
 			foreach (var pair in aliases)
 				if (pair.Value == "base")
 					baseTable = pair.Key;
-			string output = "[" + Name.Replace("]", "]]") + "]";
+			string output = Quoted(Name);
 			fcReportNode.TableAliases own = new fcReportNode.TableAliases();
 			own.Add(baseTable);
 			StringBuilder joins = new StringBuilder();
-			string source = JoinTables(own, linkage, joins) + ".[" + (sourceName ?? "").Replace("]", "]]") + "]";
+			string source = JoinTables(own, linkage, joins) + "." + Quoted(sourceName);
 			string table = fcSql.SafeSqlName(baseTable);
 			if (!string.IsNullOrEmpty(dbOwner) && dbOwner != "dbo" && dbOwner != "[dbo]" && baseTable.IndexOf('.') < 0)
 				table = fcSql.SafeSqlName(dbOwner, baseTable);
-			AppendList(customFields.Length == 0 ? customFields.Append("results.*") : customFields, string.Format("agg{0}.{1}", number, output));
+			AppendCustom(customFields, string.Format("agg{0}.{1}", number, output));
 			aggregate.AppendFormat("\r\ncross join  (select {0}({1}) as {2} from {3} as base{4}) as agg{5}", Aggregate, source, output, table, joins, number);
 		}
 
@@ -461,6 +461,19 @@ namespace SelveVik
 			if (where.Length > 0)
 				where.Append("\r\n        and ");
 			where.Append(condition);
+		}
+
+		private static string Quoted(string name)
+		{
+			return "[" + (name ?? "").Replace("]", "]]") + "]";
+		}
+
+		/// <summary>
+		/// An item of the outer select list, which starts with all of the inner results.
+		/// </summary>
+		private static void AppendCustom(StringBuilder customFields, string item)
+		{
+			AppendList(customFields.Length == 0 ? customFields.Append("results.*") : customFields, item);
 		}
 
 		private static void AppendList(StringBuilder list, string item)
