@@ -149,5 +149,30 @@ namespace ZalvaTra.Tests
             DataTable rows = node.GenerateData(10);
             Assert.Equal(new object[] { 250, "Ann", 150, "Bob" }, rows.Rows.Cast<DataRow>().SelectMany(r => new[] { r[0], r[1] }).ToArray());
         }
+
+        [Fact]
+        public void ManifestSyncExportsLocalTablesAndRows()
+        {
+            fcSql db = Database("Stock");
+            DataSet local = new DataSet("Stock");
+            DataTable synch = local.Tables.Add("_Synch");
+            synch.Columns.Add("_ID", typeof(Guid));
+            synch.Columns.Add("_TS", typeof(DateTime));
+            synch.Columns.Add("Sequence", typeof(int)).AutoIncrement = true;
+            DataTable items = local.Tables.Add("Items");
+            items.Columns.Add("_ID", typeof(Guid));
+            items.Columns.Add("_TS", typeof(DateTime));
+            items.Columns.Add("Name", typeof(string));
+            items.Rows.Add(Guid.NewGuid(), DateTime.Now, "Bolt");
+            string file = Path.Combine(Path.GetTempPath(), "manifest-" + Guid.NewGuid().ToString("N") + ".xml");
+            local.WriteXml(file, XmlWriteMode.WriteSchema);
+
+            fcManifest manifest = new fcManifest();
+            manifest.XMLFilename = file;
+            manifest.SQLConnection = server.ConnectionString("Stock");
+            manifest.SyncWithServer();
+            Assert.Equal("Bolt", db.GetFirstRow("select Name from Items")[0]);
+            Assert.Equal(1, db.GetRows("select * from _synch").Count);
+        }
     }
 }
