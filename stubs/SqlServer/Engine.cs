@@ -18,6 +18,7 @@ namespace SqlServerStandIn
         private readonly string folder;
         private SqliteConnection connection;
         private string database;
+        private string user;
         private int rowCount;
         private int lastRowCount;
         private static readonly bool Trace = Environment.GetEnvironmentVariable("SQLSTANDIN_TRACE") != null;
@@ -34,6 +35,7 @@ namespace SqlServerStandIn
             connection = new SqliteConnection("Data Source=" + FileOf(name));
             connection.Open();
             database = name;
+            if (user != null) this.user = user;
             Functions();
             Execute(SystemViews);
             return true;
@@ -62,6 +64,8 @@ namespace SqlServerStandIn
         /// </summary>
         private const string SystemViews = @"
 CREATE TABLE IF NOT EXISTS main.__procedures (name TEXT PRIMARY KEY COLLATE NOCASE, body TEXT);
+CREATE TABLE IF NOT EXISTS main.__schemas (name TEXT PRIMARY KEY COLLATE NOCASE, schema TEXT);
+CREATE TABLE IF NOT EXISTS main.__users (name TEXT PRIMARY KEY COLLATE NOCASE, schema TEXT);
 CREATE TEMP TABLE IF NOT EXISTS sysusers (uid smallint, name nvarchar);
 CREATE TEMP TABLE IF NOT EXISTS sysobjects (id int, name nvarchar, xtype nchar COLLATE RTRIM, type nchar COLLATE RTRIM, uid smallint, parent_obj int, status int);
 CREATE TEMP TABLE IF NOT EXISTS syscolumns (id int, colid smallint, name nvarchar, xtype tinyint, length smallint, status tinyint, iscomputed int, xusertype smallint, cdefault int, domain int, isnullable int);
@@ -83,12 +87,14 @@ CREATE TEMP TABLE IF NOT EXISTS sysforeignkeys (constid int, fkeyid int, rkeyid 
         /// </summary>
         private const string RefreshSystemTables = @"
 DELETE FROM temp.sysusers; INSERT INTO temp.sysusers VALUES (1, 'dbo'), (4, 'sys');
+INSERT INTO temp.sysusers SELECT 4 + row_number() OVER (ORDER BY schema), schema FROM (SELECT schema FROM main.__schemas UNION SELECT schema FROM main.__users) WHERE schema NOT IN ('dbo', 'sys');
 DELETE FROM temp.sysobjects; INSERT INTO temp.sysobjects
   SELECT rowid, name, CASE type WHEN 'table' THEN 'U ' ELSE 'V ' END, CASE type WHEN 'table' THEN 'U ' ELSE 'V ' END, 1, 0, 0
-  FROM main.sqlite_master WHERE type IN ('table','view') AND name NOT LIKE 'sqlite%' AND name <> '__procedures'
+  FROM main.sqlite_master WHERE type IN ('table','view') AND name NOT LIKE 'sqlite%' AND name NOT LIKE '\_\_%' ESCAPE '\'
   UNION ALL SELECT 1000000 + rowid, name, 'P ', 'P ', 1, 0, 0 FROM main.__procedures
   UNION ALL SELECT 2000000 + m.rowid, 'PK_' || m.name, 'PK', 'K ', 1, m.rowid, 0 FROM main.sqlite_master m WHERE m.type = 'table' AND EXISTS (SELECT 1 FROM pragma_table_info(m.name) p WHERE p.pk > 0)
   UNION ALL SELECT m.rowid * 1000 + f.id, 'FK_' || m.name || '_' || f.""table"", 'F ', 'F ', 1, m.rowid, 0 FROM main.sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table' AND f.seq = 0;
+UPDATE temp.sysobjects SET uid = (SELECT u.uid FROM main.__schemas s JOIN temp.sysusers u ON u.name = s.schema WHERE s.name = sysobjects.name) WHERE xtype IN ('U', 'V', 'P') AND name IN (SELECT name FROM main.__schemas);
 DELETE FROM temp.sysconstraints; INSERT INTO temp.sysconstraints
   SELECT 2000000 + m.rowid, m.rowid, 0, 1 FROM main.sqlite_master m WHERE m.type = 'table' AND EXISTS (SELECT 1 FROM pragma_table_info(m.name) p WHERE p.pk > 0)
   UNION ALL SELECT m.rowid * 1000 + f.id, m.rowid, 0, 3 FROM main.sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table' AND f.seq = 0;
@@ -260,7 +266,20 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
                 return;
             }
             if (Regex.IsMatch(statement, @"^(exec(ute)?\s+)?(sys\.)?sp_addextendedproperty\b", RegexOptions.IgnoreCase)) return;
-            if ((m = Regex.Match(statement, @"^(create|alter)\s+proc(edure)?\s+(?:\[?[^\]\.]+\]?\.)?\[?(\w+)\]?\s*(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
+            if ((m = Regex.Match(statement, @"^alter\s+user\s+\[?([^\]]+?)\]?\s+with\s+default_schema\s*=\s*\[?([^\]]+?)\]?\s*$", RegexOptions.IgnoreCase)).Success)
+            {
+                using (var c = Command("INSERT OR REPLACE INTO main.__users VALUES (@name, @schema)", new Dictionary<string, object> { { "@name", m.Groups[1].Value }, { "@schema", m.Groups[2].Value } })) c.ExecuteNonQuery();
+                return;
+            }
+            // A new object lands in the schema its name gives, else in the login's default schema.
+            if ((m = Regex.Match(statement, @"^(?:create|alter)\s+(?:proc(?:edure)?|table|view|function)\s+(?<prefix>(?:\[(?<schema>[^\]]+)\]|(?<schema>\w+))\.)?\[?(?<name>\w+)", RegexOptions.IgnoreCase)).Success)
+            {
+                statement = statement.Remove(m.Groups["prefix"].Index, m.Groups["prefix"].Length);
+                string schema = m.Groups["schema"].Success ? m.Groups["schema"].Value
+                    : Convert.ToString(Scalar("SELECT schema FROM main.__users WHERE name = @name", new Dictionary<string, object> { { "@name", user ?? "" } }) ?? "dbo");
+                using (var c = Command("INSERT OR REPLACE INTO main.__schemas VALUES (@name, @schema)", new Dictionary<string, object> { { "@name", m.Groups["name"].Value }, { "@schema", schema } })) c.ExecuteNonQuery();
+            }
+            if ((m = Regex.Match(statement, @"^(create|alter)\s+proc(edure)?\s+\[?(\w+)\]?\s*(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
             {
                 using (var c = Command("INSERT OR REPLACE INTO main.__procedures VALUES (@name, @body)", new Dictionary<string, object> { { "@name", m.Groups[3].Value }, { "@body", m.Groups[4].Value } })) c.ExecuteNonQuery();
                 return;
@@ -370,8 +389,8 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
                 string table = arg(0, "@table_name");
                 Execute(RefreshSystemTables);
                 Rows(w, new[] { "TABLE_QUALIFIER", "TABLE_OWNER", "TABLE_NAME", "TABLE_TYPE", "REMARKS" },
-                    Table("SELECT name, xtype FROM temp.sysobjects WHERE xtype IN ('U','V') AND (@t IS NULL OR name LIKE @t) ORDER BY name", new Dictionary<string, object> { { "@t", table } })
-                    .Select(r => new object[] { database, "dbo", r[0], ((string)r[1]).Trim() == "U" ? "TABLE" : "VIEW", null }));
+                    Table("SELECT o.name, o.xtype, u.name FROM temp.sysobjects o JOIN temp.sysusers u ON u.uid = o.uid WHERE o.xtype IN ('U','V') AND (@t IS NULL OR o.name LIKE @t) ORDER BY o.name", new Dictionary<string, object> { { "@t", table } })
+                    .Select(r => new object[] { database, r[2], r[0], ((string)r[1]).Trim() == "U" ? "TABLE" : "VIEW", null }));
                 return true;
             }
             if (lower == "sp_columns")
@@ -593,7 +612,7 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
         private string Translate(string sql)
         {
             sql = Regex.Replace(sql, @"(?<![\w\]])(\[dbo\]|dbo)\.", "", RegexOptions.IgnoreCase);
-            // A two-part name [schema].[object] reaches the object; the schema is not kept.
+            // A two-part name [schema].[object] reaches the object (its schema is kept in __schemas).
             HashSet<string> objects = Objects();
             sql = Regex.Replace(sql, @"(?<![\w\]\.])(\[[^\]]+\]|[A-Za-z_]\w*)\.(\[([^\]]+)\]|([A-Za-z_]\w*))", m => objects.Contains(m.Groups[3].Success ? m.Groups[3].Value : m.Groups[4].Value) ? m.Groups[2].Value : m.Value);
             sql = Regex.Replace(sql, @"\bmaster\.\.", "", RegexOptions.IgnoreCase);

@@ -79,6 +79,19 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
+        public void TablesLandInTheLoginsDefaultSchema()
+        {
+            Database("Owners");
+            string query = server.ConnectionString("Owners").Replace("User ID=reporter", "User ID=drabetro query");
+            Assert.NotNull(new fcSql(query).MetaData);
+            Assert.True(new fcSql(query).Execute("create table Orders(Id int primary key)"));
+            Assert.True(new fcSql(server.ConnectionString("Owners")).Execute("create table [archive].[Old](Id int)\r\ninsert [archive].[Old](Id) values (7)"));
+            DataSet meta = new fcSql(server.ConnectionString("Owners")).MetaData;
+            Assert.Equal(new[] { "[drabetro sequel].Orders", "archive.Old" }, meta.Tables.Cast<DataTable>().Select(t => t.TableName).OrderBy(n => n, StringComparer.Ordinal));
+            Assert.Equal(7, new fcSql(server.ConnectionString("Owners")).GetFirstRow("select Id from [archive].[Old]")[0]);
+        }
+
+        [Fact]
         public void ReportsAreSavedListedLoadedRenamedAndDeleted()
         {
             Database("ReportSequel");
