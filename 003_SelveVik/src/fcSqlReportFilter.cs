@@ -801,7 +801,8 @@ namespace SelveVik
                 // Unbinding first clears columns from the previous data before PopulateColumns.
                 gridMine.DataSource = null;
                 gridMine.RefreshDataSource();
-                gridMine.DataSource = FilteredData();
+                // A failed refresh leaves no data; asking FilteredData again would refresh anew.
+                gridMine.DataSource = filteredData == null ? null : FilteredData();
                 gridMine.RefreshDataSource();
                 gridView1.PopulateColumns();
                 foreach( DevExpress.XtraGrid.Columns.GridColumn dmc in gridView1.Columns )

@@ -2992,6 +2992,8 @@ namespace ZalvaTra
                         // order OpenFromFile uses before it sets a layout.
                         ri.BaseTable = null;
                         ri.ReportLayout = len;
+                        ri.SqlConnection = activeConnection.ConnectionString;
+                        OnDifferentReport();
                     }
                 }
             }

@@ -37,7 +37,7 @@ namespace ZalvaTra.Tests
         {
             for (Type t = target.GetType(); t != null; t = t.BaseType)
             {
-                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
                 {
                     if (m.Name == method && m.GetParameters().Length == args.Length)
                     {

@@ -164,6 +164,39 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
+        public void DataPreviewOfAFailingQueryShowsNoResults()
+        {
+            fcSqlReportFilter filter = new fcSqlReportFilter { DataSource = server.ConnectionString("Broken") };
+            System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            var tabs = (DevExpress.XtraTab.XtraTabControl)typeof(fcSqlReportFilter).GetField("tabs", hidden).GetValue(filter);
+            tabs.SelectedTabPage = (DevExpress.XtraTab.XtraTabPage)typeof(fcSqlReportFilter).GetField("tabMine", hidden).GetValue(filter);
+            filter.ReportNode = new fcReportNode { SqlConnection = server.ConnectionString("Broken"), DataSpec = "Missing:Total" };
+            filter.RefreshReportData();
+            Assert.Equal("   No results to show.", ((System.Windows.Forms.Control)typeof(fcSqlReportFilter).GetField("lblData", hidden).GetValue(filter)).Text);
+        }
+
+        [Fact]
+        public void AutoRecoveryBringsTheReportBackIntoTheDataSelection()
+        {
+            Database("Recover").Execute("create table Orders(Id int primary key, Total int)");
+            string cs = server.ConnectionString("Recover");
+            System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static;
+            using (frmMain form = new frmMain(new string[0]))
+            {
+                fcReportNode saved = new fcReportNode { SqlConnection = cs, DataSpec = "Orders:Total" };
+                saved.LoadAll();
+                typeof(frmMain).GetField("ri", hidden).SetValue(null, saved);
+                ControlsTests.Raise(form, "AutoSave");
+                typeof(frmMain).GetField("ri", hidden).SetValue(null, new fcReportNode { DataConnector = cs });
+                typeof(frmMain).GetField("activeConnection", hidden).SetValue(form, new System.Data.SqlClient.SqlConnection(cs));
+                ControlsTests.Raise(form, "AutoRecover");
+                fcSqlReportFilter filter = (fcSqlReportFilter)typeof(frmMain).GetField("dataFilter", hidden).GetValue(form);
+                Assert.Equal(cs, filter.DataSource);
+                Assert.Equal(new[] { "Total" }, filter.ReportNode.Columns.Select(c => c.Name));
+            }
+        }
+
+        [Fact]
         public void ManifestSyncExportsLocalTablesAndRows()
         {
             fcSql db = Database("Stock");
