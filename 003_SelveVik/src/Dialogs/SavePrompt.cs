@@ -24,19 +24,19 @@ namespace SelveVik.Dialogs
 			Label label = new Label { Text = "Save the current report before starting a new one?", Location = new Point(12, 15), Size = new Size(330, 20) };
 			Controls.Add(label);
 			AddButton("Save to File", SavePromptResult.saveToFile, 12);
-			AddButton("Save to Database", SavePromptResult.saveToDatabase, 127);
-			CancelButton = AddButton("Cancel", SavePromptResult.cancel, 242);
+			AddButton("Save to Database", SavePromptResult.saveToDatabase, 138);
+			CancelButton = AddButton("Cancel", SavePromptResult.cancel, 264);
 			Text = "New Report";
 			FormBorderStyle = FormBorderStyle.FixedDialog;
 			MaximizeBox = false;
 			MinimizeBox = false;
 			ShowInTaskbar = false;
-			ClientSize = new Size(354, 80);
+			ClientSize = new Size(396, 80);
 		}
 
 		private Button AddButton(string text, SavePromptResult result, int left)
 		{
-			Button button = new Button { Text = text, Location = new Point(left, 45), Size = new Size(105, 23) };
+			Button button = new Button { Text = text, Location = new Point(left, 45), Size = new Size(120, 23) };
 			button.Click += delegate { Result = result; Close(); };
 			Controls.Add(button);
 			return button;
