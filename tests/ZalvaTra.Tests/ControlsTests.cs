@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using DataControls;
@@ -39,7 +40,7 @@ namespace ZalvaTra.Tests
             {
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
                 {
-                    if (m.Name == method && m.GetParameters().Length == args.Length)
+                    if (m.Name == method && m.GetParameters().Length == args.Length && m.GetParameters().All(p => args[p.Position] == null || p.ParameterType.IsInstanceOfType(args[p.Position])))
                     {
                         try { return m.Invoke(target, args); }
                         catch (TargetInvocationException e) { throw e.InnerException; }

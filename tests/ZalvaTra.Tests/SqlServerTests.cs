@@ -116,6 +116,23 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
+        public void ReportTreeKeepsAReportDraggedUnderAnother()
+        {
+            Database("TreeSequel");
+            string cs = server.ConnectionString("TreeSequel");
+            Controls.ctlReportTree tree = new Controls.ctlReportTree(new fcSql(cs));
+            Controls.ctlReportTree.DatabaseNode database = new Controls.ctlReportTree.DatabaseNode("TreeSequel");
+            ((System.Windows.Forms.TreeView)typeof(Controls.ctlReportTree).GetField("tvFolders", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(tree)).Nodes.Add(database);
+            fcReportNode parent = new fcReportNode { SqlConnection = cs, Text = "Parent" }, child = new fcReportNode { SqlConnection = cs, Text = "Child" };
+            database.Nodes.Add(parent);
+            database.Nodes.Add(child);
+            ControlsTests.Raise(tree, "SaveReportNode", parent, true);
+            ControlsTests.Raise(tree, "SaveReportNode", child, true);
+            ControlsTests.Raise(tree, "MoveNode", child, parent);
+            Assert.Equal("Parent", Assert.Single(fcReportNode.EnumerateReports(new fcSql(cs), typeof(fcReportNode)).Cast<fcReportNode>()).Text);
+        }
+
+        [Fact]
         public void SchemaScriptsATableWithItsKeys()
         {
             fcSql db = Database("Script");
