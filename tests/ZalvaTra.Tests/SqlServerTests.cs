@@ -214,6 +214,27 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
+        public void NewReportDropsThePreviousReportsIdentity()
+        {
+            Database("Fresh").Execute("create table Orders(Id int primary key, Total int)");
+            string cs = server.ConnectionString("Fresh");
+            System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static;
+            using (frmMain form = new frmMain(new string[0]))
+            {
+                fcReportNode old = new fcReportNode { SqlConnection = cs, DataConnector = cs, Text = "Old", DataSpec = "Orders:Total" };
+                old.ID = fcRowGuid.NewGuid();
+                old.LoadAll();
+                typeof(frmMain).GetField("ri", hidden).SetValue(null, old);
+                typeof(frmMain).GetField("activeConnection", hidden).SetValue(form, new System.Data.SqlClient.SqlConnection(cs));
+                old.CopyTo((fcSqlReportFilter)typeof(frmMain).GetField("dataFilter", hidden).GetValue(form));
+                ControlsTests.Raise(form, "openBlankReport", null, null);
+                fcReportNode blank = (fcReportNode)typeof(frmMain).GetField("ri", hidden).GetValue(null);
+                Assert.Equal(Guid.Empty, blank.ID);
+                Assert.Equal("New Report", blank.Text);
+            }
+        }
+
+        [Fact]
         public void ManifestSyncExportsLocalTablesAndRows()
         {
             fcSql db = Database("Stock");
