@@ -235,6 +235,23 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
+        public void DesignTabMapsTheReportColumnsInQueryOrder()
+        {
+            Database("Design").Execute("create table Orders(Id int primary key, Total int)");
+            string cs = server.ConnectionString("Design");
+            System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static;
+            using (frmMain form = new frmMain(new string[0]))
+            {
+                fcReportNode report = new fcReportNode { SqlConnection = cs, DataSpec = "Orders:Total,Id" };
+                report.LoadAll();
+                typeof(frmMain).GetField("ri", hidden).SetValue(null, report);
+                ControlsTests.Raise(form, "SelectDesignTab");
+                System.Collections.Hashtable columns = (System.Collections.Hashtable)typeof(frmMain).GetField("columns", hidden).GetValue(form);
+                Assert.Equal(new object[] { 1, 2 }, new[] { columns["Total"], columns["Id"] });
+            }
+        }
+
+        [Fact]
         public void ManifestSyncExportsLocalTablesAndRows()
         {
             fcSql db = Database("Stock");
