@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace ZalvaTra.Tests
@@ -16,6 +17,28 @@ namespace ZalvaTra.Tests
             }
         }
     
+        [Fact]
+        public void CodeContextBarKeepsTheChosenEventAcrossControls()
+        {
+            System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static;
+            using (frmMain form = new frmMain(new string[0]))
+            {
+                DevExpress.XtraReports.UI.XtraReport report = new DevExpress.XtraReports.UI.XtraReport();
+                DevExpress.XtraReports.UI.DetailBand detail = new DevExpress.XtraReports.UI.DetailBand();
+                report.Bands.Add(detail);
+                detail.Controls.Add(new DevExpress.XtraReports.UI.XRLabel { Name = "first" });
+                detail.Controls.Add(new DevExpress.XtraReports.UI.XRLabel { Name = "second" });
+                typeof(frmMain).GetField("ri", hidden).SetValue(null, new SelveVik.fcReportNode { Report = report });
+                ctlEditor editor = (ctlEditor)typeof(frmMain).GetField("sourceEditor", hidden).GetValue(form);
+                ControlsTests.Raise(form, "EnumerateReportObjects");
+                editor.EventBarObjectSelectedIndex = 3;
+                editor.EventBarEventSelectedIndex = editor.EventBarEventList.IndexOf(editor.EventBarEventList.Cast<object>().First(p => p.ToString() == "OnPrintOnPage"));
+                editor.EventBarObjectSelectedIndex = 4;
+                Assert.StartsWith("second ", editor.EventBarSelectedObject.ToString());
+                Assert.Equal("OnPrintOnPage", editor.EventBarSelectedEvent.ToString());
+            }
+        }
+
         [Fact]
         public void EditorCommentsAndUncommentsWithSlashes()
         {
