@@ -235,7 +235,7 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
-        public void DesignTabMapsTheReportColumnsInQueryOrder()
+        public void DesignTabMapsTheReportColumnsAndOffersTheShadedControls()
         {
             Database("Design").Execute("create table Orders(Id int primary key, Total int)");
             string cs = server.ConnectionString("Design");
@@ -248,6 +248,9 @@ namespace ZalvaTra.Tests
                 ControlsTests.Raise(form, "SelectDesignTab");
                 System.Collections.Hashtable columns = (System.Collections.Hashtable)typeof(frmMain).GetField("columns", hidden).GetValue(form);
                 Assert.Equal(new object[] { 1, 2 }, new[] { columns["Total"], columns["Id"] });
+                var host = (System.ComponentModel.Design.IDesignerHost)typeof(fcCustomEndUserDesigner).GetField("host", hidden).GetValue(typeof(frmMain).GetField("designControl", hidden).GetValue(form));
+                var toolbox = (System.Drawing.Design.IToolboxService)host.GetService(typeof(System.Drawing.Design.IToolboxService));
+                Assert.Contains("Shaded Shape", toolbox.GetToolboxItems().Cast<System.Drawing.Design.ToolboxItem>().Select(t => t.DisplayName));
             }
         }
 
