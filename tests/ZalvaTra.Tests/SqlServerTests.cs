@@ -235,7 +235,7 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
-        public void DesignTabMapsTheReportColumnsAndOffersTheShadedControls()
+        public void DesignTabMapsColumnsOffersShadedControlsAndKeepsTheParentOfADroppedSubreport()
         {
             Database("Design").Execute("create table Orders(Id int primary key, Total int)");
             string cs = server.ConnectionString("Design");
@@ -251,6 +251,9 @@ namespace ZalvaTra.Tests
                 var host = (System.ComponentModel.Design.IDesignerHost)typeof(fcCustomEndUserDesigner).GetField("host", hidden).GetValue(typeof(frmMain).GetField("designControl", hidden).GetValue(form));
                 var toolbox = (System.Drawing.Design.IToolboxService)host.GetService(typeof(System.Drawing.Design.IToolboxService));
                 Assert.Contains("Shaded Shape", toolbox.GetToolboxItems().Cast<System.Drawing.Design.ToolboxItem>().Select(t => t.DisplayName));
+                typeof(frmMain).GetField("currentTab", hidden).SetValue(form, typeof(frmMain).GetField("designTab", hidden).GetValue(form));
+                ControlsTests.Raise(form, "designer_ComponentAdded", null, new System.ComponentModel.Design.ComponentEventArgs(new DevExpress.XtraReports.UI.XRSubreport()));
+                Assert.NotNull(((ctlOpenOrSave)typeof(frmMain).GetField("openSaveControl", hidden).GetValue(form)).ri);
             }
         }
 
