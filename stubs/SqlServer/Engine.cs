@@ -91,10 +91,11 @@ INSERT INTO temp.sysusers SELECT 4 + row_number() OVER (ORDER BY schema), schema
 DELETE FROM temp.sysobjects; INSERT INTO temp.sysobjects
   SELECT rowid, name, CASE type WHEN 'table' THEN 'U ' ELSE 'V ' END, CASE type WHEN 'table' THEN 'U ' ELSE 'V ' END, 1, 0, 0
   FROM main.sqlite_master WHERE type IN ('table','view') AND name NOT LIKE 'sqlite%' AND name NOT LIKE '\_\_%' ESCAPE '\'
-  UNION ALL SELECT 1000000 + rowid, name, 'P ', 'P ', 1, 0, 0 FROM main.__procedures
+  UNION ALL SELECT 1000000 + rowid, name, 'P ', 'P ', 1, 0, 0 FROM main.__procedures WHERE '__fn_' || name NOT IN (SELECT name FROM main.sqlite_master)
+  UNION ALL SELECT rowid, substr(name, 6), 'TF', 'TF', 1, 0, 0 FROM main.sqlite_master WHERE type = 'table' AND name LIKE '\_\_fn\_%' ESCAPE '\'
   UNION ALL SELECT 2000000 + m.rowid, 'PK_' || m.name, 'PK', 'K ', 1, m.rowid, 0 FROM main.sqlite_master m WHERE m.type = 'table' AND EXISTS (SELECT 1 FROM pragma_table_info(m.name) p WHERE p.pk > 0)
   UNION ALL SELECT m.rowid * 1000 + f.id, 'FK_' || m.name || '_' || f.""table"", 'F ', 'F ', 1, m.rowid, 0 FROM main.sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table' AND f.seq = 0;
-UPDATE temp.sysobjects SET uid = (SELECT u.uid FROM main.__schemas s JOIN temp.sysusers u ON u.name = s.schema WHERE s.name = sysobjects.name) WHERE xtype IN ('U', 'V', 'P') AND name IN (SELECT name FROM main.__schemas);
+UPDATE temp.sysobjects SET uid = (SELECT u.uid FROM main.__schemas s JOIN temp.sysusers u ON u.name = s.schema WHERE s.name = sysobjects.name) WHERE xtype IN ('U', 'V', 'P', 'TF') AND name IN (SELECT name FROM main.__schemas);
 DELETE FROM temp.sysconstraints; INSERT INTO temp.sysconstraints
   SELECT 2000000 + m.rowid, m.rowid, 0, 1 FROM main.sqlite_master m WHERE m.type = 'table' AND EXISTS (SELECT 1 FROM pragma_table_info(m.name) p WHERE p.pk > 0)
   UNION ALL SELECT m.rowid * 1000 + f.id, m.rowid, 0, 3 FROM main.sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table' AND f.seq = 0;
@@ -211,7 +212,7 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
                     bool starts = depth == 0 && Starters.Contains(word) && current.ToString().Trim().Length > 0
                         && !(word == "select" && (previousWord == "union" || previousWord == "all" || previousWord == "except" || previousWord == "intersect" || firstWord == "insert" || firstWord == "create"))
                         && !(word == "set" && firstWord == "update")
-                        && !Regex.IsMatch(current.ToString(), @"^\s*(create|alter)\s+proc", RegexOptions.IgnoreCase);
+                        && !Regex.IsMatch(current.ToString(), @"^\s*(create|alter)\s+(proc|function)", RegexOptions.IgnoreCase);
                     // An IF holds the one statement after its condition.
                     if (starts && firstWord == "if" && !ifBodySeen) { starts = false; ifBodySeen = true; }
                     if (starts) { flush(); startLine = line; ifBodySeen = false; }
@@ -279,14 +280,24 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
                     : Convert.ToString(Scalar("SELECT schema FROM main.__users WHERE name = @name", new Dictionary<string, object> { { "@name", user ?? "" } }) ?? "dbo");
                 using (var c = Command("INSERT OR REPLACE INTO main.__schemas VALUES (@name, @schema)", new Dictionary<string, object> { { "@name", m.Groups["name"].Value }, { "@schema", schema } })) c.ExecuteNonQuery();
             }
+            // A table-valued function keeps its parameters and columns in __fn_name (for syscolumns),
+            // fills __result_name when called, and runs as a procedure that inserts there.
+            if ((m = Regex.Match(statement, @"^(?:create|alter)\s+function\s+\[?(?<name>\w+)\]?\s*\((?<params>" + Nested + @")\)\s*returns\s+(?<var>@\w+)\s+table\s*\((?<columns>" + Nested + @")\)\s*as\s+(?<code>.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
+            {
+                string name = m.Groups["name"].Value, columns = m.Groups["columns"].Value;
+                Execute(Translate(string.Format("DROP TABLE IF EXISTS main.[__fn_{0}]; DROP TABLE IF EXISTS main.[__result_{0}]; CREATE TABLE main.[__fn_{0}] ({1}, {2}); CREATE TABLE main.[__result_{0}] ({2})",
+                    name, Regex.Replace(Regex.Replace(m.Groups["params"].Value, @"\s*=[^,]*", ""), @"@\w+", "[$0]"), columns)));
+                statement = "create procedure " + name + " (" + m.Groups["params"].Value + ") as " + Regex.Replace(m.Groups["code"].Value, Regex.Escape(m.Groups["var"].Value) + @"\b", "main.[__result_" + name + "]");
+            }
             if ((m = Regex.Match(statement, @"^(create|alter)\s+proc(edure)?\s+\[?(\w+)\]?\s*(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
             {
                 using (var c = Command("INSERT OR REPLACE INTO main.__procedures VALUES (@name, @body)", new Dictionary<string, object> { { "@name", m.Groups[3].Value }, { "@body", m.Groups[4].Value } })) c.ExecuteNonQuery();
                 return;
             }
-            if ((m = Regex.Match(statement, @"^drop\s+proc(edure)?\s+(?:\[?[^\]\.]+\]?\.)?\[?(\w+)\]?", RegexOptions.IgnoreCase)).Success)
+            if ((m = Regex.Match(statement, @"^drop\s+(proc(edure)?|function)\s+(?:\[?[^\]\.]+\]?\.)?\[?(\w+)\]?", RegexOptions.IgnoreCase)).Success)
             {
-                using (var c = Command("DELETE FROM main.__procedures WHERE name = @name", new Dictionary<string, object> { { "@name", m.Groups[2].Value } })) c.ExecuteNonQuery();
+                using (var c = Command("DELETE FROM main.__procedures WHERE name = @name", new Dictionary<string, object> { { "@name", m.Groups[3].Value } })) c.ExecuteNonQuery();
+                Execute(string.Format("DROP TABLE IF EXISTS main.[__fn_{0}]; DROP TABLE IF EXISTS main.[__result_{0}]", m.Groups[3].Value));
                 return;
             }
             if ((m = Regex.Match(statement, @"^(?:exec(?:ute)?\s+)?(?:@\w+\s*=\s*)?(?:\[?[^\]\.\s]+\]?\.)?\[?(sp_\w+|\w+)\]?(?:;\d+)?(\s+.*)?$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success
@@ -295,6 +306,14 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
                 return;
             if (Regex.IsMatch(lower, @"\bsys(objects|columns|users|foreignkeys|constraints|comments|indexes|indexkeys)\b"))
                 Execute(RefreshSystemTables);
+            // A table-valued function called with its arguments is run, and its rows stand in its place.
+            foreach (string function in Objects().Where(n => n.StartsWith("__fn_")).Select(n => n.Substring(5)))
+                while ((m = Regex.Match(statement, @"(?<![\w\]])(?:(?:\[[^\]]+\]|\w+)\.)?\[?" + function + @"\]?\s*\((?<args>" + Nested + @")\)", RegexOptions.IgnoreCase)).Success)
+                {
+                    Execute(string.Format("DELETE FROM main.[__result_{0}]", function));
+                    SystemProcedure(function, Arguments(m.Groups["args"].Value, parameters), parameters, new TdsWriter());
+                    statement = statement.Remove(m.Index, m.Length).Insert(m.Index, "main.[__result_" + function + "]");
+                }
             if (lower.Contains("sysdatabases"))
             {
                 Execute("DROP TABLE IF EXISTS temp.sysdatabases; CREATE TEMP TABLE sysdatabases(name TEXT, dbid INTEGER)");
@@ -323,6 +342,11 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
         }
 
         enum Default { Value }
+
+        /// <summary>
+        /// Text with balanced parentheses, for the inside of a parenthesised list.
+        /// </summary>
+        private const string Nested = @"(?>[^()]+|\((?<open>)|\)(?<-open>))*(?(open)(?!))";
 
         /// <summary>
         /// Splits at commas outside brackets, quotes and parentheses.

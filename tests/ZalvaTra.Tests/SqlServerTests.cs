@@ -181,6 +181,22 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
+        public void ReportOnATableFunctionPassesItsArguments()
+        {
+            fcSql db = Database("Functions");
+            db.Execute("create table Orders(Id int primary key, Total int)");
+            db.Execute("insert Orders(Id, Total) values (1, 50)\r\ninsert Orders(Id, Total) values (2, 150)\r\ninsert Orders(Id, Total) values (3, 250)");
+            db.Execute("create function BigOrders(@min int) returns @result table (Id int, Total int) as begin insert @result select Id, Total from Orders where Total >= @min return end");
+            string cs = server.ConnectionString("Functions");
+            DataTable function = new fcSql(cs).MetaData.Tables.Cast<DataTable>().Single(t => (string)t.ExtendedProperties["name"] == "BigOrders");
+            fcReportNode node = new fcReportNode { SqlConnection = cs, DataSpec = "BigOrders:Total" };
+            node.BaseTableXType = (string)function.ExtendedProperties["xtype"];
+            node.SetFuncParams((Dictionary<int, DataColumn>)function.ExtendedProperties["colids"]);
+            node.SetFuncParam(new fcReportNode.FuncParam("@min", "100"));
+            Assert.Equal(new object[] { 150, 250 }, node.GenerateData(10).Rows.Cast<DataRow>().Select(r => r[0]).ToArray());
+        }
+
+        [Fact]
         public void DataPreviewOfAFailingQueryShowsNoResults()
         {
             fcSqlReportFilter filter = new fcSqlReportFilter { DataSource = server.ConnectionString("Broken") };
