@@ -2171,7 +2171,8 @@ namespace SelveVik
 					else if (line.StartsWith ("DataSpec="))
 					{
 						String dataSpec = line.Substring (9);
-						if (dataSpec.StartsWith ("<"))
+						// An empty definition closes on its own line ("<ReportDataDefinition/>").
+						if (dataSpec.StartsWith ("<") && !dataSpec.EndsWith ("/>"))
 						{
 							do
 							{

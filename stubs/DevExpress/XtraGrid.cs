@@ -566,7 +566,9 @@ namespace DevExpress.XtraGrid.Views.Grid
             get { return focusedRowHandle; }
             set
             {
-                if (dataGrid == null || value < 0 || value >= dataGrid.Rows.Count || dataGrid.Columns.Count == 0) return;
+                // A handle past the bound rows (the list changed and the grid has not caught up) lands
+                // on the new-item row, which would start a new item, so it is left alone.
+                if (dataGrid == null || value < 0 || value >= dataGrid.Rows.Count || dataGrid.Rows[value].IsNewRow || dataGrid.Columns.Count == 0) return;
                 int column = dataGrid.CurrentCell == null ? FirstVisibleColumn() : dataGrid.CurrentCell.ColumnIndex;
                 if (column < 0) return;
                 dataGrid.CurrentCell = dataGrid.Rows[value].Cells[column];

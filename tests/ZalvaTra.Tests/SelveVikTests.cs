@@ -101,6 +101,15 @@ namespace ZalvaTra.Tests
             Assert.Equal("Sales", saved.Name);
             Assert.Equal(node.SelectStatement(), saved.SelectStatement());
             Assert.Equal("Total", ((XtraReport)saved.Report).Bands[0].Controls[0].Text);
+
+            // A report without data still brings its layout back.
+            fcReportNode blank = new fcReportNode();
+            blank.LoadAll();
+            ((XtraReport)blank.Report).Bands.Add(new DetailBand());
+            ((XtraReport)blank.Report).Bands[0].Controls.Add(new XRLabel { Name = "lblTitle", Text = "Title" });
+            fcReportNode reloaded = new fcReportNode();
+            reloaded.ReportLayout = blank.ReportLayout;
+            Assert.Equal("Title", ((XtraReport)reloaded.Report).Bands[0].Controls[0].Text);
         }
 
         [Fact]
