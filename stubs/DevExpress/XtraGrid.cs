@@ -284,6 +284,7 @@ namespace DevExpress.XtraGrid.Views.Grid
     public class GridView : ColumnView
     {
         private DataGridView dataGrid;
+        private Button newItemRow;
         private int focusedRowHandle = GridControl.InvalidRowHandle;
         private GridColumn focusedColumn;
         private Control editor;
@@ -526,7 +527,21 @@ namespace DevExpress.XtraGrid.Views.Grid
                 column.Width = c.ClampWidth(c.Width);
             }
             dataGrid.AutoSizeColumnsMode = OptionsView.ColumnAutoWidth ? DataGridViewAutoSizeColumnsMode.Fill : DataGridViewAutoSizeColumnsMode.None;
-            dataGrid.AllowUserToAddRows = OptionsView.NewItemRowPosition != NewItemRowPosition.None && OptionsBehavior.AllowAddRows != DefaultBoolean.False;
+            // The new-item row is a button under the rows: the data grid's own new row would start
+            // items by itself whenever the current cell reached it.
+            dataGrid.AllowUserToAddRows = false;
+            if (newItemRow == null && OptionsView.NewItemRowPosition != NewItemRowPosition.None && OptionsBehavior.AllowAddRows != DefaultBoolean.False)
+            {
+                newItemRow = new Button { Dock = DockStyle.Bottom, TextAlign = ContentAlignment.MiddleLeft };
+                newItemRow.Click += delegate
+                {
+                    AddNewRow();
+                    GridColumn first = ColumnAt(FirstVisibleColumn());
+                    if (first != null && FocusedRowHandle >= 0) ShowEditor(FocusedRowHandle, first);
+                };
+                dataGrid.Parent.Controls.Add(newItemRow);
+            }
+            if (newItemRow != null) newItemRow.Text = NewItemRowText ?? "Click here to add a new row";
             dataGrid.AllowUserToDeleteRows = OptionsBehavior.AllowDeleteRows != DefaultBoolean.False;
             dataGrid.MultiSelect = OptionsSelection.MultiSelect;
             dataGrid.SelectionMode = OptionsSelection.MultiSelectMode == GridMultiSelectMode.CellSelect ? DataGridViewSelectionMode.CellSelect : DataGridViewSelectionMode.FullRowSelect;
