@@ -889,6 +889,21 @@ namespace DevExpress.XtraGrid
     }
 
     /// <summary>
+    /// The data grid inside a GridControl: a right click keeps the selection, for the context menu
+    /// to act on.
+    /// </summary>
+    internal class SelectionKeepingGrid : DataGridView
+    {
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            List<DataGridViewCell> selected = new List<DataGridViewCell>();
+            if (e.Button == MouseButtons.Right) foreach (DataGridViewCell cell in SelectedCells) selected.Add(cell);
+            base.OnMouseDown(e);
+            foreach (DataGridViewCell cell in selected) cell.Selected = true;
+        }
+    }
+
+    /// <summary>
     /// A grid of its DataSource's rows: a DataGridView that its MainView drives.
     /// </summary>
     public class GridControl : Control, ISupportInitialize
@@ -896,7 +911,7 @@ namespace DevExpress.XtraGrid
         public const int InvalidRowHandle = int.MinValue;
         public const int NewItemRowHandle = -2147483647;
 
-        private readonly DataGridView dataGrid = new DataGridView();
+        private readonly DataGridView dataGrid = new SelectionKeepingGrid();
         private object dataSource;
         private string dataMember;
         private BaseView mainView;
