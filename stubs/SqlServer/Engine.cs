@@ -19,6 +19,7 @@ namespace SqlServerStandIn
         private SqliteConnection connection;
         private string database;
         private string user;
+        private string login;
         private int rowCount;
         private int lastRowCount;
         private static readonly bool Trace = Environment.GetEnvironmentVariable("SQLSTANDIN_TRACE") != null;
@@ -35,13 +36,22 @@ namespace SqlServerStandIn
             connection = new SqliteConnection("Data Source=" + FileOf(name));
             connection.Open();
             database = name;
-            if (user != null) this.user = user;
+            if (user != null) { this.user = user; login = name; }
             Functions();
             Execute(SystemViews);
             return true;
         }
 
         public void Dispose() { if (connection != null) connection.Dispose(); }
+
+        /// <summary>
+        /// Back to the login's state: its database and no row limit.
+        /// </summary>
+        public void Reset()
+        {
+            rowCount = 0;
+            if (login != database) Use(login, null);
+        }
 
         private void Execute(string sql)
         {
@@ -92,10 +102,11 @@ DELETE FROM temp.sysobjects; INSERT INTO temp.sysobjects
   SELECT rowid, name, CASE type WHEN 'table' THEN 'U ' ELSE 'V ' END, CASE type WHEN 'table' THEN 'U ' ELSE 'V ' END, 1, 0, 0
   FROM main.sqlite_master WHERE type IN ('table','view') AND name NOT LIKE 'sqlite%' AND name NOT LIKE '\_\_%' ESCAPE '\'
   UNION ALL SELECT 1000000 + rowid, name, 'P ', 'P ', 1, 0, 0 FROM main.__procedures WHERE '__fn_' || name NOT IN (SELECT name FROM main.sqlite_master)
-  UNION ALL SELECT rowid, substr(name, 6), 'TF', 'TF', 1, 0, 0 FROM main.sqlite_master WHERE type = 'table' AND name LIKE '\_\_fn\_%' ESCAPE '\'
+  UNION ALL SELECT m.rowid, substr(m.name, 6), CASE WHEN r.name IS NULL THEN 'FN' ELSE 'TF' END, CASE WHEN r.name IS NULL THEN 'FN' ELSE 'TF' END, 1, 0, 0
+    FROM main.sqlite_master m LEFT JOIN main.sqlite_master r ON r.name = '__result_' || substr(m.name, 6) WHERE m.type = 'table' AND m.name LIKE '\_\_fn\_%' ESCAPE '\'
   UNION ALL SELECT 2000000 + m.rowid, 'PK_' || m.name, 'PK', 'K ', 1, m.rowid, 0 FROM main.sqlite_master m WHERE m.type = 'table' AND EXISTS (SELECT 1 FROM pragma_table_info(m.name) p WHERE p.pk > 0)
   UNION ALL SELECT m.rowid * 1000 + f.id, 'FK_' || m.name || '_' || f.""table"", 'F ', 'F ', 1, m.rowid, 0 FROM main.sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table' AND f.seq = 0;
-UPDATE temp.sysobjects SET uid = (SELECT u.uid FROM main.__schemas s JOIN temp.sysusers u ON u.name = s.schema WHERE s.name = sysobjects.name) WHERE xtype IN ('U', 'V', 'P', 'TF') AND name IN (SELECT name FROM main.__schemas);
+UPDATE temp.sysobjects SET uid = (SELECT u.uid FROM main.__schemas s JOIN temp.sysusers u ON u.name = s.schema WHERE s.name = sysobjects.name) WHERE xtype IN ('U', 'V', 'P', 'TF', 'FN') AND name IN (SELECT name FROM main.__schemas);
 DELETE FROM temp.sysconstraints; INSERT INTO temp.sysconstraints
   SELECT 2000000 + m.rowid, m.rowid, 0, 1 FROM main.sqlite_master m WHERE m.type = 'table' AND EXISTS (SELECT 1 FROM pragma_table_info(m.name) p WHERE p.pk > 0)
   UNION ALL SELECT m.rowid * 1000 + f.id, m.rowid, 0, 3 FROM main.sqlite_master m JOIN pragma_foreign_key_list(m.name) f WHERE m.type = 'table' AND f.seq = 0;
@@ -289,6 +300,15 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
                     name, Regex.Replace(Regex.Replace(m.Groups["params"].Value, @"\s*=[^,]*", ""), @"@\w+", "[$0]"), columns)));
                 statement = "create procedure " + name + " (" + m.Groups["params"].Value + ") as " + Regex.Replace(m.Groups["code"].Value, Regex.Escape(m.Groups["var"].Value) + @"\b", "main.[__result_" + name + "]");
             }
+            // A scalar function keeps its parameters and return value in __fn_name and is kept as
+            // its parameters and returned expression.
+            else if ((m = Regex.Match(statement, @"^(?:create|alter)\s+function\s+\[?(?<name>\w+)\]?\s*\((?<params>" + Nested + @")\)\s*returns\s+(?<type>\w+(?:\s*\(" + Nested + @"\))?)\s+as\s+(?:begin\s+)?return\s*(?<expr>.*?)\s*(?:\bend)?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
+            {
+                string name = m.Groups["name"].Value;
+                Execute(Translate(string.Format("DROP TABLE IF EXISTS main.[__fn_{0}]; DROP TABLE IF EXISTS main.[__result_{0}]; CREATE TABLE main.[__fn_{0}] ({1}\"\" {2})",
+                    name, Regex.Replace(Regex.Replace(m.Groups["params"].Value, @"\s*=[^,]*", ""), @"@\w+", "[$0]") + (m.Groups["params"].Value.Trim().Length > 0 ? ", " : ""), m.Groups["type"].Value)));
+                statement = "create procedure " + name + " (" + m.Groups["params"].Value + ") as " + m.Groups["expr"].Value;
+            }
             if ((m = Regex.Match(statement, @"^(create|alter)\s+proc(edure)?\s+\[?(\w+)\]?\s*(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
             {
                 using (var c = Command("INSERT OR REPLACE INTO main.__procedures VALUES (@name, @body)", new Dictionary<string, object> { { "@name", m.Groups[3].Value }, { "@body", m.Groups[4].Value } })) c.ExecuteNonQuery();
@@ -310,9 +330,21 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
             foreach (string function in Objects().Where(n => n.StartsWith("__fn_")).Select(n => n.Substring(5)))
                 while ((m = Regex.Match(statement, @"(?<![\w\]])(?:(?:\[[^\]]+\]|\w+)\.)?\[?" + function + @"\]?\s*\((?<args>" + Nested + @")\)", RegexOptions.IgnoreCase)).Success)
                 {
-                    Execute(string.Format("DELETE FROM main.[__result_{0}]", function));
-                    SystemProcedure(function, Arguments(m.Groups["args"].Value, parameters), parameters, new TdsWriter());
-                    statement = statement.Remove(m.Index, m.Length).Insert(m.Index, "main.[__result_" + function + "]");
+                    string replacement = "main.[__result_" + function + "]";
+                    if (Objects().Contains("__result_" + function))
+                    {
+                        Execute(string.Format("DELETE FROM main.[__result_{0}]", function));
+                        SystemProcedure(function, Arguments(m.Groups["args"].Value, parameters), parameters, new TdsWriter());
+                    }
+                    else
+                    {
+                        // A scalar function's call becomes the value it returns.
+                        string expression;
+                        var values = Bind(Procedures().First(p => p[0].Equals(function, StringComparison.OrdinalIgnoreCase))[1], Arguments(m.Groups["args"].Value, parameters), parameters, out expression);
+                        object value = Scalar("select " + Translate(expression), values);
+                        replacement = value == null || value is DBNull ? "null" : value is string ? "'" + ((string)value).Replace("'", "''") + "'" : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+                    }
+                    statement = statement.Remove(m.Index, m.Length).Insert(m.Index, replacement);
                 }
             if (lower.Contains("sysdatabases"))
             {
@@ -451,19 +483,27 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
             string[] own = procedures.FirstOrDefault(p => p[0].Equals(name, StringComparison.OrdinalIgnoreCase));
             if (own == null) return false;
             string body;
+            var values = Bind(own[1], args, parameters, out body);
+            RunBody(body, values, w);
+            w.ReturnStatus(0);
+            return true;
+        }
+
+        /// <summary>
+        /// The values of a procedure's parameters: named, else positional, else their defaults.
+        /// </summary>
+        private Dictionary<string, object> Bind(string stored, List<KeyValuePair<string, object>> args, Dictionary<string, object> parameters, out string code)
+        {
             var values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-            var declarations = Declarations(own[1], out body);
+            var declarations = Declarations(stored, out code);
             for (int i = 0; i < declarations.Count; i++)
             {
-                string given = arg(i, declarations[i][0]);
                 object value = args.FirstOrDefault(a => a.Key != null && a.Key.Equals(declarations[i][0], StringComparison.OrdinalIgnoreCase)).Value
                     ?? (i < args.Count && args[i].Key == null ? args[i].Value : Default.Value);
                 if (value is Default) value = declarations[i][2] == null ? null : Scalar("select " + Translate(declarations[i][2]), parameters);
                 values[declarations[i][0]] = value is DBNull ? null : value;
             }
-            RunBody(body, values, w);
-            w.ReturnStatus(0);
-            return true;
+            return values;
         }
 
         private List<object[]> Table(string sql, Dictionary<string, object> parameters)

@@ -52,6 +52,9 @@ namespace SqlServerStandIn
                 {
                     byte type;
                     byte[] data = tds.ReadMessage(out type);
+                    // A connection taken again from the client's pool starts afresh, as after
+                    // its login.
+                    if ((tds.Status & 0x08) != 0) engine.Reset();
                     switch (type)
                     {
                         case TdsStream.PreLogin: tds.WriteMessage(TdsStream.Reply, PreLoginReply()); break;

@@ -29,6 +29,11 @@ namespace SqlServerStandIn
             }
         }
 
+        /// <summary>
+        /// The status of the last message's first packet (0x08: the client resets the connection).
+        /// </summary>
+        public byte Status;
+
         public byte[] ReadMessage(out byte type)
         {
             MemoryStream message = new MemoryStream();
@@ -36,6 +41,7 @@ namespace SqlServerStandIn
             while (true)
             {
                 ReadExactly(header, 8);
+                if (message.Length == 0) Status = header[1];
                 type = header[0];
                 int length = (header[2] << 8) | header[3];
                 byte[] body = new byte[length - 8];

@@ -181,7 +181,7 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
-        public void ReportOnATableFunctionPassesItsArguments()
+        public void ReportOnAFunctionPassesItsArguments()
         {
             fcSql db = Database("Functions");
             db.Execute("create table Orders(Id int primary key, Total int)");
@@ -194,6 +194,14 @@ namespace ZalvaTra.Tests
             node.SetFuncParams((Dictionary<int, DataColumn>)function.ExtendedProperties["colids"]);
             node.SetFuncParam(new fcReportNode.FuncParam("@min", "100"));
             Assert.Equal(new object[] { 150, 250 }, node.GenerateData(10).Rows.Cast<DataRow>().Select(r => r[0]).ToArray());
+
+            db.Execute("create function Twice(@value int) returns int as begin return @value * 2 end");
+            DataTable scalar = new fcSql(cs).MetaData.Tables.Cast<DataTable>().Single(t => (string)t.ExtendedProperties["name"] == "Twice");
+            fcReportNode twice = new fcReportNode { SqlConnection = cs, DataSpec = "Twice:" };
+            twice.BaseTableXType = (string)scalar.ExtendedProperties["xtype"];
+            twice.SetFuncParams((Dictionary<int, DataColumn>)scalar.ExtendedProperties["colids"]);
+            twice.SetFuncParam(new fcReportNode.FuncParam("@value", "21"));
+            Assert.Equal(42, twice.GenerateData(10).Rows[0][0]);
         }
 
         [Fact]
