@@ -76,7 +76,7 @@ namespace SqlServerStandIn
 CREATE TABLE IF NOT EXISTS main.__procedures (name TEXT PRIMARY KEY COLLATE NOCASE, body TEXT);
 CREATE TABLE IF NOT EXISTS main.__schemas (name TEXT PRIMARY KEY COLLATE NOCASE, schema TEXT);
 CREATE TABLE IF NOT EXISTS main.__users (name TEXT PRIMARY KEY COLLATE NOCASE, schema TEXT);
-CREATE TEMP TABLE IF NOT EXISTS sysusers (uid smallint, name nvarchar);
+CREATE TEMP TABLE IF NOT EXISTS sysusers (uid smallint, name nvarchar, islogin bit);
 CREATE TEMP TABLE IF NOT EXISTS sysobjects (id int, name nvarchar, xtype nchar COLLATE RTRIM, type nchar COLLATE RTRIM, uid smallint, parent_obj int, status int);
 CREATE TEMP TABLE IF NOT EXISTS syscolumns (id int, colid smallint, name nvarchar, xtype tinyint, length smallint, status tinyint, iscomputed int, xusertype smallint, cdefault int, domain int, isnullable int);
 CREATE TEMP TABLE IF NOT EXISTS systypes (name nvarchar, xtype tinyint, xusertype smallint, length smallint, variable bit);
@@ -96,8 +96,8 @@ CREATE TEMP TABLE IF NOT EXISTS sysforeignkeys (constid int, fkeyid int, rkeyid 
         /// Fills SQL Server's system tables from SQLite's catalog; procedures live in __procedures.
         /// </summary>
         private const string RefreshSystemTables = @"
-DELETE FROM temp.sysusers; INSERT INTO temp.sysusers VALUES (1, 'dbo'), (4, 'sys');
-INSERT INTO temp.sysusers SELECT 4 + row_number() OVER (ORDER BY schema), schema FROM (SELECT schema FROM main.__schemas UNION SELECT schema FROM main.__users) WHERE schema NOT IN ('dbo', 'sys');
+DELETE FROM temp.sysusers; INSERT INTO temp.sysusers VALUES (1, 'dbo', 1), (4, 'sys', 0);
+INSERT INTO temp.sysusers SELECT 4 + row_number() OVER (ORDER BY schema), schema, 1 FROM (SELECT schema FROM main.__schemas UNION SELECT schema FROM main.__users) WHERE schema NOT IN ('dbo', 'sys');
 DELETE FROM temp.sysobjects; INSERT INTO temp.sysobjects
   SELECT rowid, name, CASE type WHEN 'table' THEN 'U ' ELSE 'V ' END, CASE type WHEN 'table' THEN 'U ' ELSE 'V ' END, 1, 0, 0
   FROM main.sqlite_master WHERE type IN ('table','view') AND name NOT LIKE 'sqlite%' AND name NOT LIKE '\_\_%' ESCAPE '\'
@@ -679,7 +679,9 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
             // A two-part name [schema].[object] reaches the object (its schema is kept in __schemas).
             HashSet<string> objects = Objects();
             sql = Regex.Replace(sql, @"(?<![\w\]\.])(\[[^\]]+\]|[A-Za-z_]\w*)\.(\[([^\]]+)\]|([A-Za-z_]\w*))", m => objects.Contains(m.Groups[3].Success ? m.Groups[3].Value : m.Groups[4].Value) ? m.Groups[2].Value : m.Value);
-            sql = Regex.Replace(sql, @"\bmaster\.\.", "", RegexOptions.IgnoreCase);
+            // master's and this database's own tables are the ones the session sees.
+            sql = Regex.Replace(sql, @"(?<![\w\]])(?:\[([^\]]+)\]|(\w+))\.(?:\.|(?=sysdatabases\b))", m => new[] { "master", database }.Contains(m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value, StringComparer.OrdinalIgnoreCase) ? "" : m.Value, RegexOptions.IgnoreCase);
+            sql = Regex.Replace(sql, @"\bcurrent_user\b", "user_name()", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"^\s*insert\s+(?!into\b)", "insert into ", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"^\s*delete\s+(?!from\b)", "delete from ", RegexOptions.IgnoreCase);
             sql = Regex.Replace(sql, @"\bisnull\s*\(", "ifnull(", RegexOptions.IgnoreCase);

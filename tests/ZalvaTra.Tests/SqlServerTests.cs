@@ -151,9 +151,10 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
-        public void SqlEditorShowsPrintAndTheFailingLine()
+        public void SqlEditorShowsPrintAndTheFailingLineAndListsASchemasObjects()
         {
             fcSqlEditor editor = new fcSqlEditor { Database = Database("Editor") };
+            editor.Database.Execute("create table Orders(Id int)");
             var txtSQL = (ActiproSoftware.SyntaxEditor.SyntaxEditor)typeof(fcSqlEditor).GetField("txtSQL", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(editor);
             txtSQL.Text = "print 'hello'\r\nselect 1 as one\r\nselect * from missing";
             txtSQL.SelectedView.Selection.StartOffset = 0;
@@ -162,6 +163,12 @@ namespace ZalvaTra.Tests
             Assert.Contains("hello", messages);
             Assert.Contains("no such table: missing", messages);
             Assert.Contains("Line: 3", messages);
+
+            // Typing "dbo." lists the objects of the schema.
+            txtSQL.Text = "select * from dbo.";
+            txtSQL.SelectedView.Selection.StartOffset = txtSQL.Text.Length;
+            ControlsTests.Raise(editor, "txtSQL_Trigger", txtSQL, new ActiproSoftware.SyntaxEditor.TriggerEventArgs(new ActiproSoftware.SyntaxEditor.Trigger("MemberListTrigger", ".")));
+            Assert.Contains("Orders", txtSQL.IntelliPrompt.MemberList.Cast<ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem>().Select(i => i.Text));
         }
 
         [Fact]
