@@ -291,23 +291,18 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
                     : Convert.ToString(Scalar("SELECT schema FROM main.__users WHERE name = @name", new Dictionary<string, object> { { "@name", user ?? "" } }) ?? "dbo");
                 using (var c = Command("INSERT OR REPLACE INTO main.__schemas VALUES (@name, @schema)", new Dictionary<string, object> { { "@name", m.Groups["name"].Value }, { "@schema", schema } })) c.ExecuteNonQuery();
             }
-            // A table-valued function keeps its parameters and columns in __fn_name (for syscolumns),
-            // fills __result_name when called, and runs as a procedure that inserts there.
-            if ((m = Regex.Match(statement, @"^(?:create|alter)\s+function\s+\[?(?<name>\w+)\]?\s*\((?<params>" + Nested + @")\)\s*returns\s+(?<var>@\w+)\s+table\s*\((?<columns>" + Nested + @")\)\s*as\s+(?<code>.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
+            // A function keeps its parameters and columns (a scalar one: its return value) in
+            // __fn_name for syscolumns and is kept as a procedure: a table-valued one inserts into
+            // __result_name, a scalar one is the expression it returns.
+            if ((m = Regex.Match(statement, @"^(?:create|alter)\s+function\s+\[?(?<name>\w+)\]?\s*\((?<params>" + Nested + @")\)\s*returns\s+(?:(?<var>@\w+)\s+table\s*\((?<columns>" + Nested + @")\)\s*as\s+(?<code>.*)|(?<type>\w+(?:\s*\(" + Nested + @"\))?)\s+as\s+(?:begin\s+)?return\s*(?<expr>.*?)\s*(?:\bend)?\s*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
             {
-                string name = m.Groups["name"].Value, columns = m.Groups["columns"].Value;
-                Execute(Translate(string.Format("DROP TABLE IF EXISTS main.[__fn_{0}]; DROP TABLE IF EXISTS main.[__result_{0}]; CREATE TABLE main.[__fn_{0}] ({1}, {2}); CREATE TABLE main.[__result_{0}] ({2})",
-                    name, Regex.Replace(Regex.Replace(m.Groups["params"].Value, @"\s*=[^,]*", ""), @"@\w+", "[$0]"), columns)));
-                statement = "create procedure " + name + " (" + m.Groups["params"].Value + ") as " + Regex.Replace(m.Groups["code"].Value, Regex.Escape(m.Groups["var"].Value) + @"\b", "main.[__result_" + name + "]");
-            }
-            // A scalar function keeps its parameters and return value in __fn_name and is kept as
-            // its parameters and returned expression.
-            else if ((m = Regex.Match(statement, @"^(?:create|alter)\s+function\s+\[?(?<name>\w+)\]?\s*\((?<params>" + Nested + @")\)\s*returns\s+(?<type>\w+(?:\s*\(" + Nested + @"\))?)\s+as\s+(?:begin\s+)?return\s*(?<expr>.*?)\s*(?:\bend)?\s*$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
-            {
-                string name = m.Groups["name"].Value;
-                Execute(Translate(string.Format("DROP TABLE IF EXISTS main.[__fn_{0}]; DROP TABLE IF EXISTS main.[__result_{0}]; CREATE TABLE main.[__fn_{0}] ({1}\"\" {2})",
-                    name, Regex.Replace(Regex.Replace(m.Groups["params"].Value, @"\s*=[^,]*", ""), @"@\w+", "[$0]") + (m.Groups["params"].Value.Trim().Length > 0 ? ", " : ""), m.Groups["type"].Value)));
-                statement = "create procedure " + name + " (" + m.Groups["params"].Value + ") as " + m.Groups["expr"].Value;
+                string name = m.Groups["name"].Value, declared = m.Groups["params"].Value;
+                string columns = m.Groups["var"].Success ? m.Groups["columns"].Value : "\"\" " + m.Groups["type"].Value;
+                Execute(Translate(string.Format("DROP TABLE IF EXISTS main.[__fn_{0}]; DROP TABLE IF EXISTS main.[__result_{0}]; CREATE TABLE main.[__fn_{0}] ({1}{2})",
+                    name, declared.Trim().Length == 0 ? "" : Regex.Replace(Regex.Replace(declared, @"\s*=[^,]*", ""), @"@\w+", "[$0]") + ", ", columns)
+                    + (m.Groups["var"].Success ? string.Format("; CREATE TABLE main.[__result_{0}] ({1})", name, columns) : "")));
+                statement = "create procedure " + name + " (" + declared + ") as "
+                    + (m.Groups["var"].Success ? Regex.Replace(m.Groups["code"].Value, Regex.Escape(m.Groups["var"].Value) + @"\b", "main.[__result_" + name + "]") : m.Groups["expr"].Value);
             }
             if ((m = Regex.Match(statement, @"^(create|alter)\s+proc(edure)?\s+\[?(\w+)\]?\s*(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success)
             {
