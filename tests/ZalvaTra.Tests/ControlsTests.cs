@@ -50,6 +50,29 @@ namespace ZalvaTra.Tests
             throw new MissingMethodException(target.GetType().Name, method);
         }
 
+        /// <summary>
+        /// Reads a control's hidden field, its own or its class's.
+        /// </summary>
+        internal static object Field(object target, string name)
+        {
+            return FieldOf(target, name).GetValue(target);
+        }
+
+        internal static void Field(object target, string name, object value)
+        {
+            FieldOf(target, name).SetValue(target, value);
+        }
+
+        private static FieldInfo FieldOf(object target, string name)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (f != null) return f;
+            }
+            throw new MissingFieldException(target.GetType().Name, name);
+        }
+
         internal static Bitmap Paint(Control control)
         {
             var bitmap = new Bitmap(control.Width, control.Height);

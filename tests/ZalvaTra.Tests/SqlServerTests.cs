@@ -122,7 +122,7 @@ namespace ZalvaTra.Tests
             string cs = server.ConnectionString("TreeSequel");
             Controls.ctlReportTree tree = new Controls.ctlReportTree(new fcSql(cs));
             Controls.ctlReportTree.DatabaseNode database = new Controls.ctlReportTree.DatabaseNode("TreeSequel");
-            ((System.Windows.Forms.TreeView)typeof(Controls.ctlReportTree).GetField("tvFolders", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(tree)).Nodes.Add(database);
+            ((System.Windows.Forms.TreeView)ControlsTests.Field(tree, "tvFolders")).Nodes.Add(database);
             fcReportNode parent = new fcReportNode { SqlConnection = cs, Text = "Parent" }, child = new fcReportNode { SqlConnection = cs, Text = "Child" };
             database.Nodes.Add(parent);
             database.Nodes.Add(child);
@@ -155,11 +155,11 @@ namespace ZalvaTra.Tests
         {
             fcSqlEditor editor = new fcSqlEditor { Database = Database("Editor") };
             editor.Database.Execute("create table Orders(Id int)");
-            var txtSQL = (ActiproSoftware.SyntaxEditor.SyntaxEditor)typeof(fcSqlEditor).GetField("txtSQL", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(editor);
+            var txtSQL = (ActiproSoftware.SyntaxEditor.SyntaxEditor)ControlsTests.Field(editor, "txtSQL");
             txtSQL.Text = "print 'hello'\r\nselect 1 as one\r\nselect * from missing";
             txtSQL.SelectedView.Selection.StartOffset = 0;
             ControlsTests.Raise(editor, "ExecuteQuery");
-            string messages = ((System.Windows.Forms.RichTextBox)typeof(fcSqlEditor).GetField("txtError", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(editor)).Text;
+            string messages = ((System.Windows.Forms.RichTextBox)ControlsTests.Field(editor, "txtError")).Text;
             Assert.Contains("hello", messages);
             Assert.Contains("no such table: missing", messages);
             Assert.Contains("Line: 3", messages);
@@ -215,12 +215,11 @@ namespace ZalvaTra.Tests
         public void DataPreviewOfAFailingQueryShowsNoResults()
         {
             fcSqlReportFilter filter = new fcSqlReportFilter { DataSource = server.ConnectionString("Broken") };
-            System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
-            var tabs = (DevExpress.XtraTab.XtraTabControl)typeof(fcSqlReportFilter).GetField("tabs", hidden).GetValue(filter);
-            tabs.SelectedTabPage = (DevExpress.XtraTab.XtraTabPage)typeof(fcSqlReportFilter).GetField("tabMine", hidden).GetValue(filter);
+            var tabs = (DevExpress.XtraTab.XtraTabControl)ControlsTests.Field(filter, "tabs");
+            tabs.SelectedTabPage = (DevExpress.XtraTab.XtraTabPage)ControlsTests.Field(filter, "tabMine");
             filter.ReportNode = new fcReportNode { SqlConnection = server.ConnectionString("Broken"), DataSpec = "Missing:Total" };
             filter.RefreshReportData();
-            Assert.Equal("   No results to show.", ((System.Windows.Forms.Control)typeof(fcSqlReportFilter).GetField("lblData", hidden).GetValue(filter)).Text);
+            Assert.Equal("   No results to show.", ((System.Windows.Forms.Control)ControlsTests.Field(filter, "lblData")).Text);
         }
 
         [Fact]
@@ -228,17 +227,16 @@ namespace ZalvaTra.Tests
         {
             Database("Recover").Execute("create table Orders(Id int primary key, Total int)");
             string cs = server.ConnectionString("Recover");
-            System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static;
             using (frmMain form = new frmMain(new string[0]))
             {
                 fcReportNode saved = new fcReportNode { SqlConnection = cs, DataSpec = "Orders:Total" };
                 saved.LoadAll();
-                typeof(frmMain).GetField("ri", hidden).SetValue(null, saved);
+                ControlsTests.Field(form, "ri", saved);
                 ControlsTests.Raise(form, "AutoSave");
-                typeof(frmMain).GetField("ri", hidden).SetValue(null, new fcReportNode { DataConnector = cs });
-                typeof(frmMain).GetField("activeConnection", hidden).SetValue(form, new System.Data.SqlClient.SqlConnection(cs));
+                ControlsTests.Field(form, "ri", new fcReportNode { DataConnector = cs });
+                ControlsTests.Field(form, "activeConnection", new System.Data.SqlClient.SqlConnection(cs));
                 ControlsTests.Raise(form, "AutoRecover");
-                fcSqlReportFilter filter = (fcSqlReportFilter)typeof(frmMain).GetField("dataFilter", hidden).GetValue(form);
+                fcSqlReportFilter filter = (fcSqlReportFilter)ControlsTests.Field(form, "dataFilter");
                 Assert.Equal(cs, filter.DataSource);
                 Assert.Equal(new[] { "Total" }, filter.ReportNode.Columns.Select(c => c.Name));
             }
@@ -249,17 +247,16 @@ namespace ZalvaTra.Tests
         {
             Database("Fresh").Execute("create table Orders(Id int primary key, Total int)");
             string cs = server.ConnectionString("Fresh");
-            System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static;
             using (frmMain form = new frmMain(new string[0]))
             {
                 fcReportNode old = new fcReportNode { SqlConnection = cs, DataConnector = cs, Text = "Old", DataSpec = "Orders:Total" };
                 old.ID = fcRowGuid.NewGuid();
                 old.LoadAll();
-                typeof(frmMain).GetField("ri", hidden).SetValue(null, old);
-                typeof(frmMain).GetField("activeConnection", hidden).SetValue(form, new System.Data.SqlClient.SqlConnection(cs));
-                old.CopyTo((fcSqlReportFilter)typeof(frmMain).GetField("dataFilter", hidden).GetValue(form));
+                ControlsTests.Field(form, "ri", old);
+                ControlsTests.Field(form, "activeConnection", new System.Data.SqlClient.SqlConnection(cs));
+                old.CopyTo((fcSqlReportFilter)ControlsTests.Field(form, "dataFilter"));
                 ControlsTests.Raise(form, "openBlankReport", null, null);
-                fcReportNode blank = (fcReportNode)typeof(frmMain).GetField("ri", hidden).GetValue(null);
+                fcReportNode blank = (fcReportNode)ControlsTests.Field(form, "ri");
                 Assert.Equal(Guid.Empty, blank.ID);
                 Assert.Equal("New Report", blank.Text);
             }
@@ -270,21 +267,20 @@ namespace ZalvaTra.Tests
         {
             Database("Design").Execute("create table Orders(Id int primary key, Total int)");
             string cs = server.ConnectionString("Design");
-            System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static;
             using (frmMain form = new frmMain(new string[0]))
             {
                 fcReportNode report = new fcReportNode { SqlConnection = cs, DataSpec = "Orders:Total,Id" };
                 report.LoadAll();
-                typeof(frmMain).GetField("ri", hidden).SetValue(null, report);
+                ControlsTests.Field(form, "ri", report);
                 ControlsTests.Raise(form, "SelectDesignTab");
-                System.Collections.Hashtable columns = (System.Collections.Hashtable)typeof(frmMain).GetField("columns", hidden).GetValue(form);
+                System.Collections.Hashtable columns = (System.Collections.Hashtable)ControlsTests.Field(form, "columns");
                 Assert.Equal(new object[] { 1, 2 }, new[] { columns["Total"], columns["Id"] });
-                var host = (System.ComponentModel.Design.IDesignerHost)typeof(fcCustomEndUserDesigner).GetField("host", hidden).GetValue(typeof(frmMain).GetField("designControl", hidden).GetValue(form));
+                var host = (System.ComponentModel.Design.IDesignerHost)ControlsTests.Field(ControlsTests.Field(form, "designControl"), "host");
                 var toolbox = (System.Drawing.Design.IToolboxService)host.GetService(typeof(System.Drawing.Design.IToolboxService));
                 Assert.Contains("Shaded Shape", toolbox.GetToolboxItems().Cast<System.Drawing.Design.ToolboxItem>().Select(t => t.DisplayName));
-                typeof(frmMain).GetField("currentTab", hidden).SetValue(form, typeof(frmMain).GetField("designTab", hidden).GetValue(form));
+                ControlsTests.Field(form, "currentTab", ControlsTests.Field(form, "designTab"));
                 ControlsTests.Raise(form, "designer_ComponentAdded", null, new System.ComponentModel.Design.ComponentEventArgs(new DevExpress.XtraReports.UI.XRSubreport()));
-                Assert.NotNull(((ctlOpenOrSave)typeof(frmMain).GetField("openSaveControl", hidden).GetValue(form)).ri);
+                Assert.NotNull(((ctlOpenOrSave)ControlsTests.Field(form, "openSaveControl")).ri);
             }
         }
 

@@ -20,7 +20,6 @@ namespace ZalvaTra.Tests
         [Fact]
         public void CodeContextBarKeepsTheChosenEventAcrossControls()
         {
-            System.Reflection.BindingFlags hidden = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static;
             using (frmMain form = new frmMain(new string[0]))
             {
                 DevExpress.XtraReports.UI.XtraReport report = new DevExpress.XtraReports.UI.XtraReport();
@@ -28,8 +27,8 @@ namespace ZalvaTra.Tests
                 report.Bands.Add(detail);
                 detail.Controls.Add(new DevExpress.XtraReports.UI.XRLabel { Name = "first" });
                 detail.Controls.Add(new DevExpress.XtraReports.UI.XRLabel { Name = "second" });
-                typeof(frmMain).GetField("ri", hidden).SetValue(null, new SelveVik.fcReportNode { Report = report });
-                ctlEditor editor = (ctlEditor)typeof(frmMain).GetField("sourceEditor", hidden).GetValue(form);
+                ControlsTests.Field(form, "ri", new SelveVik.fcReportNode { Report = report });
+                ctlEditor editor = (ctlEditor)ControlsTests.Field(form, "sourceEditor");
                 ControlsTests.Raise(form, "EnumerateReportObjects");
                 editor.EventBarObjectSelectedIndex = 3;
                 editor.EventBarEventSelectedIndex = editor.EventBarEventList.IndexOf(editor.EventBarEventList.Cast<object>().First(p => p.ToString() == "OnPrintOnPage"));
@@ -44,7 +43,7 @@ namespace ZalvaTra.Tests
         {
             using (ctlEditor editor = new ctlEditor())
             {
-                var syntax = (ActiproSoftware.SyntaxEditor.SyntaxEditor)typeof(ctlEditor).GetField("editor", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(editor);
+                var syntax = (ActiproSoftware.SyntaxEditor.SyntaxEditor)ControlsTests.Field(editor, "editor");
                 editor.Text = "int a;\r\nint b;";
                 syntax.SelectedView.Selection.SelectAll();
                 ControlsTests.Raise(editor, "ExecuteAppAction", AppAction.EditCommentSelection);
