@@ -322,11 +322,12 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
             if (Regex.IsMatch(lower, @"\bsys(objects|columns|users|foreignkeys|constraints|comments|indexes|indexkeys)\b"))
                 Execute(RefreshSystemTables);
             // A table-valued function called with its arguments is run, and its rows stand in its place.
-            foreach (string function in Objects().Where(n => n.StartsWith("__fn_")).Select(n => n.Substring(5)))
+            HashSet<string> objects = Objects();
+            foreach (string function in objects.Where(n => n.StartsWith("__fn_")).Select(n => n.Substring(5)))
                 while ((m = Regex.Match(statement, @"(?<![\w\]])(?:(?:\[[^\]]+\]|\w+)\.)?\[?" + function + @"\]?\s*\((?<args>" + Nested + @")\)", RegexOptions.IgnoreCase)).Success)
                 {
                     string replacement = "main.[__result_" + function + "]";
-                    if (Objects().Contains("__result_" + function))
+                    if (objects.Contains("__result_" + function))
                     {
                         Execute(string.Format("DELETE FROM main.[__result_{0}]", function));
                         SystemProcedure(function, Arguments(m.Groups["args"].Value, parameters), parameters, new TdsWriter());
