@@ -42,7 +42,7 @@ namespace DataControls
                 Str.AppendFormat(" ss:StyleID=\"{0}\"", Style.ID);
 			Str.Append(">");
 			if (Value != null)
-                Str.AppendFormat("<Data ss:Type=\"String\">{0}</Data>", Value);
+                Str.AppendFormat("<Data ss:Type=\"String\">{0}</Data>", System.Security.SecurityElement.Escape(Value));
 			Str.Append("</Cell>\r\n");
 			return Str.ToString();
 		}
@@ -86,14 +86,14 @@ namespace DataControls
 
 		public override string ToString()
 		{
-			string Str = "<NamedRange ss:Name=\"" + Name + "\" ss:RefersTo=\"=";
+			string Str = "<NamedRange ss:Name=\"" + System.Security.SecurityElement.Escape(Name) + "\" ss:RefersTo=\"=";
 			string st = "";
 			foreach (ExcelCell Cell in cells)
 			{
 				st += ',' + Cell.Name(true, true);
 			}
 			// Requires at least one cell; Substring(1) drops the leading comma.
-			Str += st.Substring(1);
+			Str += System.Security.SecurityElement.Escape(st.Substring(1));
 			Str += "\"";
 			if (Hidden) Str += " ss:Hidden=\"1\"";
 			Str += "/>";
@@ -271,7 +271,7 @@ namespace DataControls
 		public override string ToString()
 		{
             StringBuilder Str = new StringBuilder();
-            Str.Append("\t<Worksheet ss:Name=\"" + Name + "\">\r\n");
+            Str.Append("\t<Worksheet ss:Name=\"" + System.Security.SecurityElement.Escape(Name) + "\">\r\n");
 			if (names.Count > 0)
 			{
 				Str.Append("<Names>\r\n");
@@ -385,7 +385,7 @@ namespace DataControls
 		public override string ToString()
 		{
             StringBuilder Str = new StringBuilder();
-            Str.AppendFormat("\t\t<Style ss:ID=\"{0}\" ss:Name=\"{1}\">\r\n", ID, Name);
+            Str.AppendFormat("\t\t<Style ss:ID=\"{0}\" ss:Name=\"{1}\">\r\n", ID, System.Security.SecurityElement.Escape(Name));
 			// Black text, a white fill and default alignment are treated as defaults and not
 			// written.
 			if (Font != null || ForeColor != Color.Black)

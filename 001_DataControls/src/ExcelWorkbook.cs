@@ -76,8 +76,8 @@ namespace DataControls
 			
 			if (this.Author != null && this.Author.Length > 0)
 			{
-				sb.AppendFormat("\t\t<Author>{0}</Author>\r\n",this.Author);
-				sb.AppendFormat("\t\t<LastAuthor>{0}</LastAuthor>\r\n", this.Author);
+				sb.AppendFormat("\t\t<Author>{0}</Author>\r\n", System.Security.SecurityElement.Escape(this.Author));
+				sb.AppendFormat("\t\t<LastAuthor>{0}</LastAuthor>\r\n", System.Security.SecurityElement.Escape(this.Author));
 			}
 			// A DateTime left at its default of MinValue produces no Created element. The value is
 			// formatted with the current culture.
@@ -87,7 +87,7 @@ namespace DataControls
 			}
 			if (this.Company != null && this.Company.Length > 0)
 			{
-				sb.AppendFormat("\t\t<Company>{0}</Company>\r\n", this.Company);
+				sb.AppendFormat("\t\t<Company>{0}</Company>\r\n", System.Security.SecurityElement.Escape(this.Company));
 			}
 
 			// A Version of zero or less produces no Version element.

@@ -261,10 +261,9 @@ namespace DataControls
             if(color.IsNamedColor) {
                 info = color.Name;
             }
-            // ToArgb is a signed int, so "X" gives eight hex digits whenever alpha is 128 or more:
-            // FromArgb(128, 255, 0, 0) shows "80FF0000". Leading zeros are dropped, so fully
-            // transparent black shows "0".
-            info += "  Hex: 0x" + color.ToArgb().ToString("X");
+            // "X8" writes all eight digits: FromArgb(128, 255, 0, 0) shows "80FF0000" and fully
+            // transparent black shows "00000000".
+            info += "  Hex: 0x" + color.ToArgb().ToString("X8");
             // The mask drops alpha, and "x6" pads to six digits: opaque blue gives "#0000ff".
             info += "  Web: #" + (color.ToArgb() & 0xffffff).ToString("x6");
             lblInfo.Text = info;

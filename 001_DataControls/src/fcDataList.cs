@@ -144,8 +144,13 @@ namespace DataControls
 				DateTime dt2 = bval is DBNull ? DateTime.MinValue : (DateTime)bval;
 				return m * DateTime.Compare(dt1, dt2);
 			}
-			// All other types compare their formatted text, so numbers sort as strings, e.g. "10"
-			// before "9".
+			if(c.Source.DataType != typeof(string) && typeof(IComparable).IsAssignableFrom(c.Source.DataType))
+			{
+				// Numbers and other comparable values compare as values; empty ones sort first.
+				int an = aval is DBNull ? 0 : 1, bn = bval is DBNull ? 0 : 1;
+				return m * (an == 0 || bn == 0 ? an - bn : Comparer.Default.Compare(aval, bval));
+			}
+			// Text compares as formatted.
 			return m * String.Compare(a.SubItems[n].Text, b.SubItems[n].Text);
 		}
 		//------------------------------------

@@ -1497,8 +1497,8 @@ namespace DataControls
 
 		private string Nth(int n)
 		{
-			// The suffix depends on the last digit only, e.g. 22 gives "22nd".
-			switch( n % 10 )
+			// The suffix depends on the last digit, e.g. 22 gives "22nd", except in the teens ("11th").
+			switch( n % 100 / 10 == 1 ? 0 : n % 10 )
 			{
 			case 1:
 				return n.ToString() + "st";

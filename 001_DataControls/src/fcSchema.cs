@@ -548,7 +548,9 @@ namespace DataControls
 
 				foreach( Constraint c in constraints.Values )
 				{
-					s += "\r\n\t" + c.ToString();
+					// A foreign key is written whole by its own CreateStatement.
+					if( ! c.isForeignKey )
+						s += "\r\n\t" + c.ToString();
 				}
 
 				s += "\r\n)\r\n";

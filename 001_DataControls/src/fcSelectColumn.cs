@@ -301,7 +301,7 @@ namespace DataControls
 
         /// <summary>
         /// Normalises a value for range comparison: all numeric types become double, bool becomes
-        /// an int 1 or 0, and anything else becomes its ToString text.
+        /// a double 1 or 0, and anything else becomes its ToString text.
         /// </summary>
         public static object CastDoubleOrString(object value)
         {
@@ -311,10 +311,8 @@ namespace DataControls
                 || value is ulong || value is uint || value is ushort || value is byte
                 || value is float || value is double || value is decimal)
                 return Convert.ToDouble(value);
-            // This returns a boxed int, not a double, so a bool limit or value cannot be unboxed
-            // as double in ApplyFilter.
             if (value is bool)
-                return ((bool)value) ? 1 : 0;
+                return ((bool)value) ? 1.0 : 0.0;
             return value.ToString();
         }
     }

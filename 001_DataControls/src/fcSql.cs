@@ -1046,8 +1046,8 @@ order by	r.name, f.name, keyno, rkey
             System.Data.SqlClient.SqlDataReader reader = this.GetReader(sql);
             if (reader != null)
             {
-                // The reader is never closed, so the connection stays busy until the enumeration
-                // is finished and the reader is released.
+                // The reader is closed when the enumeration ends, which frees the connection.
+                using (reader)
                 for (; reader.Read(); )
                 {
                     string name = reader.GetString(0);

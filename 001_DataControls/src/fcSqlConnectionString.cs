@@ -120,8 +120,7 @@ namespace DataControls
         }
 
         /// <summary>
-        /// DefaultValue is applied by Reset and suppresses output when the value is equal. An int
-        /// property is also omitted when it is 0.
+        /// DefaultValue is applied by Reset and suppresses output when the value is equal.
         /// </summary>
         [SqlConnectionPropertyAlias("timeout")]
         [SqlConnectionPropertyAlias("connection timeout")]
@@ -684,8 +683,7 @@ namespace DataControls
                         if (t == typeof(int))
                         {
                             var ix = (int)val;
-                            // An int of 0 is always omitted, even when the default is not 0.
-                            if (ix != 0 && ix != (int)dflt)
+                            if (ix != (int)dflt)
                                 sb.AppendFormat("{0}={1};", k, ix);
                         }
                         else if (t == typeof(bool))
@@ -1038,7 +1036,7 @@ namespace DataControls
         {
             foreach (var parameter in param)
             {
-                var ix = parameter.LastIndexOf('=');
+                var ix = parameter.IndexOf('=');
                 if (ix >= 0)
                 {
                     this[parameter.Substring(0, ix)] = parameter.Substring(ix + 1);

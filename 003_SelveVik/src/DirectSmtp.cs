@@ -62,10 +62,9 @@ namespace SelveVik
             set {
                 // The body counts as HTML when the first '<' is followed by a '>' 2 to 79
                 // characters later. So "<b>" (gap 2) counts as HTML and "<>" (gap 1) does not.
-                // With no '<', p1 is -1 and the '>' search starts at index 0.
                 int p1 = value.IndexOf('<');
                 int p2 = value.IndexOf('>', p1+1);
-                if( p2-p1 > 1 && p2-p1 < 80) {
+                if( p1 >= 0 && p2-p1 > 1 && p2-p1 < 80) {
                     msg.IsBodyHtml = true;
                 } else {
                     msg.IsBodyHtml = false;

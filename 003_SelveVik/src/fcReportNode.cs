@@ -1520,20 +1520,21 @@ namespace SelveVik
 				while (xr.MoveToNextAttribute());
 				xr.MoveToElement();
 			}
-			if (xr.Value != null && xr.Value.Length > 0)
-			{
-				DataColumn valueColumn = table.Columns["_value"];
-				if (valueColumn == null)
-				{
-					valueColumn = table.Columns.Add("_value");
-				}
-				row[valueColumn] = xr.Value;
-			}
 			while (xr.Read())
 			{
 				if (xr.NodeType == XmlNodeType.Element)
 				{
 					processElement(xr.ReadSubtree(), row, context, dataSet);
+				}
+				// The element's own text comes as a text node among its children.
+				else if (xr.NodeType == XmlNodeType.Text && xr.Value.Length > 0)
+				{
+					DataColumn valueColumn = table.Columns["_value"];
+					if (valueColumn == null)
+					{
+						valueColumn = table.Columns.Add("_value");
+					}
+					row[valueColumn] = xr.Value;
 				}
 			}
 		}

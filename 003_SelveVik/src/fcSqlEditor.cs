@@ -1125,10 +1125,10 @@ Return
 				type = ((string) d[2]).Trim().ToUpper();
 
 				// Objects whose names start with "sys" or "dt_", and the one named exactly
-				// "dtproperies", are skipped.
+				// "dtproperties", are skipped.
 				if (name.StartsWith("sys")
 					|| name.StartsWith("dt_")
-					|| name == "dtproperies") 
+					|| name == "dtproperties") 
 					continue;
 
 				n =					new SqlTreeNode(name, parent);

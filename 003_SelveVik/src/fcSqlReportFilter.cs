@@ -1495,11 +1495,9 @@ namespace SelveVik
 			{
 				foreach (aTreeNode node in snode.Nodes)
 				{
-					object col= node.SourceColumn.ExtendedProperties[ "xtype" ];
-					int xtype= col is byte ? (byte)col : 0;
-					// Columns with xtype 36 (uniqueidentifier) or 167 are skipped when a whole
-					// table is ticked. A missing or non-byte xtype counts as 0 and is included.
-					if (node != null && xtype != 36 && xtype != 167 )
+					System.Type t= node.SourceColumn.DataType;
+					// Guid and binary columns are skipped when a whole table is ticked.
+					if (node != null && t != typeof( System.Guid ) && t != typeof(Byte[]) )
 					{
 						node.Checked= check;
 						if( check ) CheckFieldNode( node );

@@ -888,9 +888,7 @@ namespace SelveVik
                 case "xrcheckbox":
                     {
                         XRCheckBox check = control as XRCheckBox;
-                        // This lacks a trailing ';', so the border declarations appended later
-                        // join onto the same CSS value.
-                        style += "display: inline-block";
+                        style += "display: inline-block;";
                         //Create the input element
                         elem = new fcXmlElement("div");
                         fcXmlElement inputAttr = new fcXmlElement("xsl:element", elem);
@@ -1241,8 +1239,8 @@ namespace SelveVik
         {
 
             // xsl:sort must come before any other child of xsl:for-each, so each sort is inserted
-            // at the front. The most recently added sort therefore becomes the primary key.
-            fcXmlElement sortElem = forEach.InsertElementAtStart(new fcXmlElement("xsl:sort"));
+            // after the sorts already there, which keeps the first one added as the primary key.
+            fcXmlElement sortElem = forEach.InsertElementAtIndex(new fcXmlElement("xsl:sort"), forEach.Children.FindAll(c => c.Name == "xsl:sort").Count);
             sortElem.AddAttribute("select", xPathSortField);
             sortElem.AddAttribute("order", order);
             sortElem.AddAttribute("data-type", dataType);
@@ -1431,13 +1429,12 @@ namespace SelveVik
         /// Makes an XPath relative to the current context: an equal path gives ".", and a path
         /// under the context loses the prefix and its separator. For example, xpath "Orders/Total"
         /// with context "Orders" gives "./Total". A path outside the context is returned unchanged.
-        /// The test is a plain string prefix check, not a check on whole segments.
         /// </summary>
         private static string getRelativeXPath(string xpath, string context)
         {
             if (xpath == context)
                 return ".";
-            if (xpath.StartsWith(context))
+            if (xpath.StartsWith(context + "/"))
             {
                 return "./" + xpath.Substring(context.Length + 1);
             }
@@ -1480,11 +1477,6 @@ namespace SelveVik
         }
 
         /// <summary>
-        /// Returns the leading path segments that x1 and x2 share, joined by '/'. For example,
-        /// "Orders/Lines/Qty" and "Orders/Lines/Item" give "Orders/Lines". No shared first segment
-        /// gives "". The loop walks x1's segments and reads the same index in x2.
-        /// </summary>
-        /// <summary>
         /// The nodes of path whose value no earlier node of path has, in XPath 1.0, which has no
         /// distinct-values.
         /// </summary>
@@ -1502,6 +1494,11 @@ namespace SelveVik
             return path.StartsWith("/") ? path : "current()/" + path;
         }
 
+        /// <summary>
+        /// Returns the leading path segments that x1 and x2 share, joined by '/'. For example,
+        /// "Orders/Lines/Qty" and "Orders/Lines/Item" give "Orders/Lines". No shared first segment
+        /// gives "". The loop walks x1's segments and reads the same index in x2.
+        /// </summary>
         private static string getSharedXPath(string x1, string x2)
         {
             string[] x1arr = x1.Split('/');
@@ -1544,12 +1541,12 @@ namespace SelveVik
         }
 
         /// <summary>
-        /// This requires a DataMember with at least one '.'; otherwise index -1 throws.
+        /// A DataMember without '.' names no table, which gives null.
         /// </summary>
         private static string getTableNameFromDataMember(string dataMember)
         {
             string[] dataMembers = dataMember.Split('.');
-            string tableName = dataMembers[dataMembers.Length - 2];
+            string tableName = dataMembers.Length < 2 ? null : dataMembers[dataMembers.Length - 2];
             return tableName;
         }
 
@@ -2054,8 +2051,8 @@ function pieChart(
         {
             // Draws one or two filled line series as SVG. Both series are merged only to find the
             // shared y range, using the same interval rule as the bar chart, and each series is
-            // then drawn separately. The x step is width / (longest series length - 1), so a
-            // series with a single point divides by zero.
+            // then drawn separately. The x step is width / (longest series length - 1), at least
+            // one, so a series with a single point still draws.
             return @"
 <![CDATA[
 function lineChart(color1, values1, color2, values2) {
@@ -2227,7 +2224,7 @@ function lineChart(color1, values1, color2, values2) {
     }
     
     function getPathForValues(values, color){
-        var width = this.width / (this.dataPointsCount - 1)
+        var width = this.width / Math.max(this.dataPointsCount - 1, 1)
         
         
         var height = this.scale * values[0]

@@ -2866,10 +2866,10 @@ namespace ZalvaTra
             // riSaved stays at DateTime.MinValue until the first report is set up in
             // OnValidConnection, which keeps auto-save off until then.
             if ( ri != null && riSaved != DateTime.MinValue ) {
-                // Once more than 30 seconds have passed since riSaved, every 5-second tick
-                // auto-saves again, because riSaved is not advanced here.
+                // Auto-saves once more than 30 seconds have passed since riSaved.
                 if ( DateTime.Now.Subtract(riSaved).TotalSeconds > 30.0 ) {
                     AutoSave();
+                    riSaved = DateTime.Now;
                 }
             }
             barErrorLogButton.Visibility = fcTracing.HasErrors ? DevExpress.XtraBars.BarItemVisibility.Always : DevExpress.XtraBars.BarItemVisibility.Never;

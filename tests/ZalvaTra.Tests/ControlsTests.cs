@@ -199,8 +199,8 @@ namespace ZalvaTra.Tests
             var day = new DateTime(2026, 3, 2);
             var build = new fcGanttTask(gantt) { name = "Build", plannedStart = day, plannedEnd = day.AddDays(5) };
             var test = new fcGanttTask(gantt) { name = "Test", plannedStart = day.AddDays(6), plannedEnd = day.AddDays(12) };
-            gantt.tasks.Add(build);
-            gantt.tasks.Add(test);
+            // A task made with its chart is listed by it once.
+            Assert.Equal(2, gantt.tasks.Count);
             test.DependsOn(build, fcDependencyType.StartsAfterBaseEnds);
 
             // Moving the base task's end moves the dependent task's start by as much.
@@ -217,6 +217,8 @@ namespace ZalvaTra.Tests
             gantt.ComputeLayout();
             Paint(gantt);
             Assert.True(RowOf(gantt, test) > RowOf(gantt, build));
+            Assert.Equal("11th", Raise(gantt, "Nth", 11));
+            Assert.Equal("22nd", Raise(gantt, "Nth", 22));
         }
 
         private static int RowOf(fcGantt gantt, fcGanttTask task)
@@ -258,6 +260,8 @@ namespace ZalvaTra.Tests
                 Find<NumericUpDown>(green, "updown").Value = 100;
                 Assert.Equal(Color.FromArgb(128, 255, 100, 0), chooser.Color);
                 Assert.Contains("Web: #ff6400", Find<Label>(chooser, "lblInfo").Text);
+                chooser.Color = Color.FromArgb(0, 0, 0, 0);
+                Assert.Contains("Hex: 0x00000000", Find<Label>(chooser, "lblInfo").Text);
             }
         }
 
@@ -308,9 +312,10 @@ namespace ZalvaTra.Tests
             var table = new DataTable();
             table.Columns.Add("Name", typeof(string));
             table.Columns.Add("Due", typeof(DateTime));
-            table.Rows.Add("b", new DateTime(2026, 1, 3));
-            table.Rows.Add("a", new DateTime(2026, 1, 1));
-            table.Rows.Add("c", DBNull.Value);
+            table.Columns.Add("Cost", typeof(double));
+            table.Rows.Add("b", new DateTime(2026, 1, 3), 100);
+            table.Rows.Add("a", new DateTime(2026, 1, 1), 12.5);
+            table.Rows.Add("c", DBNull.Value, 7);
             var list = Show(new fcDataList());
             list.DataTable = table;
             Assert.Equal("abc", list.Items[0].Text + list.Items[1].Text + list.Items[2].Text);
@@ -319,6 +324,9 @@ namespace ZalvaTra.Tests
             Raise(list, "OnColumnClick", new ColumnClickEventArgs(0));
             Assert.Equal("cba", list.Items[0].Text + list.Items[1].Text + list.Items[2].Text);
             Raise(list, "OnColumnClick", new ColumnClickEventArgs(1));
+            Assert.Equal("cab", list.Items[0].Text + list.Items[1].Text + list.Items[2].Text);
+            // Numbers sort as numbers, not as their text.
+            Raise(list, "OnColumnClick", new ColumnClickEventArgs(2));
             Assert.Equal("cab", list.Items[0].Text + list.Items[1].Text + list.Items[2].Text);
         }
 

@@ -23,15 +23,17 @@ namespace ZalvaTra.Tests
             Assert.Equal("Sales", cs.Database);
             Assert.Equal("a;b\"c", cs.Password);
 
-            cs.ProcessParameters(new[] { "Database=Stock", "Server=127.0.0.1,1435", "ignored" });
+            cs.ProcessParameters(new[] { "Database=Stock", "Server=127.0.0.1,1435", "ignored", "Password=a;b\"c=d", "Connect Timeout=0" });
             Assert.Equal("Stock", cs.Database);
             Assert.Equal(1435, cs.Port);
+            Assert.Equal("a;b\"c=d", cs.Password);
 
             var copy = new fcSqlConnectionString(cs.ConnectionString);
             Assert.Equal("127.0.0.1", copy.Server);
             Assert.Equal("Stock", copy.Database);
             Assert.Equal("rep", copy.UserName);
-            Assert.Equal("a;b\"c", copy.Password);
+            Assert.Equal("a;b\"c=d", copy.Password);
+            Assert.Equal(0, copy.ConnectTimeoutSeconds);
         }
 
         [Fact]
@@ -88,9 +90,9 @@ namespace ZalvaTra.Tests
         [Fact]
         public void ExcelWorkbookWritesSpreadsheetXml()
         {
-            var book = new ExcelWorkbook { Author = "rep" };
+            var book = new ExcelWorkbook { Author = "R&D" };
             var sheet = book.Sheets.Add();
-            sheet.Cells(2, 3).Value = "C2";
+            sheet.Cells(2, 3).Value = "Fish & Chips <b>";
             sheet["AB7"].Value = "AB7";
             var style = new ExcelStyle();
             style.Alignment.Horizontal = ExcelHorizontalAlignment.Right;
@@ -103,6 +105,7 @@ namespace ZalvaTra.Tests
             var ns = new System.Xml.XmlNamespaceManager(doc.NameTable);
             ns.AddNamespace("ss", "urn:schemas-microsoft-com:office:spreadsheet");
             Assert.Equal("Sheet1", doc.SelectSingleNode("//ss:Worksheet/@ss:Name", ns).Value);
+            Assert.Equal("Fish & Chips <b>", doc.SelectSingleNode("//ss:Row[@ss:Index='2']/ss:Cell/ss:Data", ns).InnerText);
             Assert.Equal("28", doc.SelectSingleNode("//ss:Table/@ss:ExpandedColumnCount", ns).Value);
             Assert.Equal("AB7", doc.SelectSingleNode("//ss:Row[@ss:Index='7']/ss:Cell[@ss:Index='28']/ss:Data", ns).InnerText);
             Assert.Equal("Right", doc.SelectSingleNode("//ss:Style[@ss:ID='" + style.ID + "']/ss:Alignment/@ss:Horizontal", ns).Value);
@@ -113,6 +116,15 @@ namespace ZalvaTra.Tests
             Assert.Equal("AA1", sheet.Cells(1, 27).Name(false, false));
             Assert.Equal("Sheet1!R7C28", sheet["AB7"].Name(true, true));
             Assert.Equal("AB7", sheet["AB7"].Name(false, false));
+        }
+
+        [Fact]
+        public void SelectColumnLimitsTakeBools()
+        {
+            var column = new System.Data.DataTable().Columns.Add("Active", typeof(bool));
+            var select = new fcSelectColumn(null, column, "Active", null, null, true, null);
+            Assert.True(select.ApplyFilter(true));
+            Assert.False(select.ApplyFilter(false));
         }
 
         [Fact]

@@ -117,7 +117,7 @@ namespace ZalvaTra.Tests
         {
             DataTable rows = new DataTable();
             rows.Columns.Add("xml", typeof(string));
-            rows.Rows.Add("<cBusinessAppraisal><Unit name=\"A\" area=\"12.5\" built=\"2001-02-03\"/><Unit name=\"B\" area=\"n/a\" built=\"2002-03-04\"/></cBusinessAppraisal>");
+            rows.Rows.Add("<cBusinessAppraisal><Unit name=\"A\" area=\"12.5\" built=\"2001-02-03\"/><Unit name=\"B\" area=\"n/a\" built=\"2002-03-04\"/><Note>first text</Note></cBusinessAppraisal>");
             DataTable table = (DataTable)CallPrivate(new fcReportNode(), "ProcessDataTable", rows);
 
             DataTable units = table.DataSet.Tables["Unit/cBusinessAppraisal"];
@@ -128,6 +128,8 @@ namespace ZalvaTra.Tests
             Assert.Equal(typeof(string), units.Columns["@area"].DataType);
             Assert.Equal("n/a", units.Rows[1]["@area"]);
             Assert.Equal("12.5", units.Rows[0]["@area"]);
+            // An element's own text is its _value.
+            Assert.Equal("first text", table.DataSet.Tables["Note/cBusinessAppraisal"].Rows[0]["_value"]);
         }
 
         [Fact]
@@ -163,6 +165,9 @@ namespace ZalvaTra.Tests
             node.LoadAll();
             XtraReport report = (XtraReport)node.Report;
             report.DataMember = "Appraisal.Unit/cBusinessAppraisal";
+            DataSet data = new DataSet();
+            data.Tables.Add("Unit/cBusinessAppraisal").Columns.AddRange(new[] { new DataColumn("name"), new DataColumn("code") });
+            report.DataSource = data;
             DetailBand detail = new DetailBand { Name = "detail" };
             report.Bands.Add(detail);
             XRLabel label = new XRLabel { Name = "name", Left = 200 };
@@ -171,6 +176,9 @@ namespace ZalvaTra.Tests
             XRLabel first = new XRLabel { Name = "code", Left = 10, Top = 20 };
             first.DataBindings.Add("Text", null, "Appraisal.Unit/cBusinessAppraisal.code");
             detail.Controls.Add(first);
+            // The first sort added is the primary one.
+            detail.SortFields.Add(new GroupField("Appraisal.Unit/cBusinessAppraisal.name"));
+            detail.SortFields.Add(new GroupField("Appraisal.Unit/cBusinessAppraisal.code"));
             GroupHeaderBand header = new GroupHeaderBand { Name = "header" };
             header.GroupFields.Add(new GroupField("Appraisal.Unit/cBusinessAppraisal.kind"));
             report.Bands.Add(header);
@@ -186,6 +194,10 @@ namespace ZalvaTra.Tests
             distinct.Summary.Running = SummaryRunning.Group;
             distinct.Summary.Func = SummaryFunc.DCount;
             footer.Controls.Add(distinct);
+            // A label bound to a plain column names no table.
+            XRLabel plain = new XRLabel { Name = "plain", Top = 40 };
+            plain.DataBindings.Add("Text", null, "code");
+            footer.Controls.Add(plain);
 
             string xml = "<cBusinessAppraisal><Unit><kind>A</kind><code>K1</code><name>North</name><area>5</area></Unit><Unit><kind>A</kind><code>K2</code><name>South</name><area>9</area></Unit><Unit><kind>A</kind><code>K3</code><name>East</name><area>5</area></Unit></cBusinessAppraisal>";
             MemoryStream htmlXslt = new MemoryStream(), excelXslt = new MemoryStream();
@@ -196,6 +208,11 @@ namespace ZalvaTra.Tests
             Assert.Contains("South", html);
             Assert.Contains(">9<", html);
             Assert.Contains(">2<", html);
+            Assert.True(html.IndexOf("East") < html.IndexOf("North"));
+            // A path is relative only below whole segments of its context.
+            MethodInfo relative = typeof(fcReportNode).Assembly.GetType("SelveVik.XtraReportXsltBuilder").GetMethod("getRelativeXPath", BindingFlags.NonPublic | BindingFlags.Static);
+            Assert.Equal("OrderLines/Qty", relative.Invoke(null, new object[] { "OrderLines/Qty", "Order" }));
+            Assert.Equal("./Qty", relative.Invoke(null, new object[] { "Order/Qty", "Order" }));
 
             string excel = Transform(Encoding.UTF8.GetString(excelXslt.ToArray()), xml);
             Assert.Contains("South", excel);
@@ -265,6 +282,8 @@ namespace ZalvaTra.Tests
             DirectSmtp smtp = new DirectSmtp();
             smtp.From = "a@example.com";
             smtp.To = "b@example.com";
+            smtp.Body = "a > b";
+            Assert.False(smtp.msg.IsBodyHtml);
             smtp.Body = "Hello";
             string plain = (string)CallPrivate(smtp, "SetupEmailAttachments");
             Assert.Equal("SGVsbG8=", plain);

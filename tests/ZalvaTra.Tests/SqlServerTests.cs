@@ -146,7 +146,9 @@ namespace ZalvaTra.Tests
                 Assert.Contains("Create Table [Customers]", script);
                 Assert.Contains("Name nvarchar(40)", script);
                 Assert.Contains("Constraint PK_Customers  Primary key clustered", script);
-                Assert.Contains("Constraint FK_Orders_Customers", schema.tables["Orders"].ToString());
+                // A foreign key stands whole in its own statement, not bare in the table body.
+                Assert.DoesNotContain("FK_Orders_Customers", schema.tables["Orders"].ToString());
+                Assert.Contains("Constraint FK_Orders_Customers\r\n\t\tForeign key (CustomerId)\r\n\t\tReferences Customers (Id)", schema.tables["Orders"].constraints["FK_Orders_Customers"].CreateStatement);
             }
         }
 
@@ -155,6 +157,7 @@ namespace ZalvaTra.Tests
         {
             fcSqlEditor editor = new fcSqlEditor { Database = Database("Editor") };
             editor.Database.Execute("create table Orders(Id int)");
+            editor.Database.Execute("create table dtproperties(Id int)");
             var txtSQL = (ActiproSoftware.SyntaxEditor.SyntaxEditor)ControlsTests.Field(editor, "txtSQL");
             txtSQL.Text = "print 'hello'\r\nselect 1 as one\r\nselect * from missing";
             txtSQL.SelectedView.Selection.StartOffset = 0;
@@ -169,6 +172,11 @@ namespace ZalvaTra.Tests
             txtSQL.SelectedView.Selection.StartOffset = txtSQL.Text.Length;
             ControlsTests.Raise(editor, "txtSQL_Trigger", txtSQL, new ActiproSoftware.SyntaxEditor.TriggerEventArgs(new ActiproSoftware.SyntaxEditor.Trigger("MemberListTrigger", ".")));
             Assert.Contains("Orders", txtSQL.IntelliPrompt.MemberList.Cast<ActiproSoftware.SyntaxEditor.IntelliPromptMemberListItem>().Select(i => i.Text));
+
+            // The object tree lists the tables, but not the system's dtproperties.
+            var tables = (fcSqlEditor.SqlTreeNode)ControlsTests.Field(editor, "nTables");
+            ControlsTests.Raise(editor, "PopulateTree", editor.Database, tables);
+            Assert.Equal(new[] { "Orders" }, tables.Nodes.Cast<fcSqlEditor.SqlTreeNode>().Select(n => n.Text));
         }
 
         [Fact]
@@ -220,6 +228,20 @@ namespace ZalvaTra.Tests
             filter.ReportNode = new fcReportNode { SqlConnection = server.ConnectionString("Broken"), DataSpec = "Missing:Total" };
             filter.RefreshReportData();
             Assert.Equal("   No results to show.", ((System.Windows.Forms.Control)ControlsTests.Field(filter, "lblData")).Text);
+        }
+
+        [Fact]
+        public void TickingATableAddsItsColumnsButNotItsGuids()
+        {
+            Database("Ticks").Execute("create table People(Id int primary key, Name varchar(20), Code uniqueidentifier)");
+            string cs = server.ConnectionString("Ticks");
+            fcSqlReportFilter filter = new fcSqlReportFilter { DataSource = cs };
+            filter.ReportNode = new fcReportNode { SqlConnection = cs, DataSpec = "People:Id" };
+            var fields = (DevExpress.XtraTreeList.TreeList)ControlsTests.Field(filter, "tvFields");
+            fields.FocusedNode = fields.Nodes[0];
+            ControlsTests.Raise(filter, "checkOrUncheckFields", true);
+            Assert.Contains("Name", filter.ReportNode.Columns.Select(c => c.Name));
+            Assert.DoesNotContain("Code", filter.ReportNode.Columns.Select(c => c.Name));
         }
 
         [Fact]
