@@ -2540,7 +2540,7 @@ namespace ZalvaTra
         #region event handlers
         /// <summary>
         /// Substitutes tokens in the header and footer band controls only; detail bands are left
-        /// alone.
+        /// alone. The designed texts come back once the document is built.
         /// </summary>
         private void rep_BeforePrint(object sender, System.Drawing.Printing.PrintEventArgs e)
         {
@@ -2551,7 +2551,11 @@ namespace ZalvaTra
                 {
                     foreach (XRControl child in b.Controls)
                     {
-                        child.Text = ReplaceDynamicText(child.Text);
+                        string designed = child.Text;
+                        child.Text = ReplaceDynamicText(designed);
+                        EventHandler restore = null;
+                        restore = delegate { child.Text = designed; rep.AfterPrint -= restore; };
+                        rep.AfterPrint += restore;
                     }
                 }
             }
@@ -2616,7 +2620,6 @@ namespace ZalvaTra
             // AutoSave still leaves the marker for the next start.
             AutoSave();
             ShouldRecover = false;
-            Application.Exit();
         }
 
         private DevExpress.XtraBars.BarButtonItem newReportBtn;

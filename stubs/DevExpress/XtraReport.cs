@@ -552,9 +552,13 @@ namespace DevExpress.XtraReports.UI
 
         public void Build()
         {
+            // Bound values and summaries print through the controls' texts; the designed texts
+            // come back once the pages are built.
+            Dictionary<XRControl, string> designed = report.AllControls().ToDictionary(c => c, c => c.Text);
             NewPage();
             PrintReport(report, true);
             FinishPage();
+            foreach (var pair in designed) pair.Key.Text = pair.Value;
             int total = ps.Pages.Count;
             foreach (var pair in pageInfos)
             {

@@ -39,6 +39,57 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
+        public void AReportSavedAfterItsPreviewKeepsItsPlaceholders()
+        {
+            using (frmMain form = new frmMain(new string[0]))
+            {
+                System.Data.DataTable rows = new System.Data.DataTable();
+                rows.Columns.Add("Name");
+                rows.Rows.Add("Ann");
+                DevExpress.XtraReports.UI.XtraReport report = frmMain.CreateNewReport(rows);
+                DevExpress.XtraReports.UI.XRLabel name = new DevExpress.XtraReports.UI.XRLabel { Name = "name" };
+                name.DataBindings.Add("Text", null, "Name");
+                report.Bands[DevExpress.XtraReports.UI.BandKind.Detail].Controls.Add(name);
+                SelveVik.fcReportNode ri = new SelveVik.fcReportNode { Text = "r1", Report = report, ReportDataSource = rows };
+                ControlsTests.Field(form, "ri", ri);
+                ControlsTests.Raise(form, "HookupReportEvents", ri);
+                ControlsTests.Raise(form, "SelectPreviewTab");
+                var pages = ((DevExpress.XtraReports.UI.XtraReport)ri.Report).PrintingSystem.Pages;
+                Assert.Contains(pages[0].Bricks, b => b.Text == "r1");
+                Assert.Contains(pages[0].Bricks, b => b.Text == "Ann");
+                System.IO.MemoryStream saved = new System.IO.MemoryStream();
+                ri.SaveReportLayout(saved);
+                string layout = System.Text.Encoding.UTF8.GetString(saved.ToArray());
+                Assert.Contains("{Report name}", layout);
+                Assert.Contains("SelveVik.fcDefaultReport", layout);
+                Assert.DoesNotContain("Ann", layout);
+            }
+        }
+
+        [Fact]
+        public void ClosingTheMainWindowAsksOnce()
+        {
+            int asked = 0;
+            using (System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 100 })
+            using (frmMain form = new frmMain(new string[0]))
+            {
+                answer.Tick += delegate
+                {
+                    foreach (System.Windows.Forms.Form box in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToArray())
+                    {
+                        asked++;
+                        box.DialogResult = System.Windows.Forms.DialogResult.Yes;
+                    }
+                };
+                answer.Start();
+                form.Show();
+                form.Close();
+                Assert.Equal(1, asked);
+                Assert.True(form.IsDisposed);
+            }
+        }
+
+        [Fact]
         public void EditorCommentsAndUncommentsWithSlashes()
         {
             using (ctlEditor editor = new ctlEditor())
