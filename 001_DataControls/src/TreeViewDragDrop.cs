@@ -121,7 +121,7 @@ namespace DataControls
 				DragOver(this, over);
 			Highlight(over.Allow ? target : null);
 			if (over.Allow)
-				e.Effect = (e.KeyState & 8) != 0 ? DragDropEffects.Copy : DragMode;
+				e.Effect = (e.KeyState & 8) != 0 || (ModifierKeys & Keys.Control) != 0 ? DragDropEffects.Copy : DragMode;
 		}
 
 		protected override void OnGiveFeedback(GiveFeedbackEventArgs e)

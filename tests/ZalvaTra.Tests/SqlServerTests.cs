@@ -133,6 +133,50 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
+        public void ReportTreeCopiesMovesBetweenDatabasesAndOffersReportItemsOnReportsOnly()
+        {
+            Database("CopySequel");
+            Database("OtherSequel");
+            string cs = server.ConnectionString("CopySequel"), other = server.ConnectionString("OtherSequel");
+            Controls.ctlReportTree tree = new Controls.ctlReportTree(new fcSql(cs));
+            var folders = (System.Windows.Forms.TreeView)ControlsTests.Field(tree, "tvFolders");
+            var database = new Controls.ctlReportTree.DatabaseNode("CopySequel");
+            var otherDatabase = new Controls.ctlReportTree.DatabaseNode("OtherSequel");
+            folders.Nodes.Add(database);
+            folders.Nodes.Add(otherDatabase);
+            fcReportNode alpha = new BusinessRules.ReportItem { SqlConnection = cs, DataConnector = new fcSql(cs) }, beta = new BusinessRules.ReportItem { SqlConnection = cs, DataConnector = new fcSql(cs) };
+            alpha.LoadAll();
+            alpha.Text = "Alpha";
+            beta.LoadAll();
+            beta.Text = "Beta";
+            database.Nodes.Add(alpha);
+            database.Nodes.Add(beta);
+            ControlsTests.Raise(tree, "SaveReportNode", alpha, true);
+            ControlsTests.Raise(tree, "SaveReportNode", beta, true);
+
+            // A copy is a second row with a new ID.
+            var copy = (fcReportNode)beta.Clone();
+            alpha.Nodes.Add(copy);
+            ControlsTests.Raise(tree, "tvFolders_DragComplete", folders, new DragCompleteEventArgs { SourceNode = beta, DragNode = copy, TargetNode = alpha, Copying = true });
+            var ids = fcReportNode.EnumerateReports(new fcSql(cs), typeof(fcReportNode)).Cast<fcReportNode>().SelectMany(n => new[] { n }.Concat(n.Nodes.Cast<fcReportNode>())).Where(n => n.Text == "Beta").Select(n => n.ID).ToArray();
+            Assert.Equal(2, ids.Distinct().Count());
+
+            // A move to another database leaves the report there only.
+            ControlsTests.Raise(tree, "tvFolders_DragStart", folders, new DragItemEventArgs { Node = beta });
+            beta.Remove();
+            otherDatabase.Nodes.Add(beta);
+            ControlsTests.Raise(tree, "tvFolders_DragComplete", folders, new DragCompleteEventArgs { SourceNode = beta, DragNode = beta, TargetNode = otherDatabase });
+            Assert.Equal("Beta", Assert.Single(fcReportNode.EnumerateReports(new fcSql(other), typeof(fcReportNode)).Cast<fcReportNode>()).Text);
+            Assert.Equal(new[] { "Alpha" }, fcReportNode.EnumerateReports(new fcSql(cs), typeof(fcReportNode)).Cast<fcReportNode>().Select(n => n.Text));
+
+            // A database node offers neither rename nor delete.
+            folders.SelectedNode = database;
+            ControlsTests.Raise(tree, "contextMenu1_Popup", null, EventArgs.Empty);
+            Assert.False(((System.Windows.Forms.MenuItem)ControlsTests.Field(tree, "mnuRename")).Enabled);
+            Assert.False(((System.Windows.Forms.MenuItem)ControlsTests.Field(tree, "mnuDelete")).Enabled);
+        }
+
+        [Fact]
         public void SchemaScriptsATableWithItsKeys()
         {
             fcSql db = Database("Script");

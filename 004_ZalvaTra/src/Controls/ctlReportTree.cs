@@ -129,8 +129,8 @@ namespace ZalvaTra.Controls
             this.mnuCreateFolder.Enabled = true;
             // Report creation is offered on any report and on database nodes whose Tag is null.
             this.mnuCreateReport.Enabled = ((sel is fcReportNode) || ((sel is DatabaseNode) && (sel.Tag == null)));
-            this.mnuRename.Enabled = (sel is fcReportNode);
-            this.mnuDelete.Enabled = (sel is fcReportNode);
+            this.mnuRename.Enabled = (SelectedReport != null);
+            this.mnuDelete.Enabled = (SelectedReport != null);
             if (sel is fcReportNode)
             {
                 this.mnuDelete.Text = "&Delete report...";
@@ -562,9 +562,29 @@ namespace ZalvaTra.Controls
 
         private bool MoveNode(fcReportNode source, DatabaseNode destParent)
         {
+            // The report and those under it are read from their database before any is saved.
+            fcSql from = new fcSql(MakeConnectionString(dragDatabase));
+            db.Database = from.Database;
+            source.LoadAll();
+            ForEachReport(source.Nodes, node => node.LoadAll());
             if (source.Parent != destParent) { source.Remove(); destParent.Nodes.Add(source); }
-            SaveReportNode(source, true);      // update original database
+            SaveReportNode(source, true);      // update the new database
+            // Moved from another database, the report and the reports under it leave that one.
+            if (!string.Equals(from.Database, destParent.DatabaseName, StringComparison.OrdinalIgnoreCase))
+            {
+                ForEachReport(source.Nodes, node => SaveReportNode(node, true));
+                source.DeleteReport(from);
+            }
             return true;
+        }
+
+        private static void ForEachReport(TreeNodeCollection nodes, Action<fcReportNode> action)
+        {
+            foreach (fcReportNode node in nodes)
+            {
+                action(node);
+                ForEachReport(node.Nodes, action);
+            }
         }
 
         private bool CopyNode(fcReportNode source, fcReportNode dest)
@@ -574,6 +594,7 @@ namespace ZalvaTra.Controls
             source.LoadAll();
             dest.ReportLayout = source.ReportLayout;
             dest.CopyFrom(source);
+            dest.Text = source.Text;
             SaveReportNode(dest, true);
             return true;
         }
@@ -896,7 +917,12 @@ namespace ZalvaTra.Controls
             // Only report nodes may be dropped. Every other drag turns dropping off for its
             // duration.
             tvFolders.AllowDrop = e.Node is fcReportNode;
+            // The database a report is dragged from, which a move to another database leaves.
+            if (e.Node is fcReportNode)
+                dragDatabase = SwitchDatabase(e.Node).DatabaseName;
         }
+
+        private string dragDatabase;
 
         private void tvFolders_DragComplete(object sender, DataControls.DragCompleteEventArgs e)
         {
@@ -904,7 +930,7 @@ namespace ZalvaTra.Controls
             TreeNode overNode = e.TargetNode;
             try
             {
-                if (overNode is fcReportNode)
+                if (overNode is fcReportNode && !(overNode is DatabaseNode))
                 {
                     if (dragNode is fcReportNode)
                     {
