@@ -132,7 +132,11 @@ namespace BusinessRules
                     if (reportRow.IsNull("rDllType"))
                     {
                         DllTypeName = null;
-                        ReportLayout = (byte[])DataAccess.Decompress(reportRow["rLayout"]);
+                        // Outside "sequel" databases the layout is stored as its "0x..." text.
+                        object stored = reportRow["rLayout"];
+                        if (stored is byte[] text && text.Length > 1 && text[0] == '0' && text[1] == 'x')
+                            stored = System.Text.Encoding.ASCII.GetString(text);
+                        ReportLayout = stored is string ? HexToByteArray(((string)stored).Substring(2)) : (byte[])DataAccess.Decompress(stored);
                     }
                     else
                     {
@@ -165,7 +169,7 @@ namespace BusinessRules
                     ExportType = 0;
                 }
 
-                if (db.SqlDatabase.ToLower().Contains("sequel"))
+                if (db.SqlDatabase.ToLower().Contains("sequel") || (reportRow.Table.Columns.Contains("rDataSource") && !Information.IsDBNull(reportRow["rDataSource"])))
                 {
                         if (reportRow.Table.Columns.Contains("rDataSource") && (!Information.IsDBNull(reportRow["rDataSource"])))
                         {

@@ -2306,11 +2306,10 @@ order by	name",
 
 							if (line > 0)
 							{
+								// A selection that ran starts at its own line; otherwise the whole text ran.
 								if (txtSQL.SelectedView.Selection.StartOffset < txtSQL.SelectedView.Selection.EndOffset)
 								{
 									line += txtSQL.SelectedView.Selection.StartPosition.Line;
-								} else {
-									line += txtSQL.SelectedView.Selection.EndPosition.Line;
 								}
 
 								match += "\r\nLine: " + line.ToString();

@@ -2697,9 +2697,9 @@ namespace ZalvaTra
                 if (openSaveControl.ReportFileName == null)
                 {
                     // YIPPEE - DATABASE SELECTION
-                    if (serverTextBox.Text != openSaveControl.db.Server)
+                    if (serverTextBox.Text != openSaveControl.db.Address)
                     {
-                        serverTextBox.Text = openSaveControl.db.Server;
+                        serverTextBox.Text = openSaveControl.db.Address;
                     }
                     if (databaseComboBox.Text != openSaveControl.db.Database)
                     {

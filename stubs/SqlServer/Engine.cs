@@ -1,6 +1,7 @@
 // Stands in for SQL Server: runs the T-SQL of a batch on the SQLite file of the current database.
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -221,7 +222,7 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
                     while (j < sql.Length && (char.IsLetterOrDigit(sql[j]) || sql[j] == '_')) j++;
                     string word = sql.Substring(i, j - i).ToLowerInvariant();
                     bool starts = depth == 0 && Starters.Contains(word) && current.ToString().Trim().Length > 0
-                        && !(word == "select" && (previousWord == "union" || previousWord == "all" || previousWord == "except" || previousWord == "intersect" || firstWord == "insert" || firstWord == "create"))
+                        && !(word == "select" && (previousWord == "union" || previousWord == "all" || previousWord == "except" || previousWord == "intersect" || (firstWord == "insert" && !Regex.IsMatch(current.ToString(), @"\bvalues\b", RegexOptions.IgnoreCase)) || firstWord == "create"))
                         && !(word == "set" && firstWord == "update")
                         && !Regex.IsMatch(current.ToString(), @"^\s*(create|alter)\s+(proc|function)", RegexOptions.IgnoreCase);
                     // An IF holds the one statement after its condition.
@@ -315,7 +316,7 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
                 Execute(string.Format("DROP TABLE IF EXISTS main.[__fn_{0}]; DROP TABLE IF EXISTS main.[__result_{0}]", m.Groups[3].Value));
                 return;
             }
-            if ((m = Regex.Match(statement, @"^(?:exec(?:ute)?\s+)?(?:@\w+\s*=\s*)?(?:\[?[^\]\.\s]+\]?\.)?\[?(sp_\w+|\w+)\]?(?:;\d+)?(\s+.*)?$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success
+            if ((m = Regex.Match(statement, @"^(?:exec(?:ute)?\s+)?(?:@\w+\s*=\s*)?(?:\[?[^\]\.\s]+\]?\.){0,2}\[?(sp_\w+|\w+)\]?(?:;\d+)?(\s+.*)?$", RegexOptions.IgnoreCase | RegexOptions.Singleline)).Success
                 && (lower.StartsWith("exec") || m.Groups[1].Value.StartsWith("sp_", StringComparison.OrdinalIgnoreCase) || Procedures().Any(p => p[0].Equals(m.Groups[1].Value, StringComparison.OrdinalIgnoreCase)))
                 && SystemProcedure(m.Groups[1].Value, Arguments(m.Groups[2].Value, parameters), parameters, w))
                 return;
@@ -476,6 +477,29 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
                 Rows(w, new[] { "PROCEDURE_QUALIFIER", "PROCEDURE_OWNER", "PROCEDURE_NAME", "COLUMN_NAME", "COLUMN_TYPE", "TYPE_NAME" }, rows);
                 return true;
             }
+            if (lower == "sp_procedure_params_100_managed")
+            {
+                // SqlCommandBuilder.DeriveParameters: each parameter's name, direction (OLE DB),
+                // SqlDbType, length, precision and scale, after the return value.
+                string[] procedure = procedures.FirstOrDefault(p => p[0].Equals(arg(0, "@procedure_name"), StringComparison.OrdinalIgnoreCase));
+                string code;
+                var rows = new List<object[]>();
+                if (procedure != null)
+                {
+                    rows.Add(new object[] { "@RETURN_VALUE", (short)4, (short)SqlDbType.Int, 0, (short)10, (short)0 });
+                    foreach (var d in Declarations(procedure[1], out code))
+                    {
+                        Match t = Regex.Match(d[1], @"^(\w+)\s*(?:\(\s*(\w+)\s*(?:,\s*(\d+))?\s*\))?");
+                        SqlDbType type;
+                        if (!Enum.TryParse(t.Groups[1].Value, true, out type)) type = SqlDbType.Decimal;
+                        int size = t.Groups[2].Value.Equals("max", StringComparison.OrdinalIgnoreCase) ? -1 : t.Groups[2].Success && type != SqlDbType.Decimal ? int.Parse(t.Groups[2].Value) : 0;
+                        short precision = (short)(type == SqlDbType.Decimal && t.Groups[2].Success ? int.Parse(t.Groups[2].Value) : 18);
+                        rows.Add(new object[] { d[0], (short)1, (short)type, size, precision, (short)(t.Groups[3].Success ? int.Parse(t.Groups[3].Value) : 0) });
+                    }
+                }
+                Rows(w, new[] { "PARAMETER_NAME", "PARAMETER_TYPE", "MANAGED_DATA_TYPE", "CHARACTER_MAXIMUM_LENGTH", "NUMERIC_PRECISION", "NUMERIC_SCALE" }, rows);
+                return true;
+            }
             string[] own = procedures.FirstOrDefault(p => p[0].Equals(name, StringComparison.OrdinalIgnoreCase));
             if (own == null) return false;
             string body;
@@ -578,7 +602,8 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
         private void Rows(TdsWriter w, string[] names, IEnumerable<object[]> rows)
         {
             var list = rows.ToList();
-            var columns = names.Select((n, i) => new KeyValuePair<string, TdsWriter.Kind>(n, list.Select(r => r[i]).FirstOrDefault(v => v != null) is long ? TdsWriter.Kind.BigInt : TdsWriter.Kind.Text)).ToList();
+            var columns = names.Select((n, i) => new KeyValuePair<string, TdsWriter.Kind>(n, list.Select(r => r[i]).FirstOrDefault(v => v != null) is var v && v is short ? TdsWriter.Kind.SmallInt
+                : v is int ? TdsWriter.Kind.Int : v is long ? TdsWriter.Kind.BigInt : TdsWriter.Kind.Text)).ToList();
             w.ColumnMetadata(columns);
             foreach (var r in list) w.Row(columns, r);
             w.Done(0x11, list.Count, 0xFD);
@@ -624,12 +649,25 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
                     rows.Add(values);
                 }
                 for (int i = 0; i < r.FieldCount; i++)
-                    columns.Add(new KeyValuePair<string, TdsWriter.Kind>(r.GetName(i), KindOf(r.GetDataTypeName(i), rows.Select(v => v[i]).Where(v => !(v is DBNull)).ToList())));
+                    columns.Add(new KeyValuePair<string, TdsWriter.Kind>(r.GetName(i), KindOf(Declared(r, i), rows.Select(v => v[i]).Where(v => !(v is DBNull)).ToList())));
                 w.ColumnMetadata(columns);
                 foreach (var row in rows) w.Row(columns, row);
                 lastRowCount = rows.Count;
                 w.Done(0x11, rows.Count, 0xFD);
             }
+        }
+
+        /// <summary>
+        /// A column's declared type. The reader drops a decimal's precision and scale, which the
+        /// table's declaration holds.
+        /// </summary>
+        private string Declared(SqliteDataReader r, int i)
+        {
+            string type = r.GetDataTypeName(i);
+            if (!Regex.IsMatch(type, "^(decimal|numeric)$", RegexOptions.IgnoreCase)) return type;
+            DataRow column = r.GetSchemaTable().Rows[i];
+            using (var c = Command("SELECT type FROM pragma_table_info(@t) WHERE name = @c", new Dictionary<string, object> { { "@t", column["BaseTableName"] }, { "@c", column["BaseColumnName"] } }))
+                return c.ExecuteScalar() as string ?? type;
         }
 
         /// <summary>
@@ -648,7 +686,9 @@ DELETE FROM temp.sysforeignkeys; INSERT INTO temp.sysforeignkeys
             if (t == "tinyint") return TdsWriter.Kind.TinyInt;
             if (t == "int") return TdsWriter.Kind.Int;
             if (t.Contains("int")) return TdsWriter.Kind.BigInt;
-            if (t.Contains("float") || t.Contains("real") || t.Contains("money") || t.Contains("decimal") || t.Contains("numeric")) return TdsWriter.Kind.Float;
+            if (t.Contains("money")) return TdsWriter.Kind.Decimal + 4;
+            if (t.StartsWith("decimal") || t.StartsWith("numeric")) { Match s = Regex.Match(t, @",\s*(\d+)"); return TdsWriter.Kind.Decimal + (s.Success ? int.Parse(s.Groups[1].Value) : 0); }
+            if (t.Contains("float") || t.Contains("real")) return TdsWriter.Kind.Float;
             if (t.Contains("binary") || t.Contains("image") || t == "blob") return TdsWriter.Kind.Binary;
             if (t.Contains("char") || t.Contains("text") || t.Contains("xml")) return TdsWriter.Kind.Text;
             if (sample is long) return TdsWriter.Kind.BigInt;

@@ -131,7 +131,8 @@ namespace SqlServerStandIn
         public void ReturnStatus(int value) { w.Write((byte)0x79); w.Write(value); }
 
         // Column types: the kind decides both the metadata and how values are written.
-        public enum Kind { TinyInt, SmallInt, Int, BigInt, Float, Bit, DateTime, Guid, Text, Binary }
+        // A decimal kind carries its scale: Decimal + scale.
+        public enum Kind { TinyInt, SmallInt, Int, BigInt, Float, Bit, DateTime, Guid, Text, Binary, Decimal = 100 }
 
         public void ColumnMetadata(IList<KeyValuePair<string, Kind>> columns)
         {
@@ -139,6 +140,7 @@ namespace SqlServerStandIn
             foreach (var c in columns)
             {
                 w.Write(0); w.Write((ushort)0x0009);
+                if (c.Value >= Kind.Decimal) { w.Write((byte)0x6A); w.Write((byte)17); w.Write((byte)38); w.Write((byte)(c.Value - Kind.Decimal)); BVarchar(c.Key); continue; }
                 switch (c.Value)
                 {
                     case Kind.TinyInt: w.Write((byte)0x26); w.Write((byte)1); break;
@@ -178,6 +180,14 @@ namespace SqlServerStandIn
                     continue;
                 }
                 if (isNull) { w.Write((byte)0); continue; }
+                if (kind >= Kind.Decimal)
+                {
+                    // Sign, then the value times ten to the scale as a 128-bit integer.
+                    decimal d = decimal.Round(Convert.ToDecimal(v, System.Globalization.CultureInfo.InvariantCulture), kind - Kind.Decimal);
+                    int[] bits = decimal.GetBits(decimal.Truncate(Math.Abs(d) * (decimal)Math.Pow(10, kind - Kind.Decimal)));
+                    w.Write((byte)17); w.Write((byte)(d < 0 ? 0 : 1)); w.Write(bits[0]); w.Write(bits[1]); w.Write(bits[2]); w.Write(0);
+                    continue;
+                }
                 try
                 {
                     switch (kind)

@@ -107,6 +107,21 @@ namespace ZalvaTra.Tests
             Assert.Equal("Sales", item.Text);
             Assert.Equal(node.SelectStatement(), item.SelectStatement());
 
+            // Outside "sequel" databases the layout is kept as text, and comes back too.
+            string shop = server.ConnectionString("Shop");
+            Database("Shop");
+            fcReportNode stock = new fcReportNode { SqlConnection = shop, Text = "Stock", DataSpec = node.DataSpec };
+            stock.LoadAll();
+            var detail = new DevExpress.XtraReports.UI.DetailBand();
+            detail.Controls.Add(new DevExpress.XtraReports.UI.XRLabel { Text = "On hand" });
+            ((DevExpress.XtraReports.UI.XtraReport)stock.Report).Bands.Add(detail);
+            Assert.True(stock.Save(new fcSql(shop), true));
+            var stocked = (BusinessRules.ReportItem)fcReportNode.EnumerateReports(new fcSql(shop), typeof(BusinessRules.ReportItem))[0];
+            stocked.SqlConnection = shop;
+            stocked.LoadAll();
+            Assert.Equal(node.SelectStatement(), stocked.SelectStatement());
+            Assert.Equal("On hand", ((DevExpress.XtraReports.UI.XtraReport)stocked.Report).Bands[0].Controls[0].Text);
+
             item.Text = "Renamed";
             Assert.True(item.Save(new fcSql(cs), true));
             var listed = (fcReportNode)fcReportNode.EnumerateReports(new fcSql(cs), typeof(BusinessRules.ReportItem))[0];
@@ -177,6 +192,18 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
+        public void ExecCmdRunsAProcedureWithTheParametersItAsksFor()
+        {
+            fcSql db = Database("Procedures");
+            db.Execute("create table Touched(Id int, Name nvarchar(20))");
+            db.Execute("create procedure Touch @id int, @name nvarchar(20) as insert Touched values (@id, @name)");
+            var access = new BusinessRules.DataAccess { SqlConnection = server.ConnectionString("Procedures") };
+            var args = new Microsoft.VisualBasic.Collection { 5, "five" };
+            Assert.Equal(0, access.ExecCmd("Touch", ref args));
+            Assert.Equal("five", db.GetTable("select Name from Touched where Id = 5").Rows[0][0]);
+        }
+
+        [Fact]
         public void SchemaScriptsATableWithItsKeys()
         {
             fcSql db = Database("Script");
@@ -204,12 +231,21 @@ namespace ZalvaTra.Tests
             editor.Database.Execute("create table dtproperties(Id int)");
             var txtSQL = (ActiproSoftware.SyntaxEditor.SyntaxEditor)ControlsTests.Field(editor, "txtSQL");
             txtSQL.Text = "print 'hello'\r\nselect 1 as one\r\nselect * from missing";
-            txtSQL.SelectedView.Selection.StartOffset = 0;
+            txtSQL.SelectedView.Selection.StartOffset = txtSQL.Text.Length;
             ControlsTests.Raise(editor, "ExecuteQuery");
             string messages = ((System.Windows.Forms.RichTextBox)ControlsTests.Field(editor, "txtError")).Text;
             Assert.Contains("hello", messages);
             Assert.Contains("no such table: missing", messages);
             Assert.Contains("Line: 3", messages);
+
+            // Statements on their own lines run one after the other; decimals stay decimal.
+            editor.Database.Execute("create table Prices(Id int, Price decimal(10,2))");
+            txtSQL.Text = "insert into Prices values (9, 75.50)\r\nselect * from Prices";
+            ControlsTests.Raise(editor, "ExecuteQuery");
+            Assert.DoesNotContain("error", ((System.Windows.Forms.RichTextBox)ControlsTests.Field(editor, "txtError")).Text);
+            DataTable prices = editor.Database.GetTable("select Price from Prices");
+            Assert.Equal(typeof(decimal), prices.Columns[0].DataType);
+            Assert.Equal(75.50m, prices.Rows[0][0]);
 
             // Typing "dbo." lists the objects of the schema.
             txtSQL.Text = "select * from dbo.";
@@ -220,7 +256,8 @@ namespace ZalvaTra.Tests
             // The object tree lists the tables, but not the system's dtproperties.
             var tables = (fcSqlEditor.SqlTreeNode)ControlsTests.Field(editor, "nTables");
             ControlsTests.Raise(editor, "PopulateTree", editor.Database, tables);
-            Assert.Equal(new[] { "Orders" }, tables.Nodes.Cast<fcSqlEditor.SqlTreeNode>().Select(n => n.Text));
+            Assert.Contains("Orders", tables.Nodes.Cast<fcSqlEditor.SqlTreeNode>().Select(n => n.Text));
+            Assert.DoesNotContain("dtproperties", tables.Nodes.Cast<fcSqlEditor.SqlTreeNode>().Select(n => n.Text));
         }
 
         [Fact]
