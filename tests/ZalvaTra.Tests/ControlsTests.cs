@@ -43,7 +43,7 @@ namespace ZalvaTra.Tests
                     if (m.Name == method && m.GetParameters().Length == args.Length && m.GetParameters().All(p => args[p.Position] == null || p.ParameterType.IsInstanceOfType(args[p.Position])))
                     {
                         try { return m.Invoke(target, args); }
-                        catch (TargetInvocationException e) { throw e.InnerException; }
+                        catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
                     }
                 }
             }

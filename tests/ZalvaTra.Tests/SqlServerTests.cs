@@ -346,6 +346,25 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
+        public void OpeningAReportFromTheDatabaseKeepsTheServersPort()
+        {
+            Database("PortSequel").Execute("create table Orders(Id int primary key, Total int)");
+            string cs = server.ConnectionString("PortSequel");
+            using (frmMain form = new frmMain(new string[0]))
+            {
+                ControlsTests.Raise(form, "CreateOpenSaveControl", false);
+                var open = (ctlOpenOrSave)ControlsTests.Field(form, "openSaveControl");
+                open.db = new fcSql(cs);
+                open.ReportFileName = null;
+                open.SelectedReport = new fcReportNode { SqlConnection = cs, DataSpec = "Orders:Total" };
+                open.SelectedReport.LoadAll();
+                ControlsTests.Field(form, "_checkDatabases", new System.Collections.ArrayList());
+                ControlsTests.Raise(form, "openSave_Close", open, new ctlOpenOrSave.OpenSaveEventArgs { ReportOpened = true });
+                Assert.Equal("127.0.0.1," + server.Port, form.serverTextBox.Text);
+            }
+        }
+
+        [Fact]
         public void NewReportDropsThePreviousReportsIdentity()
         {
             Database("Fresh").Execute("create table Orders(Id int primary key, Total int)");

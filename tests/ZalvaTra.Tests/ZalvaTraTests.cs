@@ -67,6 +67,41 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
+        public void DesignTabListsTheFieldsOfRelatedXmlTables()
+        {
+            using (frmMain form = new frmMain(new string[0]))
+            {
+                System.Data.DataSet data = new System.Data.DataSet();
+                System.Data.DataTable appraisals = data.Tables.Add("Appraisals");
+                appraisals.Columns.Add("id");
+                System.Data.DataTable business = data.Tables.Add("cBusinessAppraisal");
+                business.Columns.Add("parentid");
+                business.Columns.Add("@clientName");
+                data.Relations.Add("cBusinessAppraisal", appraisals.Columns["id"], business.Columns["parentid"]);
+                SelveVik.fcReportNode ri = new SelveVik.fcReportNode();
+                ri.LoadAll();
+                ri.DataView = appraisals.DefaultView;
+                ControlsTests.Field(form, "ri", ri);
+                ControlsTests.Raise(form, "SelectDesignTab");
+                var fields = (DevExpress.XtraTreeList.TreeList)ControlsTests.Field(Descendants(form).OfType<DevExpress.XtraReports.UserDesigner.FieldListDockPanel>().First(), "tree");
+                var members = new System.Collections.Generic.List<string>();
+                System.Action<DevExpress.XtraTreeList.Nodes.TreeListNodes> walk = null;
+                walk = nodes => { foreach (DevExpress.XtraTreeList.Nodes.TreeListNode n in nodes) { members.Add(((DevExpress.XtraReports.Native.DataMemberListNode)n).DataMember); walk(n.Nodes); } };
+                walk(fields.Nodes);
+                Assert.Contains("cBusinessAppraisal.@clientName", members);
+            }
+        }
+
+        private static System.Collections.Generic.IEnumerable<System.Windows.Forms.Control> Descendants(System.Windows.Forms.Control parent)
+        {
+            foreach (System.Windows.Forms.Control c in parent.Controls)
+            {
+                yield return c;
+                foreach (System.Windows.Forms.Control d in Descendants(c)) yield return d;
+            }
+        }
+
+        [Fact]
         public void ClosingTheMainWindowAsksOnce()
         {
             int asked = 0;
