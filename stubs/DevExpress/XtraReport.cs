@@ -118,7 +118,10 @@ namespace DevExpress.XtraReports.UI
         public void ShowPreview()
         {
             CreateDocument();
-            var form = new DevExpress.XtraPrinting.Preview.PrintPreviewFormEx { PrintingSystem = PrintingSystem, Text = DisplayName ?? Name ?? "Preview" };
+            // The printing system's own preview, wherever the program has put it.
+            var form = PrintingSystem.PreviewFormEx;
+            form.Text = DisplayName ?? Name ?? "Preview";
+            form.ShowPages();
             PreviewForm = form;
             form.Show();
         }

@@ -67,6 +67,44 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
+        public void PreviewShowsInItsTabAndExportsTheRowsFromItsToolbar()
+        {
+            using (frmMain form = new frmMain(new string[0]))
+            using (System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 300 })
+            {
+                System.Data.DataTable rows = new System.Data.DataTable();
+                rows.Columns.Add("Name");
+                rows.Rows.Add("Ann");
+                DevExpress.XtraReports.UI.XtraReport report = frmMain.CreateNewReport(rows);
+                DevExpress.XtraReports.UI.XRLabel name = new DevExpress.XtraReports.UI.XRLabel { Name = "name" };
+                name.DataBindings.Add("Text", null, "Name");
+                report.Bands[DevExpress.XtraReports.UI.BandKind.Detail].Controls.Add(name);
+                SelveVik.fcReportNode ri = new SelveVik.fcReportNode { Text = "r1", Report = report, ReportDataSource = rows };
+                ControlsTests.Field(form, "ri", ri);
+                form.Show();
+                ControlsTests.Raise(form, "SelectPreviewTab");
+                var preview = (System.Windows.Forms.Form)ControlsTests.Field(form, "previewControl");
+                Assert.False(preview.TopLevel);
+                Assert.Contains(preview, Descendants((System.Windows.Forms.Control)ControlsTests.Field(form, "previewTab")));
+
+                string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "preview-" + System.Guid.NewGuid().ToString("N") + ".html");
+                answer.Tick += delegate
+                {
+                    // The file dialog: its name box takes the file, its Save button writes it.
+                    foreach (System.Windows.Forms.Form dialog in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.GetType().Name == "DialogForm").ToArray())
+                    {
+                        answer.Stop();
+                        Descendants(dialog).OfType<System.Windows.Forms.ComboBox>().First(c => c.DropDownStyle == System.Windows.Forms.ComboBoxStyle.DropDown).Text = file;
+                        Descendants(dialog).OfType<System.Windows.Forms.Button>().First(b => b.Text.Replace("&", "") == "Save").PerformClick();
+                    }
+                };
+                answer.Start();
+                Descendants(preview).OfType<System.Windows.Forms.ToolStrip>().First().Items.Cast<System.Windows.Forms.ToolStripItem>().First(i => i.Text == "HTML").PerformClick();
+                Assert.Contains("Ann", System.IO.File.ReadAllText(file));
+            }
+        }
+
+        [Fact]
         public void DesignTabListsTheFieldsOfRelatedXmlTables()
         {
             using (frmMain form = new frmMain(new string[0]))
