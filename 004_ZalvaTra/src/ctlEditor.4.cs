@@ -494,8 +494,12 @@ namespace ZalvaTra
 			messagePanel.Caption = text;
 		}
 
+		/// <summary>
+		/// Shows the line in the status bar's message panel.
+		/// </summary>
 		public void WriteLine(string text)
 		{
+			SetStatusMessage(text);
 		}
 
 		#endregion

@@ -202,9 +202,9 @@ namespace ZalvaTra
 			if ((lowerPath=="debug") || (lowerPath=="release"))
 				this.projectPath = System.IO.Path.GetFullPath(this.projectPath + @"\..\..\");
             
-			// Appended directly to projectPath with no separator of its own. From the example
-			// above this gives C:\App\Languages\.
-			this.languagePath = this.projectPath + @"Languages\";
+			// The Languages folder under projectPath, with a trailing separator: from the example
+			// above this gives C:\App\bin\Debug\Languages\.
+			this.languagePath = System.IO.Path.Combine(this.projectPath, "Languages") + System.IO.Path.DirectorySeparatorChar;
 			// Focuses the first view so the editing cursor is in the editor as soon as the panel
 			// opens.
 			this.editor.Views[0].Focus();

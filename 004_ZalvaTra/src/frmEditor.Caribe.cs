@@ -546,6 +546,7 @@ namespace ZalvaTra
             new DevExpress.XtraBars.LinkPersistInfo(this.subSearch),
             new DevExpress.XtraBars.LinkPersistInfo(this.subOutlining),
             new DevExpress.XtraBars.LinkPersistInfo(this.subTools),
+            new DevExpress.XtraBars.LinkPersistInfo(this.subLanguage),
             new DevExpress.XtraBars.LinkPersistInfo(this.subWindow)});
 			this.mainMenu.Manager = this.barManager;
 			this.mainMenu.Name = "mainMenu";
@@ -1615,6 +1616,7 @@ namespace ZalvaTra
 			this.btnNone.Down = true;
 			this.btnNone.Id = 88;
 			this.btnNone.Name = "btnNone";
+			this.btnNone.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languageNoneMenuItem_Click);
 			// 
 			// btnBatchFile
 			// 
@@ -1622,6 +1624,7 @@ namespace ZalvaTra
 			this.btnBatchFile.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnBatchFile.Id = 89;
 			this.btnBatchFile.Name = "btnBatchFile";
+			this.btnBatchFile.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languageBatchFileMenuItem_Click);
 			// 
 			// btnC
 			// 
@@ -1629,6 +1632,7 @@ namespace ZalvaTra
 			this.btnC.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnC.Id = 90;
 			this.btnC.Name = "btnC";
+			this.btnC.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languageCSharpMenuItem_Click);
 			// 
 			// btnCSS
 			// 
@@ -1636,6 +1640,7 @@ namespace ZalvaTra
 			this.btnCSS.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnCSS.Id = 91;
 			this.btnCSS.Name = "btnCSS";
+			this.btnCSS.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languageCSSMenuItem_Click);
 			// 
 			// btnHTML
 			// 
@@ -1643,6 +1648,7 @@ namespace ZalvaTra
 			this.btnHTML.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnHTML.Id = 92;
 			this.btnHTML.Name = "btnHTML";
+			this.btnHTML.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languageHTMLMenuItem_Click);
 			// 
 			// btnINIFile
 			// 
@@ -1650,6 +1656,7 @@ namespace ZalvaTra
 			this.btnINIFile.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnINIFile.Id = 93;
 			this.btnINIFile.Name = "btnINIFile";
+			this.btnINIFile.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languageINIFileMenuItem_Click);
 			// 
 			// btnJava
 			// 
@@ -1657,6 +1664,7 @@ namespace ZalvaTra
 			this.btnJava.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnJava.Id = 94;
 			this.btnJava.Name = "btnJava";
+			this.btnJava.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languageJavaMenuItem_Click);
 			// 
 			// btnJScript
 			// 
@@ -1664,6 +1672,7 @@ namespace ZalvaTra
 			this.btnJScript.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnJScript.Id = 95;
 			this.btnJScript.Name = "btnJScript";
+			this.btnJScript.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languageJScriptMenuItem_Click);
 			// 
 			// btnPerl
 			// 
@@ -1671,6 +1680,7 @@ namespace ZalvaTra
 			this.btnPerl.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnPerl.Id = 96;
 			this.btnPerl.Name = "btnPerl";
+			this.btnPerl.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languagePerlMenuItem_Click);
 			// 
 			// btnPHP
 			// 
@@ -1678,6 +1688,7 @@ namespace ZalvaTra
 			this.btnPHP.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnPHP.Id = 97;
 			this.btnPHP.Name = "btnPHP";
+			this.btnPHP.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languagePHPMenuItem_Click);
 			// 
 			// btnPython
 			// 
@@ -1685,6 +1696,7 @@ namespace ZalvaTra
 			this.btnPython.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnPython.Id = 98;
 			this.btnPython.Name = "btnPython";
+			this.btnPython.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languagePythonMenuItem_Click);
 			// 
 			// btnSQL
 			// 
@@ -1692,6 +1704,7 @@ namespace ZalvaTra
 			this.btnSQL.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnSQL.Id = 99;
 			this.btnSQL.Name = "btnSQL";
+			this.btnSQL.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languageSQLMenuItem_Click);
 			// 
 			// btnVBNET
 			// 
@@ -1699,6 +1712,7 @@ namespace ZalvaTra
 			this.btnVBNET.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnVBNET.Id = 100;
 			this.btnVBNET.Name = "btnVBNET";
+			this.btnVBNET.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languageVBDotNetMenuItem_Click);
 			// 
 			// btnVBScript
 			// 
@@ -1706,6 +1720,7 @@ namespace ZalvaTra
 			this.btnVBScript.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnVBScript.Id = 101;
 			this.btnVBScript.Name = "btnVBScript";
+			this.btnVBScript.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languageVBScriptMenuItem_Click);
 			// 
 			// btnXML
 			// 
@@ -1713,6 +1728,7 @@ namespace ZalvaTra
 			this.btnXML.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnXML.Id = 102;
 			this.btnXML.Name = "btnXML";
+			this.btnXML.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languageXMLMenuItem_Click);
 			// 
 			// btnCustom
 			// 
@@ -1720,6 +1736,7 @@ namespace ZalvaTra
 			this.btnCustom.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnCustom.Id = 103;
 			this.btnCustom.Name = "btnCustom";
+			this.btnCustom.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languageCustomMenuItem_Click);
 			// 
 			// subHelp
 			// 

@@ -339,7 +339,18 @@ namespace DevExpress.XtraBars
         public RepositoryItem Edit
         {
             get { return edit; }
-            set { edit = value; if (edit != null) edit.Changed += delegate { Refill(); }; Refill(); }
+            set
+            {
+                edit = value;
+                if (edit != null) edit.Changed += delegate { Refill(); };
+                // Views made before the editor was known are made again with it.
+                if (views.Count > 0 && Manager != null)
+                {
+                    views.Clear();
+                    foreach (Bar bar in Manager.Bars) Manager.Build(bar);
+                }
+                Refill();
+            }
         }
 
         public object EditValue
@@ -495,7 +506,13 @@ namespace DevExpress.XtraBars
         public DevExpress.Utils.AppearanceObject Appearance { get; } = new DevExpress.Utils.AppearanceObject();
         public int DockCol { get; set; }
         public int DockRow { get; set; }
-        public BarDockStyle DockStyle { get; set; } = BarDockStyle.Top;
+        private BarDockStyle dockStyle = BarDockStyle.Top;
+
+        public BarDockStyle DockStyle
+        {
+            get { return dockStyle; }
+            set { dockStyle = value; if (Manager != null) Manager.Build(this); }
+        }
         public BarCanDockStyle CanDockStyle { get; set; } = BarCanDockStyle.All;
         public Point FloatLocation { get; set; }
         public Size FloatSize { get; set; }
@@ -560,6 +577,16 @@ namespace DevExpress.XtraBars
 
     public class BarDockControls : List<BarDockControl>
     {
+        private static readonly DockStyle[] Sides = { DockStyle.Top, DockStyle.Bottom, DockStyle.Left, DockStyle.Right };
+
+        /// <summary>
+        /// A dock control without a side takes the next one, in the order top, bottom, left, right.
+        /// </summary>
+        public new void Add(BarDockControl control)
+        {
+            if (control.Dock == DockStyle.None && Count < Sides.Length) control.Dock = Sides[Count];
+            base.Add(control);
+        }
     }
 
     public class BarAndDockingController : Component, ISupportInitialize
@@ -612,7 +639,14 @@ namespace DevExpress.XtraBars
                     foreach (Bar bar in Bars) Build(bar);
                     Form f = form as Form;
                     if (f != null) { f.KeyPreview = true; f.KeyDown += Form_KeyDown; }
-                    else form.ParentChanged += delegate { HookKeys(); };
+                    else
+                    {
+                        // A control's form is known once it stands on one: hooked when it moves or
+                        // gets its window.
+                        form.ParentChanged += delegate { HookKeys(); };
+                        form.HandleCreated += delegate { HookKeys(); };
+                        form.VisibleChanged += delegate { HookKeys(); };
+                    }
                 }
             }
         }
@@ -664,11 +698,15 @@ namespace DevExpress.XtraBars
             {
                 bool status = bar == StatusBar;
                 bar.strip = status ? new StatusStrip { SizingGrip = false } : bar == MainMenu ? new MenuStrip() : new ToolStrip();
-                bar.strip.Dock = dock.Dock == DockStyle.Left || dock.Dock == DockStyle.Right ? dock.Dock : DockStyle.Top;
                 bar.strip.GripStyle = ToolStripGripStyle.Hidden;
                 bar.strip.Visible = bar.Visible;
                 bar.strip.Text = bar.Text;
                 bar.Appearance.ApplyTo(bar.strip);
+            }
+            if (bar.strip.Parent != dock)
+            {
+                // A bar moves to the dock control of the side it names now.
+                bar.strip.Dock = dock.Dock == DockStyle.Left || dock.Dock == DockStyle.Right ? dock.Dock : DockStyle.Top;
                 dock.Controls.Add(bar.strip);
                 // Rows are laid from the top: the last control added docks first.
                 dock.Controls.SetChildIndex(bar.strip, 0);
@@ -696,11 +734,23 @@ namespace DevExpress.XtraBars
         public void SetPopupContextMenu(Control control, PopupMenu menu)
         {
             contextMenus[control] = menu;
-            control.MouseUp += delegate(object sender, MouseEventArgs e)
+            // The menu takes the place of the control's own, also on the controls inside it.
+            foreach (Control c in Descendants(control))
             {
-                if (e.Button == MouseButtons.Right && contextMenus.ContainsKey(control))
-                    contextMenus[control].ShowPopup(control.PointToScreen(e.Location));
-            };
+                c.ContextMenu = new ContextMenu();
+                c.MouseUp += delegate(object sender, MouseEventArgs e)
+                {
+                    if (e.Button == MouseButtons.Right && contextMenus.ContainsKey(control))
+                        contextMenus[control].ShowPopup(((Control)sender).PointToScreen(e.Location));
+                };
+            }
+        }
+
+        private static IEnumerable<Control> Descendants(Control control)
+        {
+            yield return control;
+            foreach (Control child in control.Controls)
+                foreach (Control c in Descendants(child)) yield return c;
         }
 
         public PopupMenu GetPopupContextMenu(Control control)

@@ -162,6 +162,50 @@ namespace ZalvaTra.Tests
             }
         }
 
+        /// <summary>
+        /// Right-clicks the editor and finds a command in the menu it shows.
+        /// </summary>
+        private static System.Windows.Forms.ToolStripItem EditorCommand(ctlEditor editor, string text)
+        {
+            var box = Descendants(editor).OfType<System.Windows.Forms.TextBox>().First();
+            ControlsTests.Raise(box, "OnMouseUp", new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Right, 1, 5, 5, 0));
+            var menu = (System.Windows.Forms.ContextMenuStrip)ControlsTests.Field(ControlsTests.Field(editor, "mainMenu"), "strip");
+            System.Func<System.Windows.Forms.ToolStripItemCollection, System.Windows.Forms.ToolStripItem> find = null;
+            find = items => items.Cast<System.Windows.Forms.ToolStripItem>().Select(i => i.Text.Replace("&", "") == text ? i : i is System.Windows.Forms.ToolStripDropDownItem ? find(((System.Windows.Forms.ToolStripDropDownItem)i).DropDownItems) : null).FirstOrDefault(i => i != null);
+            var item = find(menu.Items);
+            menu.Close();
+            return item;
+        }
+
+        [Fact]
+        public void SourceEditorShowsItsBarsAndRunsTheirCommands()
+        {
+            using (System.Windows.Forms.Form form = new System.Windows.Forms.Form { Size = new System.Drawing.Size(900, 600) })
+            {
+                ctlEditor editor = new ctlEditor { Dock = System.Windows.Forms.DockStyle.Fill };
+                form.Controls.Add(editor);
+                form.Show();
+                System.Windows.Forms.Application.DoEvents();
+                var docks = Descendants(editor).OfType<DevExpress.XtraBars.BarDockControl>().ToList();
+                Assert.Contains(docks, d => d.Dock == System.Windows.Forms.DockStyle.Bottom && d.Height > 0);
+                Assert.Contains(docks, d => d.Dock == System.Windows.Forms.DockStyle.Top && d.Height > 0);
+
+                // A bookmark toggled on the last line is where Next Bookmark goes.
+                var syntax = (ActiproSoftware.SyntaxEditor.SyntaxEditor)ControlsTests.Field(editor, "editor");
+                editor.Text = "one\r\ntwo\r\nthree";
+                syntax.SelectedView.Selection.StartOffset = editor.Text.Length;
+                EditorCommand(editor, "Toggle Bookmark").PerformClick();
+                syntax.SelectedView.Selection.StartOffset = 0;
+                EditorCommand(editor, "Next Bookmark").PerformClick();
+                Assert.Equal(2, syntax.SelectedView.Selection.StartPosition.Line);
+
+                // A language button loads its language, from the program's Languages folder.
+                ControlsTests.Field(editor, "languagePath", System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Languages") + System.IO.Path.DirectorySeparatorChar);
+                EditorCommand(editor, "SQL").PerformClick();
+                Assert.Equal("SQL", syntax.Document.Language.Key);
+            }
+        }
+
         [Fact]
         public void EditorCommentsAndUncommentsWithSlashes()
         {
