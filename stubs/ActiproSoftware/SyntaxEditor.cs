@@ -614,6 +614,7 @@ namespace ActiproSoftware.SyntaxEditor
                 SyntaxEditorSplitType old = splitType;
                 splitType = value;
                 if (old == value) return;
+                ShowPanes();
                 SyntaxEditorSplitEventHandler handler = value == SyntaxEditorSplitType.None ? ViewSplitRemoved : old == SyntaxEditorSplitType.None ? ViewSplitAdded : ViewSplitMoved;
                 if (handler != null) handler(this, new SyntaxEditorSplitEventArgs(value));
             }
@@ -631,8 +632,50 @@ namespace ActiproSoftware.SyntaxEditor
             set { SplitType = value ? (HasHorizontalSplit ? SyntaxEditorSplitType.FourWay : SyntaxEditorSplitType.DualVertical) : (HasHorizontalSplit ? SyntaxEditorSplitType.DualHorizontal : SyntaxEditorSplitType.None); }
         }
 
-        public int HorizontalSplitPosition { get; set; }
-        public int VerticalSplitPosition { get; set; }
+        private int horizontalSplitPosition, verticalSplitPosition;
+
+        /// <summary>
+        /// Where the split lies; 0 takes the split away.
+        /// </summary>
+        public int HorizontalSplitPosition
+        {
+            get { return horizontalSplitPosition; }
+            set { horizontalSplitPosition = value; HasHorizontalSplit = value > 0; ShowPanes(); }
+        }
+
+        public int VerticalSplitPosition
+        {
+            get { return verticalSplitPosition; }
+            set { verticalSplitPosition = value; HasVerticalSplit = value > 0; ShowPanes(); }
+        }
+
+        private readonly TextBox lowerPane = new TextBox(), rightPane = new TextBox();
+
+        /// <summary>
+        /// A split shows the document again in a pane below or beside the first, where it can be
+        /// edited too.
+        /// </summary>
+        private void ShowPanes()
+        {
+            foreach (TextBox pane in new[] { lowerPane, rightPane })
+            {
+                bool shown = pane == lowerPane ? HasHorizontalSplit : HasVerticalSplit;
+                if (shown && pane.Parent == null)
+                {
+                    pane.Multiline = true;
+                    pane.ScrollBars = ScrollBars.Both;
+                    pane.WordWrap = false;
+                    pane.Font = box.Font;
+                    pane.Text = box.Text;
+                    pane.Dock = pane == lowerPane ? DockStyle.Bottom : DockStyle.Right;
+                    pane.TextChanged += delegate { if (!syncing) box.Text = pane.Text; };
+                    Controls.Add(pane);
+                }
+                else if (!shown && pane.Parent != null) Controls.Remove(pane);
+            }
+            lowerPane.Height = horizontalSplitPosition > 0 ? Height - horizontalSplitPosition : Height / 2;
+            rightPane.Width = verticalSplitPosition > 0 ? Width - verticalSplitPosition : Width / 2;
+        }
         #endregion
 
         #region Text and selection
@@ -652,6 +695,13 @@ namespace ActiproSoftware.SyntaxEditor
                 int caret = box.SelectionStart;
                 box.Text = document.Text;
                 box.SelectionStart = Math.Min(caret, box.TextLength);
+                syncing = false;
+            }
+            foreach (TextBox pane in new[] { lowerPane, rightPane })
+            {
+                if (pane.Parent == null || pane.Text == document.Text) continue;
+                syncing = true;
+                pane.Text = document.Text;
                 syncing = false;
             }
             if (DocumentTextChanged != null) DocumentTextChanged(this, e);
