@@ -136,7 +136,7 @@ namespace ActiproSoftware.SyntaxEditor
 
         public int Offset
         {
-            get { return editor.box.SelectionStart + editor.box.SelectionLength * (editor.caretAtEnd ? 1 : 0); }
+            get { return editor.box.SelectionStart + editor.box.SelectedText.Length * (editor.caretAtEnd ? 1 : 0); }
             set { editor.box.Select(Math.Max(0, Math.Min(value, editor.box.TextLength)), 0); }
         }
 
@@ -156,10 +156,11 @@ namespace ActiproSoftware.SyntaxEditor
             get { return editor.box.SelectionStart; }
             set { editor.box.Select(Math.Max(0, Math.Min(value, editor.box.TextLength)), 0); }
         }
-        public int EndOffset { get { return editor.box.SelectionStart + editor.box.SelectionLength; } }
+        public int EndOffset { get { return editor.box.SelectionStart + Length; } }
         public int FirstOffset { get { return StartOffset; } }
         public int LastOffset { get { return EndOffset; } }
-        public int Length { get { return editor.box.SelectionLength; } }
+        // The selected text's length: Mono's SelectionLength counts a line break otherwise.
+        public int Length { get { return editor.box.SelectedText.Length; } }
         public Position StartPosition { get { return editor.Document.OffsetToPosition(StartOffset); } }
         public Position EndPosition { get { return editor.Document.OffsetToPosition(EndOffset); } }
         public Position FirstPosition { get { return StartPosition; } }
@@ -844,7 +845,7 @@ namespace ActiproSoftware.SyntaxEditor
             int before = e.IndentAmount;
             if (SmartIndent != null) SmartIndent(this, e);
             if (e.IndentAmount != before) indent = new string('\t', Math.Max(0, e.IndentAmount));
-            document.UndoableInsert(DocumentModificationType.Typing, caret, box.SelectionLength, "\r\n" + indent);
+            document.UndoableInsert(DocumentModificationType.Typing, caret, box.SelectedText.Length, "\r\n" + indent);
         }
 
         /// <summary>
