@@ -38,19 +38,27 @@ namespace ZalvaTra.Tests
             }
         }
 
+        /// <summary>
+        /// A new report named r1, as frmMain makes it, with a detail label bound to a row "Ann".
+        /// </summary>
+        private static SelveVik.fcReportNode AnnReport()
+        {
+            System.Data.DataTable rows = new System.Data.DataTable();
+            rows.Columns.Add("Name");
+            rows.Rows.Add("Ann");
+            DevExpress.XtraReports.UI.XtraReport report = frmMain.CreateNewReport(rows);
+            DevExpress.XtraReports.UI.XRLabel name = new DevExpress.XtraReports.UI.XRLabel { Name = "name" };
+            name.DataBindings.Add("Text", null, "Name");
+            report.Bands[DevExpress.XtraReports.UI.BandKind.Detail].Controls.Add(name);
+            return new SelveVik.fcReportNode { Text = "r1", Report = report, ReportDataSource = rows };
+        }
+
         [Fact]
         public void AReportSavedAfterItsPreviewKeepsItsPlaceholders()
         {
             using (frmMain form = new frmMain(new string[0]))
             {
-                System.Data.DataTable rows = new System.Data.DataTable();
-                rows.Columns.Add("Name");
-                rows.Rows.Add("Ann");
-                DevExpress.XtraReports.UI.XtraReport report = frmMain.CreateNewReport(rows);
-                DevExpress.XtraReports.UI.XRLabel name = new DevExpress.XtraReports.UI.XRLabel { Name = "name" };
-                name.DataBindings.Add("Text", null, "Name");
-                report.Bands[DevExpress.XtraReports.UI.BandKind.Detail].Controls.Add(name);
-                SelveVik.fcReportNode ri = new SelveVik.fcReportNode { Text = "r1", Report = report, ReportDataSource = rows };
+                SelveVik.fcReportNode ri = AnnReport();
                 ControlsTests.Field(form, "ri", ri);
                 ControlsTests.Raise(form, "HookupReportEvents", ri);
                 ControlsTests.Raise(form, "SelectPreviewTab");
@@ -72,15 +80,7 @@ namespace ZalvaTra.Tests
             using (frmMain form = new frmMain(new string[0]))
             using (System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 300 })
             {
-                System.Data.DataTable rows = new System.Data.DataTable();
-                rows.Columns.Add("Name");
-                rows.Rows.Add("Ann");
-                DevExpress.XtraReports.UI.XtraReport report = frmMain.CreateNewReport(rows);
-                DevExpress.XtraReports.UI.XRLabel name = new DevExpress.XtraReports.UI.XRLabel { Name = "name" };
-                name.DataBindings.Add("Text", null, "Name");
-                report.Bands[DevExpress.XtraReports.UI.BandKind.Detail].Controls.Add(name);
-                SelveVik.fcReportNode ri = new SelveVik.fcReportNode { Text = "r1", Report = report, ReportDataSource = rows };
-                ControlsTests.Field(form, "ri", ri);
+                ControlsTests.Field(form, "ri", AnnReport());
                 form.Show();
                 ControlsTests.Raise(form, "SelectPreviewTab");
                 var preview = (System.Windows.Forms.Form)ControlsTests.Field(form, "previewControl");
