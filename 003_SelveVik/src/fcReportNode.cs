@@ -1443,7 +1443,7 @@ namespace SelveVik
 		{
 			do
 			{
-				if (xr.NodeType == XmlNodeType.Element)
+				if (xr.NodeType == XmlNodeType.Element && (context == null || xr.Depth > 0))
 				{
 					if (xr.Name == elementName)
 					{
@@ -2993,6 +2993,7 @@ order by	{6}",
 		protected class ReportDatabaseInfo
 		{
 			private static Dictionary<String,ReportDatabaseInfo> cache;
+		    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 		    public static ReportDatabaseInfo Get(String connectionString, bool createIfMissing)
 		    {
 		        ReportDatabaseInfo rdi = null;

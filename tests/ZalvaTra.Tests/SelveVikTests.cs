@@ -4,6 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Xsl;
 using DevExpress.XtraReports.UI;
@@ -130,6 +131,23 @@ namespace ZalvaTra.Tests
             Assert.Equal("12.5", units.Rows[0]["@area"]);
             // An element's own text is its _value.
             Assert.Equal("first text", table.DataSet.Tables["Note/cBusinessAppraisal"].Rows[0]["_value"]);
+        }
+
+        [Fact]
+        public void AppraisalIsFoundUnderOtherElements()
+        {
+            DataTable rows = new DataTable();
+            rows.Columns.Add("xml", typeof(string));
+            // XML of another shape ends (with an error) instead of searching without end.
+            rows.Rows.Add("<cVisit guest=\"Odile Brant\"><room number=\"12\"/></cVisit>");
+            Task search = Task.Run(() => CallPrivate(new fcReportNode(), "ProcessDataTable", rows));
+            Assert.Equal(0, Task.WaitAny(new[] { search }, 10000));
+            Assert.True(search.IsFaulted);
+
+            rows.Rows[0][0] = "<Appraisals><Batch/><cBusinessAppraisal clientName=\"Odile\"><Unit name=\"A\"/></cBusinessAppraisal></Appraisals>";
+            DataTable table = (DataTable)CallPrivate(new fcReportNode(), "ProcessDataTable", rows);
+            Assert.Equal("Odile", table.DataSet.Tables["cBusinessAppraisal/Appraisals"].Rows[0]["@clientName"]);
+            Assert.Equal("A", table.DataSet.Tables["Unit/cBusinessAppraisal/Appraisals"].Rows[0]["@name"]);
         }
 
         [Fact]
