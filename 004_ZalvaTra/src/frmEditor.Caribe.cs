@@ -547,7 +547,8 @@ namespace ZalvaTra
             new DevExpress.XtraBars.LinkPersistInfo(this.subOutlining),
             new DevExpress.XtraBars.LinkPersistInfo(this.subTools),
             new DevExpress.XtraBars.LinkPersistInfo(this.subLanguage),
-            new DevExpress.XtraBars.LinkPersistInfo(this.subWindow)});
+            new DevExpress.XtraBars.LinkPersistInfo(this.subWindow),
+            new DevExpress.XtraBars.LinkPersistInfo(this.subHelp)});
 			this.mainMenu.Manager = this.barManager;
 			this.mainMenu.Name = "mainMenu";
 			this.mainMenu.BeforePopup += new System.ComponentModel.CancelEventHandler(this.mainMenu_BeforePopup);
@@ -1586,6 +1587,7 @@ namespace ZalvaTra
 			this.btnLoadfromEncryptedXML.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnLoadfromEncryptedXML.Id = 84;
 			this.btnLoadfromEncryptedXML.Name = "btnLoadfromEncryptedXML";
+			this.btnLoadfromEncryptedXML.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languageLoadFromEncryptedXmlMenuItem_Click);
 			// 
 			// btnSavetoEncryptedXML
 			// 
@@ -1593,6 +1595,7 @@ namespace ZalvaTra
 			this.btnSavetoEncryptedXML.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnSavetoEncryptedXML.Id = 85;
 			this.btnSavetoEncryptedXML.Name = "btnSavetoEncryptedXML";
+			this.btnSavetoEncryptedXML.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languageSaveToEncryptedXmlMenuItem_Click);
 			// 
 			// btnDynamicallyCreate
 			// 
@@ -1600,6 +1603,7 @@ namespace ZalvaTra
 			this.btnDynamicallyCreate.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnDynamicallyCreate.Id = 86;
 			this.btnDynamicallyCreate.Name = "btnDynamicallyCreate";
+			this.btnDynamicallyCreate.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languageDynamicallyCreateMenuItem_Click);
 			// 
 			// btnReparseDocument
 			// 
@@ -1607,6 +1611,7 @@ namespace ZalvaTra
 			this.btnReparseDocument.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnReparseDocument.Id = 87;
 			this.btnReparseDocument.Name = "btnReparseDocument";
+			this.btnReparseDocument.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.languageReparseDocumentMenuItem_Click);
 			// 
 			// btnNone
 			// 
@@ -1753,6 +1758,7 @@ namespace ZalvaTra
 			this.btnAboutSyntaxEditor.CategoryGuid = new System.Guid("af7af854-b47f-4349-819a-52678fb9a951");
 			this.btnAboutSyntaxEditor.Id = 119;
 			this.btnAboutSyntaxEditor.Name = "btnAboutSyntaxEditor";
+			this.btnAboutSyntaxEditor.ItemClick += new DevExpress.XtraBars.ItemClickEventHandler(this.helpAboutMenuItem_Click);
 			// 
 			// barEditItem1
 			// 
