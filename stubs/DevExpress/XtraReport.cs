@@ -537,6 +537,7 @@ namespace DevExpress.XtraReports.UI
         private IList rows;
         private int rowIndex;
         private readonly Dictionary<GroupHeaderBand, int> groupStart = new Dictionary<GroupHeaderBand, int>();
+        private readonly Graphics measure = Graphics.FromImage(new Bitmap(1, 1));
 
         public DocumentBuilder(XtraReport report, PrintingSystem ps)
         {
@@ -562,6 +563,7 @@ namespace DevExpress.XtraReports.UI
             PrintReport(report, true);
             FinishPage();
             foreach (var pair in designed) pair.Key.Text = pair.Value;
+            measure.Dispose();
             int total = ps.Pages.Count;
             foreach (var pair in pageInfos)
             {
@@ -694,15 +696,53 @@ namespace DevExpress.XtraReports.UI
             }
             if (!atFooter && band.PageBreak && y > pageTop + 0.5f) { FinishPage(); NewPage(); }
             float top = y;
-            foreach (XRControl c in band.Controls) PrintControl(c, left, top);
+            int first = page.Bricks.Count;
+            float grow = PrintControls(band.Controls, left, top, height);
+            // A band that grew past the room left on the page goes to the next page.
+            if (grow > 0 && !atFooter && band.BandKind != BandKind.PageHeader && top + height + grow > pageBottom - FooterHeight && top > pageTop + 0.5f)
+            {
+                List<VisualBrick> moved = page.Bricks.GetRange(first, page.Bricks.Count - first);
+                page.Bricks.RemoveRange(first, moved.Count);
+                FinishPage();
+                NewPage();
+                foreach (VisualBrick b in moved)
+                {
+                    b.Rect = new RectangleF(b.Rect.X, b.Rect.Y - top + y, b.Rect.Width, b.Rect.Height);
+                    page.Bricks.Add(b);
+                    brickPages[b] = ps.Pages.Count - 1;
+                }
+            }
             band.RaiseAfterPrint();
-            y += height;
+            y += height + grow;
         }
 
-        private void PrintControl(XRControl c, float x0, float y0)
+        /// <summary>
+        /// Prints the controls of a box of the given height, from the top down: a control moves
+        /// down as far as those above it grew. Returns how far the box grew.
+        /// </summary>
+        private float PrintControls(XRControlCollection controls, float x0, float y0, float height)
+        {
+            var moves = new List<KeyValuePair<XRControl, float>>();
+            float reach = height;
+            foreach (XRControl c in controls.Cast<XRControl>().OrderBy(c => c.Top).ToArray())
+            {
+                float shift = moves.Where(m => m.Key.Bottom <= c.Top).Select(m => m.Value).DefaultIfEmpty(0).Max();
+                float move = shift + PrintControl(c, x0, y0 + shift);
+                moves.Add(new KeyValuePair<XRControl, float>(c, move));
+                if (move > 0) reach = Math.Max(reach, c.Bottom * scale + move);
+            }
+            return reach - height;
+        }
+
+        /// <summary>
+        /// Prints a control and its children; returns how much taller than designed it printed:
+        /// a label that can grow takes the height its text needs at its width, a control grows
+        /// with its children, and the cells of a row take the row's height.
+        /// </summary>
+        private float PrintControl(XRControl c, float x0, float y0)
         {
             c.UpdateBinding(context);
-            if (!c.Visible || !c.RaiseBeforePrint()) return;
+            if (!c.Visible || !c.RaiseBeforePrint()) return 0;
             XRLabel label = c as XRLabel;
             if (label != null && label.Summary.Running != SummaryRunning.None && label.DataBindings.Count > 0) label.Text = Summary(label);
             RectangleF rect = new RectangleF(x0 + c.Left * scale, y0 + c.Top * scale, c.Width * scale, c.Height * scale);
@@ -715,11 +755,31 @@ namespace DevExpress.XtraReports.UI
                 if (c is XRPageInfo) pageInfos.Add(new KeyValuePair<VisualBrick, XRPageInfo>(brick, (XRPageInfo)c));
             }
             c.RaisePrintOnPage(ps.Pages.Count - 1, ps.Pages.Count);
+            float grow = brick != null && label != null && c.CanGrow ? Math.Max(0, TextHeight(brick, c.WordWrap) - rect.Height) : 0;
+            int first = page.Bricks.Count;
             if (c.PrintsChildren)
-                foreach (XRControl child in c.Controls) PrintControl(child, rect.X, rect.Y);
+                grow = Math.Max(grow, PrintControls(c.Controls, rect.X, rect.Y, rect.Height));
+            if (brick != null) brick.Rect = new RectangleF(rect.X, rect.Y, rect.Width, rect.Height + grow);
+            if (c is XRTableRow)
+                foreach (VisualBrick b in page.Bricks.Skip(first).Where(b => b.BrickOwner is XRControl && ((XRControl)b.BrickOwner).Parent == c))
+                    b.Rect = new RectangleF(b.Rect.X, b.Rect.Y, b.Rect.Width, rect.Height + grow);
             XRSubreport sub = c as XRSubreport;
             if (sub != null && sub.ReportSource != null) PrintSubreport(sub.ReportSource, rect);
             c.RaiseAfterPrint();
+            return grow;
+        }
+
+        /// <summary>
+        /// The height a brick's text takes with its padding: wrapped at the brick's width, or
+        /// a line for each of its lines when the control does not wrap words.
+        /// </summary>
+        private float TextHeight(VisualBrick brick, bool wordWrap)
+        {
+            if (string.IsNullOrEmpty(brick.Text)) return 0;
+            float width = wordWrap ? Math.Max(1, brick.Rect.Width - brick.Padding.Left - brick.Padding.Right) : 1e6f;
+            using (StringFormat format = VisualBrick.Format(brick.TextAlignment))
+                return measure.MeasureString(brick.Text, brick.Font ?? SystemFonts.DefaultFont, new SizeF(width, 1e6f), format).Height
+                    + brick.Padding.Top + brick.Padding.Bottom;
         }
 
         /// <summary>

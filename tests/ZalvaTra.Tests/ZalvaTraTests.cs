@@ -54,6 +54,34 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
+        public void ACellShorterThanItsTextGrowsAndMovesTheNextRowDown()
+        {
+            System.Data.DataTable rows = new System.Data.DataTable();
+            rows.Columns.Add("Name");
+            rows.Rows.Add("Quillfeather Ltd");
+            rows.Rows.Add("Brambleworth");
+            DevExpress.XtraReports.UI.XtraReport report = frmMain.CreateNewReport(rows);
+            // As a field dropped on the detail band: a table of one row, 25 units high.
+            DevExpress.XtraReports.UI.XRTable table = new DevExpress.XtraReports.UI.XRTable { Width = 300, Height = 25 };
+            DevExpress.XtraReports.UI.XRTableRow row = new DevExpress.XtraReports.UI.XRTableRow { Width = 300 };
+            table.Rows.Add(row);
+            DevExpress.XtraReports.UI.XRTableCell cell = new DevExpress.XtraReports.UI.XRTableCell { Width = 300 };
+            cell.DataBindings.Add("Text", null, "Name");
+            row.Cells.Add(cell);
+            report.Bands[DevExpress.XtraReports.UI.BandKind.Detail].Height = 25;
+            report.Bands[DevExpress.XtraReports.UI.BandKind.Detail].Controls.Add(table);
+            report.CreateDocument();
+
+            var bricks = report.PrintingSystem.Pages[0].Bricks;
+            var first = bricks.First(b => b.Text == "Quillfeather Ltd");
+            var second = bricks.First(b => b.Text == "Brambleworth");
+            using (System.Drawing.Bitmap image = new System.Drawing.Bitmap(1, 1))
+            using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(image))
+                Assert.True(first.Rect.Height >= g.MeasureString(first.Text, first.Font).Height, first.Rect.ToString());
+            Assert.True(second.Rect.Top >= first.Rect.Bottom, second.Rect.ToString());
+        }
+
+        [Fact]
         public void AReportSavedAfterItsPreviewKeepsItsPlaceholders()
         {
             using (frmMain form = new frmMain(new string[0]))
@@ -74,6 +102,26 @@ namespace ZalvaTra.Tests
             }
         }
 
+        /// <summary>
+        /// Answers the next file dialog: its name box takes the file, and the button is pressed.
+        /// </summary>
+        private static void AnswerFileDialog(System.Windows.Forms.Timer answer, string file, string button)
+        {
+            System.EventHandler tick = null;
+            tick = delegate
+            {
+                foreach (System.Windows.Forms.Form dialog in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.GetType().Name == "DialogForm").ToArray())
+                {
+                    answer.Stop();
+                    answer.Tick -= tick;
+                    Descendants(dialog).OfType<System.Windows.Forms.ComboBox>().First(c => c.DropDownStyle == System.Windows.Forms.ComboBoxStyle.DropDown).Text = file;
+                    Descendants(dialog).OfType<System.Windows.Forms.Button>().First(b => b.Text.Replace("&", "") == button).PerformClick();
+                }
+            };
+            answer.Tick += tick;
+            answer.Start();
+        }
+
         [Fact]
         public void PreviewShowsInItsTabAndExportsTheRowsFromItsToolbar()
         {
@@ -88,17 +136,7 @@ namespace ZalvaTra.Tests
                 Assert.Contains(preview, Descendants((System.Windows.Forms.Control)ControlsTests.Field(form, "previewTab")));
 
                 string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "preview-" + System.Guid.NewGuid().ToString("N") + ".html");
-                answer.Tick += delegate
-                {
-                    // The file dialog: its name box takes the file, its Save button writes it.
-                    foreach (System.Windows.Forms.Form dialog in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.GetType().Name == "DialogForm").ToArray())
-                    {
-                        answer.Stop();
-                        Descendants(dialog).OfType<System.Windows.Forms.ComboBox>().First(c => c.DropDownStyle == System.Windows.Forms.ComboBoxStyle.DropDown).Text = file;
-                        Descendants(dialog).OfType<System.Windows.Forms.Button>().First(b => b.Text.Replace("&", "") == "Save").PerformClick();
-                    }
-                };
-                answer.Start();
+                AnswerFileDialog(answer, file, "Save");
                 Descendants(preview).OfType<System.Windows.Forms.ToolStrip>().First().Items.Cast<System.Windows.Forms.ToolStripItem>().First(i => i.Text == "HTML").PerformClick();
                 Assert.Contains("Ann", System.IO.File.ReadAllText(file));
             }
@@ -181,6 +219,7 @@ namespace ZalvaTra.Tests
         public void SourceEditorShowsItsBarsAndRunsTheirCommands()
         {
             using (System.Windows.Forms.Form form = new System.Windows.Forms.Form { Size = new System.Drawing.Size(900, 600) })
+            using (System.Windows.Forms.Timer answer = new System.Windows.Forms.Timer { Interval = 300 })
             {
                 ctlEditor editor = new ctlEditor { Dock = System.Windows.Forms.DockStyle.Fill };
                 form.Controls.Add(editor);
@@ -202,6 +241,15 @@ namespace ZalvaTra.Tests
                 // A language button loads its language, from the program's Languages folder.
                 ControlsTests.Field(editor, "languagePath", System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Languages") + System.IO.Path.DirectorySeparatorChar);
                 EditorCommand(editor, "SQL").PerformClick();
+                Assert.Equal("SQL", syntax.Document.Language.Key);
+
+                // The language saved to encrypted XML comes back from that file.
+                string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "language-" + System.Guid.NewGuid().ToString("N"));
+                AnswerFileDialog(answer, file, "Save");
+                EditorCommand(editor, "Save to Encrypted XML...").PerformClick();
+                EditorCommand(editor, "None").PerformClick();
+                AnswerFileDialog(answer, file, "Open");
+                EditorCommand(editor, "Load from Encrypted XML...").PerformClick();
                 Assert.Equal("SQL", syntax.Document.Language.Key);
             }
         }
