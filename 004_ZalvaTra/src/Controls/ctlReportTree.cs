@@ -562,15 +562,17 @@ namespace ZalvaTra.Controls
 
         private bool MoveNode(fcReportNode source, DatabaseNode destParent)
         {
-            // The report and those under it are read from their database before any is saved.
+            // The report, and when it moves to another database those under it too, are read from
+            // their database before any is saved.
             fcSql from = new fcSql(MakeConnectionString(dragDatabase));
+            bool otherDatabase = !string.Equals(from.Database, destParent.DatabaseName, StringComparison.OrdinalIgnoreCase);
             db.Database = from.Database;
             source.LoadAll();
-            ForEachReport(source.Nodes, node => node.LoadAll());
+            if (otherDatabase) ForEachReport(source.Nodes, node => node.LoadAll());
             if (source.Parent != destParent) { source.Remove(); destParent.Nodes.Add(source); }
             SaveReportNode(source, true);      // update the new database
             // Moved from another database, the report and the reports under it leave that one.
-            if (!string.Equals(from.Database, destParent.DatabaseName, StringComparison.OrdinalIgnoreCase))
+            if (otherDatabase)
             {
                 ForEachReport(source.Nodes, node => SaveReportNode(node, true));
                 source.DeleteReport(from);
