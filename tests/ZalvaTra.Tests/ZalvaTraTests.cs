@@ -104,9 +104,11 @@ namespace ZalvaTra.Tests
 
         /// <summary>
         /// Answers the next file dialog: its name box takes the file, and the button is pressed.
+        /// The Desktop folder is made first: Mono's dialog falls back to it and warns where it is missing.
         /// </summary>
         private static void AnswerFileDialog(System.Windows.Forms.Timer answer, string file, string button)
         {
+            System.IO.Directory.CreateDirectory(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop, System.Environment.SpecialFolderOption.DoNotVerify));
             System.EventHandler tick = null;
             tick = delegate
             {
