@@ -963,7 +963,7 @@ namespace DataControls.Finance
 				appTable.Add( row["AppraisalID"], row );
 				// Each appraisal's opening loan is recorded as an outflow (category 1) at the
 				// start of the month after it goes into management.
-				cf.Add( -Convert.ToDouble(row[loanStart]), StartOfMonth( Convert.ToDateTime(row[mgmntStart] ), 1 ), 1 );
+				if( !row.IsNull( mgmntStart ) ) cf.Add( -Convert.ToDouble(row[loanStart]), StartOfMonth( Convert.ToDateTime(row[mgmntStart] ), 1 ), 1 );
 				totalRentUnits += Convert.ToInt32( row[rentUnits] );
 				totalInterRentedUnits += Convert.ToInt32( row[interRented] );
 				totalKWInterRentedUnits += Convert.ToInt32( row[kwInterRentedUnits] );
