@@ -144,7 +144,7 @@ namespace DataControls
 					XmlAttribute attr = configDocument.CreateAttribute("name");
 					attr.InnerText = secname;
 					sec.Attributes.Append(attr);
-					attr = configDocument.CreateAttribute("cType");
+					attr = configDocument.CreateAttribute("type");
 					attr.InnerText = typeof(System.Configuration.IgnoreSectionHandler).FullName;
 					sec.Attributes.Append(attr);
 					ConfigSections.AppendChild(sec);
