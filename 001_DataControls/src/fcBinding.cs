@@ -40,8 +40,7 @@ namespace DataControls
 			this.column = column;
 			eventHandler = new EventHandler(combobox_SelectedValueChanged);
 			control.SelectedValueChanged += eventHandler;
-			// Editable combo boxes also track typed text, and this replaces the stored handler, so
-			// RemoveFrom detaches only the text handler.
+			// Editable combo boxes also track typed text, and this replaces the stored handler.
 			if(control.DropDownStyle != ComboBoxStyle.DropDownList)
 			{
 				eventHandler = new EventHandler(control_TextChanged);
@@ -243,7 +242,8 @@ namespace DataControls
 		{
 			ComboBox co = control as ComboBox;
 			DataRowView drv = co.SelectedItem as DataRowView;
-			object val = drv == null ? null : drv[co.ValueMember];
+			DataRow dr = co.SelectedItem as DataRow;
+			object val = drv != null ? drv[co.ValueMember] : (dr != null ? dr[co.ValueMember] : null);
 			OnDataChanged(val);
 		}
 		//---------------------------------
@@ -305,7 +305,8 @@ namespace DataControls
 				(control as CheckBox).CheckedChanged -= eventHandler;
 				break;
 			case "ComboBox":
-				(control as ComboBox).SelectedValueChanged -= eventHandler;
+				(control as ComboBox).SelectedValueChanged -= new EventHandler(combobox_SelectedValueChanged);
+				control.TextChanged -= new EventHandler(control_TextChanged);
 				break;
 			case "fcDropTree":
 				(control as fcDropTree).NodeChanged -= treeEventHandler;
@@ -346,6 +347,7 @@ namespace DataControls
 				return;
 			// Setting the displayed value raises control events, which are ignored because loaded
 			// is set only afterwards.
+			loaded = false;
 			old = data[column];
 			DisplayedValue = old;
 			loaded = true;
