@@ -175,6 +175,9 @@ namespace DataControls
             // Runs the move logic first, so the pressed pixel is recorded and, in brush mode,
             // painted before the anchor is taken.
             fcBitmapEditor_MouseMove(sender, e);
+            if(mode == Tools.Brush && e.Button == MouseButtons.Left) {
+                this[mouseX, mouseY] = color;
+            }
             
             if(mode != Tools.Selection) {
                 return;
@@ -266,8 +269,8 @@ namespace DataControls
                 try 
                 {
                     
-                    e.Graphics.ScaleTransform(zoom, zoom);
                     e.Graphics.TranslateTransform(AutoScrollPosition.X, AutoScrollPosition.Y);
+                    e.Graphics.ScaleTransform(zoom, zoom);
                     e.Graphics.DrawImage(surface, 0, 0);
 
 
