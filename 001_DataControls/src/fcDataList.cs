@@ -108,7 +108,7 @@ namespace DataControls
 		public void ClearColumnFormats()
 		{
 			if(columnFormat != null)
-				columnFormat.Clear();
+				columnFormat = null;
 		}
 		//------------------------------------
 		public int Compare(object x, object y)
@@ -403,7 +403,7 @@ namespace DataControls
 			else if(hoverItem != null)
 				hoverArea = GetItemRect(hoverItem.Index);
 			else
-				hoverArea = this.ClientRectangle;
+				hoverArea = new Rectangle(e.X, e.Y, 1, 1);
 			foreach(ColumnHeader ch in Columns)
 			{
 				hoverArea = new Rectangle(left, hoverArea.Top, ch.Width, hoverArea.Height);
