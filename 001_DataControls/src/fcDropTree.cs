@@ -72,13 +72,13 @@ namespace DataControls
 				}
 				// Focus moves back to the combo before the tree is hidden, so that hiding a
 				// focused control does not leave focus elsewhere.
+				dropped = false;
 				if (tree.Focused)
 				{
 					Focus();
 				} 
 				tree.Enabled = false;
 				tree.Visible = false;
-				dropped = false;
 				// Compares the field id (updated by AfterSelect or the ID setter) with the ID
 				// saved on open, so NodeChanged fires once per close and only for a real change.
 				if (!id.Equals(lastID))
@@ -414,7 +414,7 @@ namespace DataControls
 		}
 		private void tree_LostFocus(object sender, EventArgs e)
 		{
-			Dropped = false;
+			if (dropped) Dropped = false;
 		}
 
 		protected override void WndProc(ref Message msg)
