@@ -599,7 +599,7 @@ namespace DataControls
 					// DateTime.MinValue marks an unset date. The view jumps, with a week of
 					// margin, only when a set end lies outside the range.
 					if ((dt1 != DateTime.MinValue && dt1 < this.dtLeftMost) || (dt2 != DateTime.MinValue && dt2 > this.dtRightMost))
-						this.ZoomTo(dt1.AddDays(-7), dt2.AddDays(+7));
+						this.ZoomTo(dt1 == DateTime.MinValue ? dt1 : dt1.AddDays(-7), dt2 == DateTime.MinValue ? dt2 : dt2.AddDays(+7));
 				}
 				// This is cleared so that the click is acted on only once.
 				cScroll = ' ';
@@ -973,7 +973,7 @@ namespace DataControls
 					g.DrawLines(format.dependencyPen, pts);
 					
 					oMouseTask = null;
-					fcGanttZone zone = this.FindChartZone(iMouseX, iMouseY);
+					fcGanttZone zone = this.FindChartZone(iMouseX, iMouseY + iTopRow);
 					fcGanttTask task = (zone == null) ? null : zone.source as fcGanttTask;
 					if ( (object)task == zMouseOver.source)
 					{
@@ -1273,6 +1273,7 @@ namespace DataControls
 							fcGanttZone zone = (fcGanttZone)aTreeZone[iZone];
 							zone.Paint(g);
 						}
+						g.Dispose();
 					}
 					else	// limit the amount of copying
 						bmTreeRect.Intersect(e.ClipRectangle);
@@ -1301,6 +1302,7 @@ namespace DataControls
 							fcGanttZone zone = (fcGanttZone)aHeadingZone[iZone];
 							zone.Paint(g);
 						}
+						g.Dispose();
 					}
 					Rectangle bmClip = rcHeadings;
 					bmClip.Intersect(e.ClipRectangle);
@@ -1339,6 +1341,7 @@ namespace DataControls
 							fcGanttZone zone = (fcGanttZone)aChartZone[iZone];
 							zone.Paint(g);
 						}
+						g.Dispose();
 					}
 					Rectangle bmClip = rcExtents;
 					bmClip.Intersect(e.ClipRectangle);
@@ -1984,16 +1987,19 @@ namespace DataControls
 				ComputeLayout();
 				if (paintHeadings)
 				{
+					if (bmpHeadings != null) bmpHeadings.Dispose();
 					bmpHeadings = null;
 					this.Invalidate(rcHeadings);
 				}
 				if (paintTree)
 				{
+					if (bmpTree != null) bmpTree.Dispose();
 					bmpTree = null;
 					this.Invalidate(rcTree);
 				}
 				if (paintChart)
 				{
+					if (bmpExtents != null) bmpExtents.Dispose();
 					bmpExtents = null;
 					this.Invalidate(rcExtents);
 				}
@@ -2044,8 +2050,8 @@ namespace DataControls
 			dPixelsPerDay  = ((float)rcExtents.Width/(float)rd);
 			if (dPixelsPerDay < 0.0547945205479452)
 			{
-				dPixelsPerDay = 7300;
-				rd = (int)Math.Floor(rcExtents.Width/dPixelsPerDay);
+				rd = 7300;
+				dPixelsPerDay = ((float)rcExtents.Width/(float)rd);
 			}
 
 			if (dPixelsPerDay < 0.17777777777777778)
