@@ -117,6 +117,8 @@ namespace DataControls
 			if ( myInCascade > 10)
 				throw new System.Exception ("Circular dependecy cannot be resolved");
 			myInCascade++;
+			try
+			{
 			// A change on the base task pushes the dependent's planned date to base date plus the
 			// gap. Only the date this link's type ties to is moved, and only when its flag is set.
 			if ( task == myBase )
@@ -154,11 +156,11 @@ namespace DataControls
 							myBase.plannedEnd = myDependent.plannedEnd.AddDays(-myDays);
 						break; 
 					case fcDependencyType.EndsAfterBaseStarts:
-						if ( hasStartDateChanged )
+						if ( hasEndDateChanged )
 							myBase.plannedStart = myDependent.plannedEnd.AddDays(-myDays);
 						break; 
 					case fcDependencyType.StartsAfterBaseEnds:
-						if ( hasEndDateChanged )
+						if ( hasStartDateChanged )
 							myBase.plannedEnd = myDependent.plannedStart.AddDays(-myDays);
 						break; 
 					case fcDependencyType.StartsAfterBaseStarts:
@@ -167,7 +169,11 @@ namespace DataControls
 						break;
 				} //switch()
 			}
-			myInCascade--;
+			}
+			finally
+			{
+				myInCascade--;
+			}
 		}
 	} //fcGanttDependency()
 }
