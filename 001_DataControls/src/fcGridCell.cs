@@ -60,10 +60,12 @@ namespace DataControls
 				case "false":
 					Icon falseIcon = new Icon(this.GetType(), "TreeGrid.Tick-off.ico");
 					g.DrawIcon( falseIcon, (int)( x + ( column.width - falseIcon.Width ) / 2 ), (int)( y + ( node.bounds.Height - falseIcon.Height ) / 2 ) );			
+					falseIcon.Dispose();
 					break;
 				case "true":
 					Icon trueIcon = new Icon(this.GetType(), "TreeGrid.Tick-on.ico");
 					g.DrawIcon( trueIcon, (int)( x + ( column.width - trueIcon.Width ) / 2), (int)( y + ( node.bounds.Height - trueIcon.Height ) / 2 ) );			
+					trueIcon.Dispose();
 					break;
 				default:
 					SizeF size = g.MeasureString(text, column.Font);
