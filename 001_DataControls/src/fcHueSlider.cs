@@ -159,7 +159,11 @@ namespace DataControls
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			if (visible == null)
+			{
+				src.Intersect(ClientRectangle);
+				visible = new Bitmap(this.Width, this.Height, System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 				ProjectImage();
+			}
 			if (visible != null)
 				e.Graphics.DrawImage(visible, dest.Left, dest.Top);
 
