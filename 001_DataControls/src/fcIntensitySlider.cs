@@ -102,7 +102,6 @@ namespace DataControls
             set
             {
                 this.value = value;
-                hues = null;
                 Invalidate();
             }
         }
