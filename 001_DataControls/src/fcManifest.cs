@@ -47,7 +47,7 @@ namespace DataControls
 			{
 				appManifest = this;
 				this.store = fcTheme.AppTheme().RegistryKey;
-				sql_connection_string = store.GetValue("SQLServer","").ToString();
+				sql_connection_string = store.GetValue("SQLConnection", store.GetValue("SQLServer","")).ToString();
 			}
 			else
 			{
@@ -150,7 +150,7 @@ namespace DataControls
 		{
 			foreach(fcBinding b in bindings)
 			{
-				if(b.IsChildOf(owner) && b.ChangedByUser)return true;
+				if(b.IsChildOf(owner) && b.ChangedByDB)return true;
 			}
 			return false;
 		}
@@ -189,7 +189,7 @@ namespace DataControls
 				}
 			}
 			// Substring(1) drops the leading comma.
-			return "CREATE TABLE "+QuoteName(dt.TableName)+"\r\n("+columns.Substring(1)+"\r\n";
+			return "CREATE TABLE "+QuoteName(dt.TableName)+"\r\n("+columns.Substring(1)+"\r\n)";
 		}
 
 		public DataSet DataSet
@@ -388,7 +388,7 @@ namespace DataControls
 		public void RepairRelations()
 		{
 			Hashtable onames = new Hashtable();
-			foreach(DataRelation dr in dataSet.Relations) onames.Add(dr.ChildKeyConstraint.ConstraintName, dr);
+			foreach(DataRelation dr in dataSet.Relations) if(dr.ChildKeyConstraint != null) onames.Add(dr.ChildKeyConstraint.ConstraintName, dr);
 			foreach(DataTable t in dataSet.Tables)
 			{
 				foreach(Constraint c in t.Constraints)
@@ -452,7 +452,7 @@ namespace DataControls
 					lastMessage = "Saving database...";
 					store = fcTheme.AppTheme().RegistryKey;
 					store.SetValue("SQLConnection", sql_connection_string);
-					if(XMLFilename.Length > 0)
+					if(XMLFilename != null && XMLFilename.Length > 0)
 					{
 						try
 						{
@@ -862,9 +862,9 @@ namespace DataControls
 			switch(dc.DataType.Name.ToLower())
 			{
 				case "string":
-					// Strings of 255 characters or fewer map to nvarchar. Longer ones fall through
-					// to ntext.
-					if(dc.MaxLength<=255)return "nvarchar("+dc.MaxLength.ToString()+")";
+					// Strings of 255 characters or fewer map to nvarchar. Longer or unlimited ones
+					// fall through to ntext.
+					if(dc.MaxLength>=0 && dc.MaxLength<=255)return "nvarchar("+dc.MaxLength.ToString()+")";
 					else break;
 				case "boolean":return "bit";
 				case "byte":return "tinyint";
@@ -873,8 +873,8 @@ namespace DataControls
 				case "decimal":return "numeric(28,0)";
 				case "int32":return "int";
 				case "int64":return "bigint";
-				case "short":return "smallint";
-				case "float":return "real";
+				case "int16":return "smallint";
+				case "single":return "real";
 				case "double":return "float";
 				case "datetime":return "datetime";
 				default:return "ERROR-"+dc.DataType.Name;
@@ -889,7 +889,7 @@ namespace DataControls
 
 		public static string SqlString(DateTime value)
 		{
-			return "'"+value.ToString("yyyy/MM/dd HH:mm:ss")+"'";
+			return "'"+value.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)+"'";
 		}
 
 		public static string SqlString(string value)
@@ -915,12 +915,12 @@ namespace DataControls
 
 		public static string SqlString(float value)
 		{
-			return value.ToString("0.000");
+			return value.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public static string SqlString(double value)
 		{
-			return value.ToString("0.000");
+			return value.ToString("R", System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 		public static string SqlString(char value)
@@ -1157,6 +1157,7 @@ namespace DataControls
 					{
 						// must have deleted this row after synching
 						this.OnRowChanged(DataRowAction.Delete, localRow);
+						localRow.Delete();
 						Log(" Deleting local row " + ID);
 					}
 				}
@@ -1166,7 +1167,7 @@ namespace DataControls
 			localTable.AcceptChanges();
 			localTable.EndLoadData();
 			// All server changes go out as one batch after the local table is committed. On a
-			// failure the batch is only logged, so the local side stays accepted.
+			// failure the batch is logged and the error is passed on, so the sync is not recorded.
 			if (updateRows.Length>0)
 			{
 				Log("Committing changes to remote server");
@@ -1177,6 +1178,7 @@ namespace DataControls
 				catch(SqlException ex)
 				{
 					this.Log("--- Error pushing rows to server "+ex.Message, updateRows);
+					throw;
 				}
 			}
 		}
@@ -1454,6 +1456,7 @@ namespace DataControls
 						}
 						else SyncWithServer();
 					}
+					else xml_filename = fn;
 				}
 				else if(appManifest.xml_filename==null || appManifest.xml_filename.Length==0)appManifest.XMLFilename = value;
 			}
