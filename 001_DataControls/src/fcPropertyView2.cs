@@ -366,9 +366,11 @@ namespace DataControls
 			DataColumn dataTooltipField = fcManifest.MapDataColumn(source, tooltipField);
 			DataColumn dataSecLevelField = fcManifest.MapDataColumn(source, secLevelField);
 			bool repeat;
+			int known;
 			do
 			{
 				repeat = false;
+				known = pointers.Count;
 				foreach (DataRow row in source.Rows)
 				{
 					fcRowGuid id = new fcRowGuid(row[dataIdField]);
@@ -419,7 +421,7 @@ namespace DataControls
 					}
 				}
 			}
-			while (repeat);
+			while (repeat && pointers.Count > known);
 			if (expanded.Count > 0)
 			{
 				SetState(expanded, null);
@@ -713,9 +715,9 @@ namespace DataControls
 
 		private void treeList1_SelectionChanged(object sender, System.EventArgs e)
 		{
-			if (ItemSelected != null)
+			if (ItemSelected != null && SelectedItem != null)
 			{
-				ItemSelected((sender as TreeNode).Tag, new EventArgs());
+				ItemSelected(SelectedItem, new EventArgs());
 			}
 		}
 
@@ -753,14 +755,16 @@ namespace DataControls
 
 		private void treeList1_ShowingEditor(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			if (treeList1.Selection[0] == null)
+			if (treeList1.Selection.Count == 0 || treeList1.Selection[0] == null)
 			{
 				e.Cancel = true;
+				return;
 			}
 			fcPropertyViewNode2 node = treeList1.Selection[0].Tag as fcPropertyViewNode2;
 			if (node == null)
 			{
 				e.Cancel = true;
+				return;
 			}
 			if (node.Type == fcPropertyCellTypes.NoValue)
 			{
