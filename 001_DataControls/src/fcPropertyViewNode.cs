@@ -411,13 +411,13 @@ namespace DataControls
 							if (cVal==null)
 								cVal=DateTime.Now;
 							DateTime vtime = Convert.ToDateTime(cVal);
-							// "hh" is the 12-hour clock with no AM or PM mark.
-							text=vtime.ToString("hh:mm:ss");
+							// "HH" is the 24-hour clock, so afternoon times stay distinct.
+							text=vtime.ToString("HH:mm:ss");
 							break;
 						case fcPropertyCellTypes.DateTime:
 							if (cVal==null)
 								cVal=DateTime.Now;
-							text=Convert.ToDateTime(cVal).ToString("dd/MM/yyyy hh:mm:ss");
+							text=Convert.ToDateTime(cVal).ToString("dd/MM/yyyy HH:mm:ss");
 							break;
 						default:
 							text=(cVal==null?"":cVal.ToString());
@@ -490,8 +490,8 @@ namespace DataControls
 				case fcPropertyCellTypes.List: PopupList(); break;
 				case fcPropertyCellTypes.Numeric: PopupNumeric(); break;
 				case fcPropertyCellTypes.Date: PopupDate("dd/MM/yyyy"); break;
-				case fcPropertyCellTypes.Time: PopupDate("hh:mm:ss"); break;
-				case fcPropertyCellTypes.DateTime: PopupDate("dd/MM/yyyy hh:mm:ss"); break;
+				case fcPropertyCellTypes.Time: PopupDate("HH:mm:ss"); break;
+				case fcPropertyCellTypes.DateTime: PopupDate("dd/MM/yyyy HH:mm:ss"); break;
 				case fcPropertyCellTypes.YesNo: PopupBoolean(); break;
 				case fcPropertyCellTypes.URL: PopupURL(); break;
 			}
