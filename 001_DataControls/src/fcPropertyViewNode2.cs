@@ -62,7 +62,7 @@ namespace DataControls
 			}
 			set
 			{
-				treeNode.SetValue(Container.treeList1.Columns[1], value);
+				treeNode.SetValue(Container.treeList1.Columns[0], value);
 			}
 		}
 		public	bool		Expanded
