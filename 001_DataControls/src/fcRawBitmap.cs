@@ -44,7 +44,7 @@ namespace DataControls
 					}
 					UnlockBitmap();
 					dummy.UnlockBitmap();
-					bitmap.MakeTransparent();
+					cBitmap.MakeTransparent();
 				}
 				break;
 				case PixelFormat.Format32bppArgb:
@@ -243,6 +243,9 @@ namespace DataControls
 			fcNativeMethods.ReleaseDC(hWndSrc, hDC);
 
 			cBitmap = System.Drawing.Image.FromHbitmap(hBitmap, hPal);
+			fcNativeMethods.DeleteObject(hBitmap);
+			if(hPal != IntPtr.Zero)
+				fcNativeMethods.DeleteObject(hPal);
 		}
 		#endregion
  
