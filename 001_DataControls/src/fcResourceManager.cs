@@ -37,8 +37,8 @@ namespace DataControls
 						Stream resStream = asm.GetManifestResourceStream(resname);
 						Image img = Image.FromStream(resStream);
 						// Two resources ending in the same two parts give the same key, and
-						// Hashtable.Add then throws.
-						images.Add(key, img);
+						// the later one then replaces the earlier.
+						images[key] = img;
 					}
 					break;
 				case "ico":
@@ -47,7 +47,7 @@ namespace DataControls
 						// Icons are kept as Icon, not Image, so callers must check the type of
 						// each entry.
 						Icon ico = new Icon(resStream);
-						images.Add(key, ico);
+						images[key] = ico;
 					}
 					break;
 				}
