@@ -313,14 +313,15 @@ namespace DataControls {
             base.OnMouseWheel (e);
             // Delta is 120 per wheel notch. Example: one notch away from the user with 3 lines per
             // notch gives clicks of 3. That scrolls up by 3 x SmallScrollChange.Height pixels,
-            // clamped to 0 through vScrollBar.Maximum.
+            // clamped to 0 through the last full page of content.
             int clicks = e.Delta * SystemInformation.MouseWheelScrollLines / 120;
             int amount = clicks * SmallScrollChange.Height;
             int newpos = scrollTop - amount;
+            int maxpos = System.Math.Max(0, totalHeight - VisibleSize.Height);
             if (newpos < 0)
                 scrollTop = 0;
-            else if (newpos > vScrollBar.Maximum)
-                scrollTop = vScrollBar.Maximum;
+            else if (newpos > maxpos)
+                scrollTop = maxpos;
             else
                 scrollTop = newpos;
             vScrollBar.Value = scrollTop;
