@@ -130,7 +130,7 @@ namespace DataControls
         }
 
         /// <summary>
-        /// Mirrors Include. Null, an ArrayList, an Array or a single value type gives the list of
+        /// Mirrors Include. Null, an ArrayList, an Array or a single value or string gives the list of
         /// values to reject.
         /// </summary>
         public object Exclude
@@ -165,6 +165,13 @@ namespace DataControls
                     }
                 }
                 if (value is ValueType)
+                {
+                    exclude = new ArrayList();
+                    if (source_column != null)
+                        value = Convert.ChangeType(value, source_column.DataType);
+                    exclude.Add(value);
+                }
+                if (value is string)
                 {
                     exclude = new ArrayList();
                     if (source_column != null)
@@ -278,7 +285,7 @@ namespace DataControls
                     if (CastDoubleOrString(value).ToString().CompareTo(min) < 0)
                         return false;
                 }
-                else if ((double)min > (double)CastDoubleOrString(value))
+                else if (value is DBNull || (double)min > (double)CastDoubleOrString(value))
                     return false;
 
             }
@@ -292,7 +299,7 @@ namespace DataControls
                     if (CastDoubleOrString(value).ToString().CompareTo(max) > 0)
                         return false;
                 }
-                else if ((double)max < (double)CastDoubleOrString(value))
+                else if (value is DBNull || (double)max < (double)CastDoubleOrString(value))
                     return false;
             }
 
