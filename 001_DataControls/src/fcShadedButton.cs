@@ -101,6 +101,10 @@ namespace DataControls
 			{
 				// With fewer than two colours the value is appended, so it becomes the last entry;
 				// with one colour already set it becomes the second.
+				if ( colors.Count == 0 )
+				{
+					colors.Add( BackColor );
+				}
 				if ( colors.Count < 2 )
 				{
 					colors.Add( value );
@@ -137,7 +141,10 @@ namespace DataControls
 				// Replaces the whole list; the first and last entries then also serve as ShadeFrom
 				// and ShadeTo.
 				colors.Clear();
-				colors.AddRange( value );
+				if ( value != null )
+				{
+					colors.AddRange( value );
+				}
 				backBrush = null;
 				borderBrush = null;
 				Invalidate();
@@ -160,11 +167,11 @@ namespace DataControls
 				if ( positions.Count != colors.Count )
 				{
 					positions.Clear();
-					// Even spacing, e.g. three colours give 0, 0.5 and 1. With one colour the step
-					// is 1/0, which is infinity, so only 0 is added.
-					for ( float pos = 0; colors.Count > 0 && pos <= 1.0f; pos += 1.0f / ( colors.Count - 1 ) )
+					// Even spacing, e.g. three colours give 0, 0.5 and 1. With one colour only 0
+					// is added.
+					for ( int i = 0; i < colors.Count; i++ )
 					{
-						positions.Add( pos );
+						positions.Add( colors.Count == 1 ? 0.0f : (float) i / ( colors.Count - 1 ) );
 					}
 				}
 				return positions.ToArray( typeof( float ) ) as float[];
@@ -453,6 +460,14 @@ namespace DataControls
 				}
 			}
 			pevent.Graphics.FillRectangle( backBrush, rect );
+		}
+
+		protected override void OnResize( EventArgs e )
+		{
+			base.OnResize( e );
+			backBrush = null;
+			borderBrush = null;
+			Invalidate();
 		}
 
 		protected override void OnMouseEnter( EventArgs e )
