@@ -96,6 +96,10 @@ namespace DataControls
 			set
 			{
 				// With fewer than two colours the value is appended, so it becomes the last entry.
+				if ( colors.Count == 0 )
+				{
+					colors.Add( BackColor );
+				}
 				if ( colors.Count < 2 )
 				{
 					colors.Add( value );
@@ -129,7 +133,10 @@ namespace DataControls
 			set
 			{
 				colors.Clear();
-				colors.AddRange( value );
+				if ( value != null )
+				{
+					colors.AddRange( value );
+				}
 				brush = null;
 				Invalidate();
 			}
@@ -151,9 +158,9 @@ namespace DataControls
 				if ( positions.Count != colors.Count )
 				{
 					positions.Clear();
-					for ( float pos = 0; colors.Count > 0 && pos <= 1.0f; pos += 1.0f / ( colors.Count - 1 ) )
+					for ( int i = 0; i < colors.Count; i++ )
 					{
-						positions.Add( pos );
+						positions.Add( colors.Count > 1 ? (float) i / ( colors.Count - 1 ) : 0f );
 					}
 				}
 				return positions.ToArray( typeof( float ) ) as float[];
@@ -194,6 +201,16 @@ namespace DataControls
 		Brush brush;
 
 		/// <summary>
+		/// Rebuilds the background brush for the new size
+		/// </summary>
+		protected override void OnResize( EventArgs e )
+		{
+			brush = null;
+			base.OnResize( e );
+			Invalidate();
+		}
+
+		/// <summary>
 		/// Overrides the default background paint event to paint the gradient
 		/// </summary>
 		protected override void OnPaintBackground( PaintEventArgs pevent )
@@ -226,7 +243,7 @@ namespace DataControls
 				else if ( colors.Count == 2 )
 				{
 					// The brush is sized to the client area when it is built and kept until a
-					// property changes; nothing here resets it on resize.
+					// property changes or the control is resized.
 					brush = new LinearGradientBrush( this.ClientRectangle, ShadeFrom, ShadeTo, angle );
 				}
 				// otherwise I'll have to support the different colours across the gradient: HARD WORK!
