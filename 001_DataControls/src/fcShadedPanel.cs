@@ -93,6 +93,10 @@ namespace DataControls
 			{
 				if ( colors.Count < 2 )
 				{
+					if ( colors.Count == 0 )
+					{
+						colors.Add( BackColor );
+					}
 					colors.Add( value );
 				}
 				else
@@ -124,7 +128,10 @@ namespace DataControls
 			set
 			{
 				colors.Clear();
-				colors.AddRange( value );
+				if ( value != null )
+				{
+					colors.AddRange( value );
+				}
 				brush = null;
 				Invalidate();
 			}
@@ -144,9 +151,9 @@ namespace DataControls
 				if ( positions.Count != colors.Count )
 				{
 					positions.Clear();
-					for ( float pos = 0; colors.Count > 0 && pos <= 1.0f; pos += 1.0f / ( colors.Count - 1 ) )
+					for ( int i = 0; i < colors.Count; i++ )
 					{
-						positions.Add( pos );
+						positions.Add( colors.Count == 1 ? 0.0f : (float) i / ( colors.Count - 1 ) );
 					}
 				}
 				return positions.ToArray( typeof( float ) ) as float[];
