@@ -210,7 +210,7 @@ namespace DataControls
 				this.Parent.ClientSize.Width, 2);
 			buddyLine.BackColor = lineColor;
 			buddyLine.Visible = true;
-			Value = Value;
+			this.Top = (this.Parent.ClientSize.Height - this.Height) * (val - min) / (max - min);
 		}
 
 		/// <summary> 
