@@ -89,7 +89,7 @@ namespace DataControls
 			 this.updown.Size = new System.Drawing.Size(40, 20);
 			 this.updown.TabIndex = 2;
 			 this.updown.Value = new System.Decimal(new int[] {
-																  254,
+																  0,
 																  0,
 																  0,
 																  0});
