@@ -49,6 +49,7 @@ namespace DataControls {
 		/// </summary>
 		private volatile Hashtable Items = new Hashtable();
 		private byte[] recbuf = new byte[64000];
+		private int receivePending = 0;
 
 		public fcSqlPing() {
 			s.Bind(new IPEndPoint(IPAddress.Any, 0));
@@ -122,8 +123,9 @@ namespace DataControls {
 
 				if (s0.Length == 1) {
 
-					// A receive is posted before each send, so a reply has somewhere to land.
-					s.BeginReceiveFrom(recbuf, 0, recbuf.GetLength(0), SocketFlags.None, ref EPresponse, new AsyncCallback(OnReceive), this);
+					// A receive is posted before the send unless one is already pending, so a reply has somewhere to land.
+					if (Interlocked.CompareExchange(ref receivePending, 1, 0) == 0)
+						s.BeginReceiveFrom(recbuf, 0, recbuf.GetLength(0), SocketFlags.None, ref EPresponse, new AsyncCallback(OnReceive), this);
 					byte[] hostdat = {0x02};
 					try {
 						IPAddress IpToPing = IPAddress.Parse(s0[0]);
@@ -164,20 +166,21 @@ namespace DataControls {
 								}
 							} catch {}
 						}
+						sqlConn.Dispose();
 
-						if (!Items.ContainsKey(ans)) {
+						lock (Items) if (!Items.ContainsKey(ans)) {
 							Items[ans] = sqlSrv;
 							OnFoundMoreServers();
 						}
 					}
 					catch(SqlException e) {
 						if(e.Server.Length>0) {
-							Items[ans] = sqlSrv;
+							lock (Items) Items[ans] = sqlSrv;
 							OnFoundMoreServers();
 						} else {
 							switch(e.Number) {
 								case 18452:
-									Items[ans] = sqlSrv;
+									lock (Items) Items[ans] = sqlSrv;
 									OnFoundMoreServers();
 									break;
 								default:
@@ -229,6 +232,7 @@ namespace DataControls {
 			catch (SocketException e) {
 				// 10054 is skipped without logging, since a host with no listener can answer the
 				// probe with a reset.
+				Interlocked.Exchange(ref sp.receivePending, 0);
 				if (e.ErrorCode != 10054) fcTracing.LogError(e);
 			}
 		}
