@@ -58,7 +58,7 @@ namespace DataControls
                             if (ssa.cAddress[0] >= '0' && ssa.cAddress[0] <= '9')
                                 ThreadPool.QueueUserWorkItem(new WaitCallback(ReverseLookup), ssa);
                             else
-                                this.AddServer(ssa);
+                                this.BeginInvoke(new MethodInvoker(delegate { AddServer(ssa); }));
                         }
                     }
                 }
@@ -80,9 +80,12 @@ namespace DataControls
                 Type t = this.GetType();
                 addServerMethod = t.GetMethod("AddServer", new Type[] { typeof(fcSqlServerAddress) });
             }
-            // AddServer is invoked by reflection straight from the pool thread, not marshalled to
-            // the UI thread.
-            addServerMethod.Invoke(this, new object[] { ssa });
+            // AddServer is invoked by reflection, marshalled to the UI thread.
+            try
+            {
+                this.BeginInvoke(new MethodInvoker(delegate { addServerMethod.Invoke(this, new object[] { ssa }); }));
+            }
+            catch { }
         }
         /// <summary>
         /// Test and Add a server to the list of visible servers (if it wasn't already there)
