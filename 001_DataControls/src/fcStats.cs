@@ -21,7 +21,7 @@ namespace DataControls {
 			this.source = source;
 			cache = new DataTable[source.Columns.Count];
 			view = new DataView[source.Columns.Count];
-			source.RowDeleted += new System.Data.DataRowChangeEventHandler(source_RowDeleted);
+			source.RowDeleting += new System.Data.DataRowChangeEventHandler(source_RowDeleting);
 			source.ColumnChanging += new System.Data.DataColumnChangeEventHandler(source_ColumnChanging);
 		}
 
@@ -78,7 +78,7 @@ namespace DataControls {
 			foreach (DataColumn dc in source.Columns) this[dc] = null;
 		}
 
-		private void source_RowDeleted(object sender, System.Data.DataRowChangeEventArgs e) {
+		private void source_RowDeleting(object sender, System.Data.DataRowChangeEventArgs e) {
 			DataTable tbl;
 			DataView dw;
 			object value;
