@@ -190,7 +190,7 @@ namespace DataControls
 		{	
 		    while(true)
 		    {
-			TextInfo ti = this.markup[this.selectionStart + this.selectionLength+1];
+			TextInfo ti = this.markup[this.selectionStart + this.selectionLength];
 			if((ti.Char == ' ' || ti.Char == '\t') && ti.col < 4)
 			    this.selectionLength++;
 			else
@@ -221,7 +221,7 @@ namespace DataControls
 	    int  length = this.selectionLength;
 	    // Movement is measured from the caret at start + length, not from the start.
 	    int  caret  = start + length;
-	    TextInfo ti = this.markup[caret];
+	    TextInfo ti = this.InfoAt(caret);
 			
 	    int row = ti.row + 1;
 	    // On the last row, row stays the same, so the selection only collapses (without Shift) and
@@ -231,7 +231,7 @@ namespace DataControls
 	    // From the row start, steps right while the next character is still on the target row and
 	    // left of the caret's column. This keeps the caret near the same column.
 	    int r   = this.lines[row];
-	    while(this.markup[r+1].row == row && this.markup[r+1].col < ti.col) r++;
+	    while(r+1 < this.markup.Length && this.markup[r+1].row == row && this.markup[r+1].col < ti.col) r++;
 
 	    if(!shift) this.selectionLength = 0;
 			
@@ -254,20 +254,20 @@ namespace DataControls
 	    int  start  = this.selectionStart;
 	    int  length = this.selectionLength;
 	    int  caret  = start + length;
-	    TextInfo ti = this.markup[caret];
+	    TextInfo ti = this.InfoAt(caret);
 			
 	    int row = ti.row + 1;
 	    if(row >= this.lines.Length) row = ti.row;
 
 	    int r   = this.lines[row];
-	    if(r < caret || control) 
+	    if(r <= caret || control) 
 		r = this.markup.Length;
 	    else
 		r--;
 
 	    if(!shift) this.selectionLength = 0;
 			
-	    if(row > ti.row) 
+	    if(r != caret) 
 	    {
 		if(shift)
 		    this.selectionLength = r - start;
@@ -283,7 +283,7 @@ namespace DataControls
 	    int  start  = this.selectionStart;
 	    int  length = this.selectionLength;
 	    int  caret  = start + length;
-	    TextInfo ti = this.markup[caret];
+	    TextInfo ti = this.InfoAt(caret);
 			
 	    int row = ti.row;
 	    int r   = this.lines[row];
@@ -291,7 +291,7 @@ namespace DataControls
 
 	    if(!shift) this.selectionLength = 0;
 			
-	    if(row > ti.row) 
+	    if(r != caret) 
 	    {
 		if(shift)
 		    this.selectionLength = r - start;
@@ -311,9 +311,9 @@ namespace DataControls
 	    if(!shift) selectionLength = 0;
 	    if(control) 
 	    {
-		TextInfo ti = markup[caret];
+		TextInfo ti = InfoAt(caret);
 		int i = caret;
-		for(; i >= 0 && markup[i].Equals(ti) ; i--);
+		for(; i >= 0 && SameFormat(InfoAt(i),ti) ; i--);
 		if(shift)
 		    selectionLength = i - start;
 		else
@@ -330,6 +330,10 @@ namespace DataControls
 		this.SelectionStart = this.selectionStart;
 
 	}
+	private bool SameFormat(TextInfo a,TextInfo b)
+	{
+	    return a.font == b.font && a.foreBrush == b.foreBrush && a.backBrush == b.backBrush;
+	}
 	private void MoveRight(bool shift,bool control)
 	{
 	    int start  = selectionStart;
@@ -339,9 +343,9 @@ namespace DataControls
 	    if(!shift) selectionLength = 0;
 	    if(control) 
 	    {
-		TextInfo ti = markup[caret];
+		TextInfo ti = InfoAt(caret);
 		int i = caret;
-		for(; i < this.Text.Length && markup[i].Equals(ti) ; i++);
+		for(; i < this.Text.Length && SameFormat(markup[i],ti) ; i++);
 		if(shift)
 		    selectionLength = i - start;
 		else
@@ -357,13 +361,25 @@ namespace DataControls
 	    if(this.selectionStart != start || this.selectionLength != length)
 		this.SelectionStart = this.selectionStart;
 	}
+	private TextInfo InfoAt(int index)
+	{
+	    if(index < this.markup.Length) return this.markup[index];
+	    TextInfo ti = new TextInfo();
+	    if(this.markup.Length > 0)
+	    {
+		TextInfo last = this.markup[this.markup.Length-1];
+		ti.row = last.Char == '\n' ? last.row + 1 : last.row;
+		ti.col = last.Char == '\n' ? 0 : last.Char == '\t' ? last.col + 4 - last.col%4 : last.col + 1;
+	    }
+	    return ti;
+	}
 	private void MoveUp(bool shift,bool control)
 	{
 
 	    int  start  = this.selectionStart;
 	    int  length = this.selectionLength;
 	    int caret  = start + length;
-	    TextInfo ti = this.markup[caret];
+	    TextInfo ti = this.InfoAt(caret);
 			
 	    int row = ti.row - 1;
 	    // On the first row, row stays 0, and a move happens only when the target row is above the
@@ -371,7 +387,7 @@ namespace DataControls
 	    if(row < 0) row = 0;
 
 	    int r   = this.lines[row];
-	    while(this.markup[r+1].row == row && this.markup[r+1].col < ti.col) r++;
+	    while(r+1 < this.markup.Length && this.markup[r+1].row == row && this.markup[r+1].col < ti.col) r++;
 
 	if(!shift) this.selectionLength = 0;
 			
@@ -457,7 +473,7 @@ namespace DataControls
 		case Keys.Delete  : if(selectionLength == 0) SelectionLength++;   
 		                    SelectedText = ""; 
 		                    break;
-		case Keys.Back    : if(selectionLength == 0) SelectionLength--;   
+		case Keys.Back    : if(selectionLength == 0) selectionLength--;   
 		                    SelectedText = ""; 
 		                    break;
 		// Tab with a selection indents each selected row, or unindents with Shift.
@@ -470,7 +486,7 @@ namespace DataControls
 	protected override void OnKeyPress(System.Windows.Forms.KeyPressEventArgs e)
 	{
 	    base.OnKeyPress (e);
-	    if(Enabled) 
+	    if(Enabled && (e.KeyChar >= ' ' || (e.KeyChar == '\t' && this.selectionLength == 0))) 
 		SelectedText = e.KeyChar.ToString();
 	}
 	protected override void OnPaint(PaintEventArgs e)
