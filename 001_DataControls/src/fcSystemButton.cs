@@ -72,6 +72,9 @@ namespace DataControls
 				if (bChecked==value) return;
 
 				bChecked=value;
+				this.value=value?1:-1;
+				if (buttonType==fcNativeMethods.FrameButtonType.ButtonTriState)
+					buttonType=fcNativeMethods.FrameButtonType.ButtonPush;
 				this.Refresh();
 			}
 		}
