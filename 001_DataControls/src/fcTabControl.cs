@@ -123,6 +123,7 @@ namespace DataControls
      // This is the length of the tab strip, not a height: the control width for Top and Bottom,
      // the control height for Left and Right. Rows wrap when a row would run past it.
      computedHeight = (alignment == TabAlignment.Top || alignment == TabAlignment.Bottom) ? this.Width : this.Height;
+     int stripLength = computedHeight;
      maxHeight = 0;
      totalItemWidth = 0;
      maxWidth = 0;
@@ -160,7 +161,7 @@ namespace DataControls
          // With no selection, the first page is selected directly, without raising
          // SelectedIndexChanged.
          if (this.selectedtab == null) this.selectedtab = tp;
-         itemConsumption = tp.TextSize(computedHeight, true);
+         itemConsumption = tp.TextSize(stripLength, true);
          switch (this.sizemode)
          {
            case TabSizeMode.FillToRight:
@@ -184,7 +185,7 @@ namespace DataControls
          }
          // Wrapping happens only in multiline mode. A single-line strip lets tabs run past the
          // end.
-         if (totalWidth + itemConsumption.Width > computedHeight && multiline)
+         if (totalWidth + itemConsumption.Width > stripLength && multiline)
          {
            rowcount++;
            totalWidth = 0;
@@ -592,9 +593,11 @@ namespace DataControls
            }
            break;
          case TabAlignment.Left:
+           e.Graphics.ResetTransform();
            e.Graphics.RotateTransform(-90);
            break;
          case TabAlignment.Right:
+           e.Graphics.ResetTransform();
            e.Graphics.RotateTransform(90);
            break;
        }
@@ -626,6 +629,7 @@ namespace DataControls
      int key;
      string str;
      int i;
+     int start;
      string name;
      if ((int)(keyData & Keys.Control) > 0)
      {
@@ -688,7 +692,8 @@ namespace DataControls
          // uppercase character, so "&" + (char)key is the mnemonic as it would appear in the text.
          key = (int)keyData ^ (int)Keys.Alt;;
          str = "&" + (char)key;;
-         i = SelectedIndex;
+         start = SelectedIndex < 0 ? tabs.Count - 1 : SelectedIndex;
+         i = start;
          // The search starts at the page after the current one and wraps, so pressing the same
          // Alt+letter again cycles through every page that matches. A page matches if its
          // uppercased text starts with the letter or contains "&" plus the letter.
@@ -706,7 +711,7 @@ namespace DataControls
            }
          }
          
-         while(i != SelectedIndex);
+         while(i != start);
        }
      }
      return base.ProcessDialogKey(keyData);
