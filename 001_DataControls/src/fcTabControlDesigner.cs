@@ -27,7 +27,7 @@ namespace DataControls
 		///CanParent function is used to specify the type of controls that can be parented by this 
 		///control. If true is returned, the control cen parent the control passed as the argument 
 		///otherwise not. Note that this is an overloaded method and this is used to specify the type 
-		///of controls to parent. In this case fcTabControl accepts other fcTabControls.
+		///of controls to parent. In this case fcTabControl accepts fcTabPages.
 		///</summary> 
 		///<returns>A boolean indicating whether contol passed can be parented by control represented 
 		///by this designer.</returns> 
@@ -35,9 +35,9 @@ namespace DataControls
 		///control.</param>
 		public override bool CanParent(Control control)
 		{
-			// Only another fcTabControl passes this check; fcTabPage instances are admitted
-			// through the designer overload below, which tests for fcTabPageDesigner.
-			return(control is fcTabControl);
+			// Only an fcTabPage passes this check, matching the designer overload below,
+			// which tests for fcTabPageDesigner.
+			return(control is fcTabPage);
 		}
 		///<summary>
 		///CanParent function is used to specify the type of designers of the controls that can be 
