@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Text;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace DataControls
@@ -14,6 +15,9 @@ namespace DataControls
 		internal bool selected;
 		internal Rectangle tab;
 		private string tooltip;
+
+		[DllImport("user32.dll")]
+		private static extern bool DestroyIcon(IntPtr hIcon);
 
 		public fcTabPage() {
 			SetStyle(ControlStyles.SupportsTransparentBackColor, true);
@@ -78,7 +82,13 @@ namespace DataControls
 				if (image == null)
 					return null;
 				IntPtr iconHandle = image.Bitmap.GetHicon();
-				return Icon.FromHandle(iconHandle);
+				Icon tmp = Icon.FromHandle(iconHandle);
+				Icon result = (Icon)tmp.Clone();
+				tmp.Dispose();
+				// Only Windows hands out a native icon handle that must be destroyed.
+				if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+					DestroyIcon(iconHandle);
+				return result;
 			}
 		}
 
@@ -140,6 +150,8 @@ namespace DataControls
 			Image im = new Bitmap(10, 10);
 			Graphics g = Graphics.FromImage(im);
 			SizeF size = g.MeasureString(Text, Font, maxWidth);
+			g.Dispose();
+			im.Dispose();
 			if (inflate) {
 				// Inflated size adds 16 px of horizontal and 8 px of vertical padding, plus the
 				// bitmap width when there is one.
