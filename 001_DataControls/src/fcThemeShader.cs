@@ -240,6 +240,7 @@ namespace DataControls
 			set
 			{
 				colors = value;				
+				brush = null;
 				OnChange();
 			}
 		}
@@ -285,6 +286,7 @@ namespace DataControls
 
 				if(colors[index] == value) return;
 				colors[index] = value;
+				brush = null;
 				OnChange();
 			}
 		}      
