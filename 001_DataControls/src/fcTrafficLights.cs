@@ -588,6 +588,7 @@ namespace DataControls
 
 			// Adding to the designer container makes the button a component of the designed form.
 			container.Add(tbButton);
+			tb.Controls.Add(tbButton);
 		}
 
 		protected override void OnPaintAdornments(PaintEventArgs pe)
