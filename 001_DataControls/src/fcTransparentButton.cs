@@ -265,8 +265,8 @@ namespace DataControls
 		protected override void OnContextMenuChanged(EventArgs e)
 		{
 			base.OnContextMenuChanged (e);
-			// Each plain MenuItem is replaced at the same index by an fcMenuItem carrying only its
-			// text.
+			// Each plain MenuItem is replaced at the same index by an fcMenuItem carrying its
+			// text, its click and its submenu items.
 			if ( ContextMenu != null )
 			{
 				foreach ( MenuItem m in ContextMenu.MenuItems )
@@ -275,6 +275,9 @@ namespace DataControls
 					{
 						fcMenuItem fcM = new fcMenuItem();
 						fcM.Text = m.Text;
+						MenuItem src = m;
+						fcM.Click += delegate { src.PerformClick(); };
+						fcM.MergeMenu( (Menu) m );
 						int idx = m.Index;
 						ContextMenu.MenuItems.Remove( m );
 						ContextMenu.MenuItems.Add ( idx, fcM );
@@ -844,6 +847,7 @@ namespace DataControls
 			NextRadioControl = null;
 			autoHideWhenDown = null;
 			autoShowWhenDown = null;
+			Dispose();
 			icon = null;
 			image = null;
 			disabled_image = null;
