@@ -86,8 +86,8 @@ namespace DataControls
 		}		
 		public virtual bool CanDemote {
 			// FirstNode is the first sibling in the containing collection, so this is true for any
-			// node that has a container with at least one item.
-			get {return (this.FirstNode != null);}
+			// node that has a previous sibling to become its parent.
+			get {return (this.FirstNode != this);}
 		}	
 		public virtual bool CanMoveUp {
 			// Compares against the first sibling, so the first node in its collection cannot move
@@ -135,7 +135,7 @@ namespace DataControls
 			node.selectedImage = this.selectedImage;
 			node.tip = this.tip;
 			node.Tag = this.Tag;
-			foreach (TreeNode n in this.nodes)
+			foreach (fcTreeNode n in this.nodes)
 			{
 				((ArrayList)node.Nodes).Add(n.Clone());
 			}
@@ -416,7 +416,7 @@ namespace DataControls
 		{
 			get {
 				string path = this.Text;
-				string separator = treeView.PathSeparator;
+				string separator = (treeView != null) ? treeView.PathSeparator : String.Empty;
 				// Builds the path root first, e.g. "A" under "Root" with separator "\" gives
 				// "Root\A".
 				fcTreeNode node = this.Parent;
@@ -858,11 +858,16 @@ namespace DataControls
 				System.Drawing.StringFormat fmt = new StringFormat(StringFormatFlags.FitBlackBox | StringFormatFlags.NoWrap);
 				if (text != null)
 				{
-					SizeF sz = g.MeasureString(text, treeView.Font, textBounds.Width, fmt);
+					Font nodeFont = this.NodeFont;
+					if (foreBrush == null)
+					{
+						foreBrush = new SolidBrush(this.ForeColor);
+					}
+					SizeF sz = g.MeasureString(text, nodeFont, textBounds.Width, fmt);
 					// Text is centred vertically from the measured height, e.g. a row height of 20
 					// and text height of 13 gives an offset of 3.
-					textBounds = new Rectangle(textBounds.X, bounds.Top+((int)(h-sz.Height))/2, textBounds.Width, treeView.Font.Height);
-					g.DrawString(text, treeView.Font, treeView.ForeBrush, textBounds, fmt);
+					textBounds = new Rectangle(textBounds.X, bounds.Top+((int)(h-sz.Height))/2, textBounds.Width, nodeFont.Height);
+					g.DrawString(text, nodeFont, foreBrush, textBounds, fmt);
 				}
 								
 				// The grid line lies at the bottom of this row, because y was already moved past
