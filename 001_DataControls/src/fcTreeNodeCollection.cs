@@ -160,13 +160,6 @@ namespace DataControls
 							return false;
 						}
 					}
-					foreach (fcTreeNode tn in this)
-					{
-						if (!callback(tn, state))
-						{
-							return false;
-						}
-					}
 					break;
 			}
 			return true;
