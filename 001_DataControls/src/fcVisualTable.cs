@@ -167,11 +167,11 @@ namespace DataControls {
 
 		protected override void OnMouseDown(MouseEventArgs e) {
 			base.OnMouseDown(e);
-			mousePos = new Point(e.X, e.Y);
+			mousePos = this.PointToScreen(new Point(e.X, e.Y));
 			this.mouseZone = GetMouseZone(e.X, e.Y);
-			// Only border zones (0-7) save the starting bounds here. Zone 8 moves from the bounds
-			// saved by the last edge press.
-			if (mouseZone <= 7) this.mouseRect = this.Bounds;
+			// Every press saves the starting bounds here, so zone 8 moves from the current
+			// bounds.
+			this.mouseRect = this.Bounds;
 		}
 
 		/// <summary>
@@ -185,10 +185,11 @@ namespace DataControls {
 				int right = mouseRect.Right;
 				int top = mouseRect.Top;
 				int bottom = mouseRect.Bottom;
-				// The delta is in client coordinates from the press point. Moving the left or top
-				// edge also moves that origin, so those drags do not follow the mouse one to one.
-				int deltaX = e.X - mousePos.X;
-				int deltaY = e.Y - mousePos.Y;
+				// The delta is in screen coordinates from the press point, so it stays correct
+				// while moving the left or top edge moves the control.
+				Point screenPos = this.PointToScreen(new Point(e.X, e.Y));
+				int deltaX = screenPos.X - mousePos.X;
+				int deltaY = screenPos.Y - mousePos.Y;
 				switch (mouseZone) {
 					case 0:
 						left += deltaX;
