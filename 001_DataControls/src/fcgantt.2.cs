@@ -468,6 +468,10 @@ namespace DataControls
 				// The task is detached from its old parent's Children before it joins the new one.
 				// Both parents then recompute their dates, so each one only spans the children it
 				// still has.
+				if(this.mySite != null && this.myParentTask == null && value != null)
+					this.mySite.tasks.Remove(this);
+				else if(this.mySite != null && this.myParentTask != null && value == null)
+					this.mySite.tasks.Add(this);
 				if(this.myParentTask != null)
 				{
 					this.myParentTask.Children.Remove(this);
@@ -756,7 +760,7 @@ namespace DataControls
 					left += label.image.Bitmap.Width;
 					label = new fcGanttZone();
 				}	
-				else if(this.myCompleted || this.myPlannedEnd < DateTime.Today)
+				else if(this.myCompleted || (this.myPlannedEnd != DateTime.MinValue && this.myPlannedEnd < DateTime.Today))
 				{
 					if(this == mySite.selectedTask)
 						label.background = e.format.labelSelected;
