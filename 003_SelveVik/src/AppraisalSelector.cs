@@ -56,8 +56,14 @@ namespace SelveVik
             string schemeName = appraisal.Substring(appraisal.IndexOf("SchemeName") + 1);
             // Seven characters are skipped from the start of "Value", which is its five letters
             // plus the next two; the name runs from there up to the next double quote.
-            schemeName = schemeName.Substring(schemeName.IndexOf("Value") + 7);
-            return schemeName.Substring(0,schemeName.IndexOf('"'));
+            int valueIndex = schemeName.IndexOf("Value");
+            if (valueIndex < 0 || valueIndex + 7 > schemeName.Length)
+                return "";
+            schemeName = schemeName.Substring(valueIndex + 7);
+            int quoteIndex = schemeName.IndexOf('"');
+            if (quoteIndex < 0)
+                return "";
+            return schemeName.Substring(0,quoteIndex);
         }
 
         public AppraisalSelector()
