@@ -38,7 +38,8 @@ namespace SelveVik
         {
             // Background first, then the base draws text over it; swapping the order would hide
             // the text.
-            owner.Draw(this, g , rc );
+            if (owner != null)
+                owner.Draw(this, g , rc );
             base.Draw(g, rc, parentRect);
         }
         public override string BrickType { get { return brickType; } }
@@ -67,7 +68,8 @@ namespace SelveVik
         }
         protected override void Draw(DevExpress.XtraPrinting.IGraphics g, RectangleF rc, RectangleF parentRect)
         {
-            owner.Draw(this, g, rc);
+            if (owner != null)
+                owner.Draw(this, g, rc);
             base.Draw(g, rc, parentRect);
         }
         public override string BrickType { get { return brickType; } }
@@ -95,7 +97,8 @@ namespace SelveVik
         }
         protected override void Draw(DevExpress.XtraPrinting.IGraphics g, RectangleF rc, RectangleF parentRect)
         {
-            owner.Draw(this, g, rc);
+            if (owner != null)
+                owner.Draw(this, g, rc);
         }
         public override string BrickType { get { return brickType; } }
     }
