@@ -21,7 +21,7 @@ namespace SelveVik
             [MarshalAs(UnmanagedType.U2)]short wType,
             [MarshalAs(UnmanagedType.U4)]int fOptions,
             [MarshalAs(UnmanagedType.U4)]int t1,
-            ref int prr,
+            ref IntPtr prr,
             [MarshalAs(UnmanagedType.U4)]int t3
             );
 
@@ -148,6 +148,7 @@ namespace SelveVik
                 public byte bTypeBitMap;
             };
 
+            [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
             public struct PTR
             {
                 public string pNameHost;
@@ -346,7 +347,7 @@ namespace SelveVik
         /// </summary>
         public static ArrayList Lookup(string strDomain, Records_Enum dnstype, Query_Enum querytype)
         {
-            int pQueryResultsSet = 0;
+            IntPtr pQueryResultsSet = IntPtr.Zero;
             Record record;
             DNS ret;
 
@@ -362,7 +363,7 @@ namespace SelveVik
 
                 if (ir == 0)
                 {
-                    IntPtr pt = new IntPtr(pQueryResultsSet);
+                    IntPtr pt = pQueryResultsSet;
 
                     do
                     {
