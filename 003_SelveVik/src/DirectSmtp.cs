@@ -207,7 +207,7 @@ namespace SelveVik
                                         continue;
                                     }
 
-                                    ss.WriteLine("MAIL FROM: <" + SingleLine(msg.From.ToString()) + ">");
+                                    ss.WriteLine("MAIL FROM: <" + SingleLine(msg.From.Address) + ">");
                                     resp = ss.ReadAvail(2000);
                                     if (resp == null || resp[0] > '2')
                                     {
