@@ -5,6 +5,7 @@ using System.Collections;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Security.Cryptography;
 
 namespace SelveVik {
     public class RawDNS {
@@ -24,7 +25,15 @@ namespace SelveVik {
 
         private Hashtable responses = new Hashtable();
 
-        private int lastID = 3141;
+        private int lastID = RandomID();
+
+        private static int RandomID() {
+            byte[] b = new byte[2];
+
+            RandomNumberGenerator.Create().GetBytes(b);
+
+            return b[0] * 256 + b[1];
+        }
 
         private volatile int sent;
         private volatile int received;
@@ -125,6 +134,7 @@ namespace SelveVik {
 
         private static bool RecordNamesValid(byte[] packet, int offset, ResourceRecordTypes type) {
             switch(type) {
+                case ResourceRecordTypes.PTR:
                 case ResourceRecordTypes.NS:
                 case ResourceRecordTypes.CNAME:
                     return SkipName(packet, offset) >= 0;
@@ -172,12 +182,16 @@ namespace SelveVik {
             IntPtr ptrBase = Marshal.AllocHGlobal(bufferSize);
 
             sock.Send(recvBuffer, recvBuffer.Length, server, 53);
+            IPAddress[] serverAddresses = Dns.GetHostAddresses(server);
 
             while(!quit) {
                 try { recvBuffer = sock.Receive(ref ep); }
                 catch(SocketException e) { error = e.Message; recvBuffer = null; }
 
                 if(recvBuffer != null) {
+                    if(ep.Port != 53 || Array.IndexOf(serverAddresses, ep.Address) < 0)
+                        continue;
+
                     if(recvBuffer.Length < Marshal.SizeOf(typeof(Message_Header)))
                         continue;
 
@@ -244,6 +258,7 @@ namespace SelveVik {
                         switch(answer.ar.Type) {
                             case ResourceRecordTypes.A:		answer.A = new Response_Records.A (ptrBase, p); break;
                             case ResourceRecordTypes.AAAA:	answer.AAAA = new Response_Records.AAAA(ptrBase, p); break;
+                            case ResourceRecordTypes.PTR:
                             case ResourceRecordTypes.NS:
                             case ResourceRecordTypes.CNAME: answer.CNAME = new Response_Records.CNAME (ptrBase, p); break;
                             case ResourceRecordTypes.LOC:	answer.LOC =   new Response_Records.LOC (ptrBase, p); break;
@@ -261,6 +276,9 @@ namespace SelveVik {
                     }
 
                     if(!valid)
+                        continue;
+
+                    if(responses.ContainsKey(header.ID))
                         continue;
 
                     responses.Add(header.ID, answers);
@@ -574,6 +592,7 @@ namespace SelveVik {
                 switch(ar.Type) {
                     case ResourceRecordTypes.A:		typeAsText = A.ToString(); break;
                     case ResourceRecordTypes.AAAA:	typeAsText = AAAA.ToString(); break;
+                    case ResourceRecordTypes.PTR:
                     case ResourceRecordTypes.NS:
                     case ResourceRecordTypes.CNAME: typeAsText = CNAME.ToString(); break;
                     case ResourceRecordTypes.LOC:	typeAsText = LOC.ToString(); break;
@@ -655,6 +674,8 @@ namespace SelveVik {
 
             if(!listening)
                 ThreadPool.QueueUserWorkItem(new WaitCallback(Listen), query);
+            else
+                sock.Send(query, query.Length, server, 53);
 
             return id;
         }
@@ -667,7 +688,7 @@ namespace SelveVik {
             foreach(string substr in address.Split(new char[] { '.' }))
                 name = substr + '.' + name;
 
-            ResourceRecordTypes type = ResourceRecordTypes.CNAME;
+            ResourceRecordTypes type = ResourceRecordTypes.PTR;
 
             byte[] query = ConstructQuery(id, name, useRecursion, type);
 
@@ -678,6 +699,8 @@ namespace SelveVik {
 
             if(!listening)
                 ThreadPool.QueueUserWorkItem(new WaitCallback(Listen), query);
+            else
+                sock.Send(query, query.Length, server, 53);
 
             return id;
         }
