@@ -181,9 +181,9 @@ namespace SelveVik
         }
 
         /// <summary>
-        /// Static, so the recorded row positions are shared by every instance of this table.
+        /// Recorded row positions of each question's year rows, kept per instance of this table.
         /// </summary>
-        static Dictionary<string, List<int>> positions = new Dictionary<string, List<int>>();
+        Dictionary<string, List<int>> positions = new Dictionary<string, List<int>>();
         /// <summary>
         /// Only every NumColumns-th call prints; that call fills NumColumns records side by side
         /// and the others are cancelled.
@@ -325,9 +325,9 @@ namespace SelveVik
                                                 Font = cellProp.Font
                                             };
 
-                                            // New data cells are inserted before the total cell so
-                                            // the total stays rightmost.
-                                            if (HasTotal)
+                                            // On the question row, new data cells are inserted
+                                            // before the total cell so the total stays rightmost.
+                                            if (HasTotal && row == r)
                                             {
                                                 XRTableCell cellTotal = r.Cells[r.Cells.Count - 1];
                                                 row.Cells.Remove(cellTotal);
@@ -352,10 +352,11 @@ namespace SelveVik
                                     questionsProcessed.Add(fqName);
                                     #endregion
                                 }
-                                else
+                                else if (!firstTime)
                                 {
                                     //Blank the ones that don't have data
-                                    r.Cells[j - (NumColumns * OnBeforePrintNotCancelledCounter) + 1].Text = string.Empty;
+                                    foreach (int p in positions[fqName])
+                                        (Controls[p] as XRTableRow).Cells[j - (NumColumns * OnBeforePrintNotCancelledCounter) + 1].Text = string.Empty;
                                 }
                             }
                         }
