@@ -280,7 +280,8 @@ namespace SelveVik
                             else
                             {
                                 //Blank the ones that don't have data
-                                r.Cells[j - (NumColumns * OnBeforePrintNotCancelledCounter) + 1].Text = value; ;
+                                if (!firstTime)
+                                    r.Cells[j - (NumColumns * OnBeforePrintNotCancelledCounter) + 1].Text = value; ;
                             }
                         }
                         bindingIndex++;
