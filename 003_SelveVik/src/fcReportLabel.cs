@@ -175,6 +175,7 @@ namespace SelveVik
                     {
                         // above draws filled rects. This is no good for printed reports
                         Rectangle rcb = new Rectangle(0, 0, (int)rc.Width, (int)rc.Height);
+                        bg = GetLinearBrush(rcb);
                         // For PDF the layers are rasterised into a bitmap the size of the brick
                         // and placed as one image at rc.
                         Bitmap bm = new Bitmap(rcb.Width, rcb.Height, PixelFormat.Format32bppArgb);
@@ -183,7 +184,9 @@ namespace SelveVik
                         if (bt != null) Helpers.FillRoundedRectangle(gr, bt, rcb, ShadingCornerRadius);
                         if (bg != null) Helpers.FillRoundedRectangle(gr, bg, rcb, ShadingCornerRadius);
                         if (pen != null) Helpers.DrawRoundedRectangle(gr, pen, rcb, ShadingCornerRadius);
+                        gr.Dispose();
                         g.DrawImage(bm, rc);
+                        bm.Dispose();
                     }
             }
             else
@@ -201,13 +204,16 @@ namespace SelveVik
                     {
                         // above draws filled rects. This is no good for printed reports
                         Rectangle rcb = new Rectangle(0, 0, (int)rc.Width, (int)rc.Height);
+                        bg = GetLinearBrush(rcb);
                         Bitmap bm = new Bitmap(rcb.Width, rcb.Height, PixelFormat.Format32bppArgb);
                         Graphics gr = Graphics.FromImage(bm);
                         if (br != null) Helpers.FillRectangle(gr, br, rcb);
                         if (bt != null) Helpers.FillRectangle(gr, bt, rcb);
                         if (bg != null) Helpers.FillRectangle(gr, bg, rcb);
                         if (pen != null) Helpers.DrawRectangle(gr, pen, rcb);
+                        gr.Dispose();
                         g.DrawImage(bm, rc);
+                        bm.Dispose();
                     }
             }
             // Graphics types other than GDI and PDF get no background, but the call still reports
