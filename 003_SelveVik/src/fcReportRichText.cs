@@ -223,6 +223,7 @@ namespace SelveVik
                 // rc. The shapes are drawn at the origin so they land inside the bitmap. The width
                 // and height are cut to whole pixels.
                 Rectangle e = new Rectangle(0, 0, (int)rc.Width, (int)rc.Height);
+                LinearBrush = GetLinearBrush(e);
                 Bitmap b = new Bitmap(e.Width, e.Height, PixelFormat.Format32bppArgb);
                 Graphics q = Graphics.FromImage(b);
                 if (PureBrush != null)
@@ -233,9 +234,11 @@ namespace SelveVik
                     Helpers.FillRoundedRectangle(q, LinearBrush, e, ShadingCornerRadius);
                 if (BorderPen != null)
                     Helpers.DrawRoundedRectangle(q, BorderPen, e, ShadingCornerRadius);
+                q.Dispose();
                 // The rendered bitmap, with its alpha channel, is stretched back onto the original
                 // rectangle in the PDF.
                 g.DrawImage(b, rc);
+                b.Dispose();
             }
             // The method always reports that the shading was drawn, whichever graphics type it was
             // given.
