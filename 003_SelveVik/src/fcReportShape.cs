@@ -230,6 +230,8 @@ namespace SelveVik
                 // Width and height are truncated to whole pixels. A rc under one unit wide or high
                 // gives a zero size, which Bitmap rejects with ArgumentException.
                 Rectangle rcSmall = new Rectangle(0, 0, (int)rc.Width, (int)rc.Height);
+                texbrush = GetTextureBrush(rcSmall);
+                gradbrush = GetLinearBrush(rcSmall);
                 Bitmap bitmap = new Bitmap(rcSmall.Width, rcSmall.Height, PixelFormat.Format32bppArgb);
                 Graphics gr = Graphics.FromImage(bitmap);
                 if (backbrush != null)
@@ -241,8 +243,10 @@ namespace SelveVik
                 if (pen != null)
                     Stroke(gr, rcSmall, pen);
 
+                gr.Dispose();
                 // The bitmap is stretched back over rc at its real position.
                 g.DrawImage(bitmap, rc);
+                bitmap.Dispose();
             }
             return true;
         }
