@@ -1296,7 +1296,7 @@ Return
 				sql = String.Format("select text from syscomments where id={0} order by colid", id);
 				foreach (DataRow r in db.GetTable(sql).Rows)
 				{
-					cmtext += (string) r[0];
+					cmtext += r[0] as string;
 				}
 
 				// The definition comes back starting with CREATE, and it is rewritten to ALTER so
