@@ -138,6 +138,8 @@ namespace SelveVik.syraVel {
 					if (newhKey == IntPtr.Zero) return null;
 
 					newKey = new RegistryKey(newhKey, name);
+					newKey.parent = result;
+					newKey.readOnly = false;
 				}
 
 				result = newKey;
@@ -179,7 +181,9 @@ namespace SelveVik.syraVel {
 				IntPtr newKey = IntPtr.Zero;
 				int access = (value ? 25 : 63);
 				// We reopen the hKey with the requested access.
-				Win32.RegOpenKeyEx(parent.hKey, name, 0, access, out newKey);
+				// Root keys have no parent, so a new handle to the key itself is opened.
+				if (parent == null) Win32.RegOpenKeyEx(hKey, (string)null, 0, access, out newKey);
+				else Win32.RegOpenKeyEx(parent.hKey, name, 0, access, out newKey);
 				// The old handle and flag stay untouched when reopening fails.
 				if (newKey != IntPtr.Zero) {
 					readOnly = value;
@@ -235,7 +239,7 @@ namespace SelveVik.syraVel {
 				valueTypeNum = 3; // REG_BINARY
 			} else {
 			// String (if type is not a string, we will do the ToString())
-				byte[] data = System.Text.Encoding.Unicode.GetBytes(value.ToString());
+				byte[] data = System.Text.Encoding.Unicode.GetBytes(value.ToString() + "\0");
 				valueSize = data.Length;
 				valuePtr = Win32.AllocGlobal(valueSize);
 				Marshal.Copy(data, 0, valuePtr, valueSize);
@@ -296,7 +300,9 @@ namespace SelveVik.syraVel {
 						// REG_SZ						// REG_EXPAND_SZ
 					case 1:
 					case 2:
-						result = Marshal.PtrToStringAuto(valuePtr);
+						string text = Marshal.PtrToStringUni(valuePtr, size / 2);
+						int end = text.IndexOf('\0');
+						result = (end >= 0) ? text.Substring(0, end) : text;
 						break;
 				}
 
