@@ -193,9 +193,10 @@ namespace ZalvaTra.Controls
 			// No patterns means every file matches
 			if (patterns.Count == 0) return true;
 
+			s = Path.GetFileName(s);
 			int i = s.LastIndexOf('.');
-			// The name part keeps the whole directory path. A pattern such as ".*" still matches
-			// it, but a literal name pattern must match the full path.
+			// The name part excludes the directory path, so a literal name pattern matches the
+			// file name alone.
 			string file = (i < 0 ? s : s.Substring(0, i));
 			// This is null when there is no dot or the dot is the last character. A pattern with
 			// an extension then never matches.
@@ -312,6 +313,7 @@ namespace ZalvaTra.Controls
 		{
 			if (disposing)
 			{
+				quit = true;
 				if (components != null)
 				{
 					components.Dispose();
@@ -410,7 +412,7 @@ namespace ZalvaTra.Controls
 		}
 
 		/// <summary>
-		/// This explicit implementation clears the tree nodes and does not call Dispose(bool).
+		/// This explicit implementation clears the tree nodes and then calls Dispose(bool).
 		/// </summary>
 		void IDisposable.Dispose()
 		{
@@ -419,6 +421,7 @@ namespace ZalvaTra.Controls
 				tree.Nodes[0].Tag = null;
 				tree.Nodes.Clear();
 			}
+			Dispose();
 		}
 
 		#endregion
@@ -442,7 +445,7 @@ namespace ZalvaTra.Controls
 
 				selectedNode = Path.GetFullPath(value);
 				// After GetFullPath, a drive root such as "C:\x" splits into "C:" and "x".
-				string[] parts = selectedNode.Split(Path.DirectorySeparatorChar);
+				string[] parts = selectedNode.Split(new char[] { Path.DirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
 
 				// Deal with drive letters which will have been converted to the current directory
 				if (parts[0].EndsWith(":")) parts[0] += Path.DirectorySeparatorChar;
