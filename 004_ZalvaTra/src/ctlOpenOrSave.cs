@@ -376,15 +376,21 @@ namespace ZalvaTra
                 // A false result means the save did not succeed; the message adds db.LastError to
                 // explain why.
                 if (!ri.Save(db, true))
+                {
                     MessageBox.Show("This report could not be saved. Please check that the database you tried to save into has the necessary tables to contain reports.\r\n" +
                         db.LastError.Message);
+                    throw new InvalidOperationException("This report could not be saved. " + db.LastError.Message);
+                }
             }
             catch (System.Security.SecurityException)
             {
                 MessageBox.Show("You do not have sufficient database access permissions to be able to save this report. Please save it into a file, then ask someone with more permissions to save it into the database for you.");
+                throw;
             }
-
-            db.Safe = true;
+            finally
+            {
+                db.Safe = true;
+            }
         }
 
         //
@@ -439,6 +445,7 @@ namespace ZalvaTra
             asSubReport = false;
             btnOK.Text = "&Overwrite";
             Visible = true;
+            fileNameEditBox.Enabled = true;
             fileNameGroup.Visible = true;
             BringToFront();
             SetOkayButtonHandler();
