@@ -207,7 +207,9 @@ namespace SelveVik
 					Helpers.FillRoundedRectangle( gp, linearBrush, rcimg, ShadingCornerRadius);
 				if(pen != null)
 					Helpers.DrawRoundedRectangle( gp, pen, rcimg, ShadingCornerRadius);
+				gp.Dispose();
 				g.DrawImage(bmp,rc);
+				bmp.Dispose();
 			}
 			// Returns true on every path, including graphics that are neither GDI nor PDF, where
 			// nothing is drawn.
