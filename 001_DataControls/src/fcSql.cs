@@ -528,7 +528,7 @@ namespace DataControls
 
                 // Style 111 reads the date as yyyy/mm/dd; the format gives whole seconds only, so
                 // milliseconds are dropped.
-                return String.Format("convert(dateTime, '{0}', 111)", dt.ToString("yyyy/MM/dd HH:mm:ss"));
+                return String.Format("convert(dateTime, '{0}', 111)", dt.ToString("yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
             }
             if (o is bool)
             {
@@ -544,7 +544,7 @@ namespace DataControls
             if (t.IsAssignableFrom(typeof(byte)))
                 return o.ToString();
 
-            return String.Format("'{0}'", SafeSqlString(o.ToString()));
+            return String.Format("'{0}'", SafeSqlString(Convert.ToString(o, System.Globalization.CultureInfo.InvariantCulture)));
         }
 
         /// <summary>
