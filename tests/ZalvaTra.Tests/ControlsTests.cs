@@ -130,6 +130,9 @@ namespace ZalvaTra.Tests
             Assert.Same(b, a.Parent);
             a.Promote();
             Assert.Same(root, a.Parent);
+            // A copy takes the children with it, and a node outside any tree still hashes.
+            Assert.Equal(2, ((fcTreeNode)root.Clone()).Nodes.Count);
+            Assert.Equal("Loose".GetHashCode(), new fcTreeNode("Loose").GetHashCode());
 
             // Left folds the node again and the selection goes to it.
             Raise(tree, "OnKeyDown", new KeyEventArgs(Keys.Left));
@@ -219,6 +222,16 @@ namespace ZalvaTra.Tests
             Assert.True(RowOf(gantt, test) > RowOf(gantt, build));
             Assert.Equal("11th", Raise(gantt, "Nth", 11));
             Assert.Equal("22nd", Raise(gantt, "Nth", 22));
+
+            // Moving a dependent task's end pulls the start of the base it ends after.
+            var ship = new fcGanttTask(gantt) { name = "Ship", plannedStart = day.AddDays(13), plannedEnd = day.AddDays(14) };
+            ship.DependsOn(test, fcDependencyType.EndsAfterBaseStarts);
+            ship.plannedEnd = day.AddDays(16);
+            Assert.Equal(day.AddDays(10), test.plannedStart);
+            // Zooming out stops at twenty years.
+            gantt.ZoomTo(day, day.AddDays(20000));
+            gantt.ZoomOut();
+            Assert.Equal(7300, (int)gantt.RightMost.Subtract(gantt.LeftMost).TotalDays);
         }
 
         private static int RowOf(fcGantt gantt, fcGanttTask task)
@@ -298,12 +311,32 @@ namespace ZalvaTra.Tests
             Raise(editor, "OnMouseDown", Left(8, 8));
             Raise(editor, "OnMouseMove", Left(40, 8));
             Assert.Equal(Color.Blue.ToArgb(), editor[5, 2].ToArgb());
+            // A click where the pointer already rests paints that pixel too.
+            Raise(editor, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 60, 60, 0));
+            Raise(editor, "OnMouseDown", Left(60, 60));
+            Assert.Equal(Color.Blue.ToArgb(), editor[15, 15].ToArgb());
 
             editor.Mode = fcBitmapEditor.Tools.Selection;
             Raise(editor, "OnMouseDown", Left(20, 20));
             Raise(editor, "OnMouseMove", Left(8, 36));
             Raise(editor, "OnMouseUp", Left(8, 36));
             Assert.Equal(new Rectangle(2, 5, 4, 5), editor.Selection);
+        }
+
+        [Fact]
+        public void SyntaxEditorMovesTheCaretFromTheEndOfItsText()
+        {
+            var editor = Show(new fcSyntaxEditor { Size = new Size(200, 100) });
+            editor.Text = "select\nfrom";
+            editor.SelectionStart = editor.Text.Length;
+            Raise(editor, "MoveUp", false, false);
+            Assert.Equal(3, editor.SelectionStart);
+            // Home and End reach the ends of the last row too.
+            editor.SelectionStart = 9;
+            Raise(editor, "MoveHome", false, false);
+            Assert.Equal(7, editor.SelectionStart);
+            Raise(editor, "MoveEnd", false, false);
+            Assert.Equal(11, editor.SelectionStart);
         }
 
         [Fact]
@@ -328,6 +361,11 @@ namespace ZalvaTra.Tests
             // Numbers sort as numbers, not as their text.
             Raise(list, "OnColumnClick", new ColumnClickEventArgs(2));
             Assert.Equal("cab", list.Items[0].Text + list.Items[1].Text + list.Items[2].Text);
+            // Once the formats are cleared, every column shows again.
+            list.DefineColumnFormat("Name", "Name", null, 80, HorizontalAlignment.Left);
+            list.ClearColumnFormats();
+            list.DataTable = table;
+            Assert.Equal(3, list.Columns.Count);
         }
 
         [Fact]

@@ -361,6 +361,10 @@ namespace ZalvaTra.Tests
                 ControlsTests.Field(form, "_checkDatabases", new System.Collections.ArrayList());
                 ControlsTests.Raise(form, "openSave_Close", open, new ctlOpenOrSave.OpenSaveEventArgs { ReportOpened = true });
                 Assert.Equal("127.0.0.1," + server.Port, form.serverTextBox.Text);
+                // Saving after opening takes a new name.
+                open.ShowOpenForm();
+                open.ShowSaveForm();
+                Assert.True(((System.Windows.Forms.Control)ControlsTests.Field(open, "fileNameEditBox")).Enabled);
             }
         }
 
@@ -419,7 +423,8 @@ namespace ZalvaTra.Tests
             items.Columns.Add("_ID", typeof(Guid));
             items.Columns.Add("_TS", typeof(DateTime));
             items.Columns.Add("Name", typeof(string));
-            items.Rows.Add(Guid.NewGuid(), DateTime.Now, "Bolt");
+            items.Columns.Add("Weight", typeof(double));
+            items.Rows.Add(Guid.NewGuid(), DateTime.Now, "Bolt", 2.71828);
             string file = Path.Combine(Path.GetTempPath(), "manifest-" + Guid.NewGuid().ToString("N") + ".xml");
             local.WriteXml(file, XmlWriteMode.WriteSchema);
 
@@ -428,6 +433,7 @@ namespace ZalvaTra.Tests
             manifest.SQLConnection = server.ConnectionString("Stock");
             manifest.SyncWithServer();
             Assert.Equal("Bolt", db.GetFirstRow("select Name from Items")[0]);
+            Assert.Equal(2.71828, Convert.ToDouble(db.GetFirstRow("select Weight from Items")[0]));
             Assert.Equal(1, db.GetRows("select * from _synch").Count);
         }
     }
