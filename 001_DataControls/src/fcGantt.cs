@@ -981,7 +981,7 @@ namespace DataControls
 					}
 					else if (task != null)
 					{
-						DateTime dtStart = (DateTime)task.plannedStart;
+						DateTime dtStart = task.plannedStart;
 						DateTime dtMiddle = dtStart.AddDays(task.plannedEnd.Subtract(task.plannedStart).Days / 2);
 						// The dependency type depends on where the pointer sits on the target bar:
 						// past its end, before its start, right of its middle, or left of it.
@@ -1144,8 +1144,8 @@ namespace DataControls
 						}
 						else if (task != null)
 						{
-							double dStart = (dtMouseDate.Subtract((DateTime)task.plannedEnd)).TotalDays;
-							double dFinish= -(dtMouseDate.Subtract((DateTime)task.plannedStart)).TotalDays;
+							double dStart = (dtMouseDate.Subtract(task.plannedEnd)).TotalDays;
+							double dFinish= -(dtMouseDate.Subtract(task.plannedStart)).TotalDays;
 							// A target end is accepted within 5 pixels, expressed in days. At 20
 							// pixels per day that is 0.25 day. dStart is the number of days past
 							// the target's end, and dFinish the number of days before its start.
@@ -2076,7 +2076,7 @@ namespace DataControls
 		public void ZoomTo(DateTime dateFrom, DateTime dateTo)
 		{
 			// DateTime.MinValue on either end means no date, and the call is ignored.
-			if ((DateTime)dateFrom == DateTime.MinValue || (DateTime)dateTo == DateTime.MinValue) return;
+			if (dateFrom == DateTime.MinValue || dateTo == DateTime.MinValue) return;
 
 			int rd;
 			TimeSpan ts;
