@@ -311,17 +311,15 @@ namespace DataControls
    {
      if ((int)(keyData & Keys.Control) > 0)
        {
-       // Keys.RButton | Keys.Space is the value of PageDown, LButton | Space is PageUp and LButton
-       // | Back is Tab. So these four tests mean Ctrl+PageDown, Ctrl+PageUp, Ctrl+Tab and
-       // Ctrl+Shift+Tab. Returning false keeps them out of normal input so that ProcessDialogKey
-       // handles them.
-       if (keyData == (Keys.RButton | Keys.Space | Keys.Control))
+       // Ctrl+PageDown, Ctrl+PageUp, Ctrl+Tab and Ctrl+Shift+Tab are kept out of normal input
+       // so that ProcessDialogKey handles them.
+       if (keyData == (Keys.PageDown | Keys.Control))
          return false;
-       if (keyData == (Keys.LButton | Keys.Space | Keys.Control))
+       if (keyData == (Keys.PageUp | Keys.Control))
          return false;
-       if (keyData == (Keys.LButton | Keys.Back | Keys.Control))
+       if (keyData == (Keys.Tab | Keys.Control))
          return false;
-       if (keyData == (Keys.LButton | Keys.Back | Keys.Shift | Keys.Control))
+       if (keyData == (Keys.Tab | Keys.Shift | Keys.Control))
        return false;
        }
      return base.IsInputKey(keyData);
@@ -635,7 +633,7 @@ namespace DataControls
      {
        // Ctrl+PageDown and Ctrl+Tab step forward and wrap from the last page to the first.
        // Ctrl+PageUp and Ctrl+Shift+Tab step back and wrap from the first page to the last.
-       if (keyData == (Keys.RButton | Keys.Space | Keys.Control))
+       if (keyData == (Keys.PageDown | Keys.Control))
        {
          if (SelectedIndex < tabs.Count - 1)
          {
@@ -647,7 +645,7 @@ namespace DataControls
          }
          return true;
        }
-       else if (keyData == (Keys.LButton | Keys.Space | Keys.Control))
+       else if (keyData == (Keys.PageUp | Keys.Control))
        {
          if (SelectedIndex > 0)
          {
@@ -659,7 +657,7 @@ namespace DataControls
          }
          return true;
        }
-       else if (keyData == (Keys.LButton | Keys.Back | Keys.Control))
+       else if (keyData == (Keys.Tab | Keys.Control))
        {
          if (SelectedIndex < tabs.Count - 1)
          {
@@ -671,7 +669,7 @@ namespace DataControls
          }
          return true;
        }
-       else if (keyData == (Keys.LButton | Keys.Back | Keys.Shift | Keys.Control))
+       else if (keyData == (Keys.Tab | Keys.Shift | Keys.Control))
        {
          if (SelectedIndex > 0)
          {

@@ -122,8 +122,8 @@ namespace SelveVik
             switch (key)
             {
                 case Keys.ShiftKey | Keys.Shift:
-                case Keys.ShiftKey | Keys.Control | Keys.LButton:
-                case Keys.Alt | Keys.ShiftKey | Keys.RButton:
+                case Keys.ControlKey | Keys.Control:
+                case Keys.Menu | Keys.Alt:
                     return true;
             }
             return false;
