@@ -275,8 +275,7 @@ namespace DataControls
 					{
 						fcMenuItem fcM = new fcMenuItem();
 						fcM.Text = m.Text;
-						MenuItem src = m;
-						fcM.Click += delegate { src.PerformClick(); };
+						fcM.Click += delegate { m.PerformClick(); };
 						fcM.MergeMenu( (Menu) m );
 						int idx = m.Index;
 						ContextMenu.MenuItems.Remove( m );
