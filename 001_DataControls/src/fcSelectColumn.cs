@@ -164,14 +164,7 @@ namespace DataControls
                         return;
                     }
                 }
-                if (value is ValueType)
-                {
-                    exclude = new ArrayList();
-                    if (source_column != null)
-                        value = Convert.ChangeType(value, source_column.DataType);
-                    exclude.Add(value);
-                }
-                if (value is string)
+                if (value is ValueType || value is string)
                 {
                     exclude = new ArrayList();
                     if (source_column != null)
