@@ -590,14 +590,6 @@ namespace DataControls
              e.Graphics.DrawLine(SystemPens.ControlDark, tabLoc.Right + 1, tabLoc.Top + 1, tabLoc.Right + 1, tabLoc.Bottom - 1);
            }
            break;
-         case TabAlignment.Left:
-           e.Graphics.ResetTransform();
-           e.Graphics.RotateTransform(-90);
-           break;
-         case TabAlignment.Right:
-           e.Graphics.ResetTransform();
-           e.Graphics.RotateTransform(90);
-           break;
        }
      }
    }
