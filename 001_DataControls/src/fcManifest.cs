@@ -1215,6 +1215,15 @@ namespace DataControls
 
 					if(dataSet == null)dataSet = new DataSet(serverConnection.Database);
 					DataTable srv = this["_Synch"];
+					// Without local data yet, the sync table is made here with the columns it is
+					// read by.
+					if(srv == null)
+					{
+						srv = dataSet.Tables.Add("_Synch");
+						srv.Columns.Add("_ID", typeof(Guid));
+						srv.Columns.Add("_TS", typeof(DateTime));
+						srv.Columns.Add("Sequence", typeof(int)).AutoIncrement = true;
+					}
 					srv.DefaultView.Sort = "Sequence";
 					// A fresh local sync table gets one row with a fixed early stamp, so
 					// "foundThis" starts older than any server's creation stamp and remote-only

@@ -124,7 +124,7 @@ namespace DataControls
 			// A parent id of -1 appends the node at root level.
 			treeNode	= container.treeList1.AppendNode(new object[]{text, null}, -1);
 			// EnumerateIDs casts every child's Tag back to this type. A node added to treeList1
-			// any other way gives a null child there.
+			// any other way is passed over there.
 			treeNode.Tag= this;
 			ID			= id;
 		}
@@ -147,8 +147,10 @@ namespace DataControls
 
 			foreach(TreeListNode item in treeNode.Nodes)
 			{
+				// A disposed child has no wrapper left and is passed over.
 				fcPropertyViewNode2 child = item.Tag as fcPropertyViewNode2;
-				child.EnumerateIDs(destination);
+				if (child != null)
+					child.EnumerateIDs(destination);
 			}
 		}
 		public fcPropertyViewNode2	Add(fcRowGuid id, string text)

@@ -535,7 +535,7 @@ namespace DataControls
 
 			public override string ToString()
 			{
-				string s = "\r\nCreate Table [" + SqlName + "]\r\n(";
+				string s = "\r\nCreate Table [" + name + "]\r\n(";
 
 				foreach( Column c in columns.Values )
 				{
@@ -984,9 +984,10 @@ namespace DataControls
 					case "FK":
 					case "UQ":
 						int id = Convert.ToInt32( r["id"] );
-						// This assumes ParseSysConstraints already loaded a constraint with this
-						// id; if none exists, con is null and the next line throws.
+						// Only objects that ParseSysConstraints loaded are named here; a default
+						// bound with sp_bindefault has no sysconstraints row and is skipped.
 						Constraint con = constraints[id];
+						if( con == null ) continue;
 						con.name =  r["name"].ToString();
 						if( xtype[0] == 'F' ) // foreign key
 						{

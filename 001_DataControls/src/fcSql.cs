@@ -732,8 +732,8 @@ namespace DataControls
             }
 
             bool? wasSafe = this.Safe;
-            // Metadata is read under the non-query login; the switch is not reversed afterward,
-            // and any error from the ALTER is discarded.
+            // Metadata is read under the non-query login, and the query login is restored
+            // afterward; any error from the ALTER is discarded.
             if (wasSafe == true)
             {
                 this.Safe = false;
@@ -745,6 +745,13 @@ namespace DataControls
 
             BuildDataRelations(relations);
             InferExtraRelations(relations);
+            if (wasSafe == true)
+            {
+                // Changing the login drops the cached metadata, so it is put back.
+                DataSet read = _metaData;
+                this.Safe = true;
+                _metaData = read;
+            }
 
             return _metaData;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Data;
 using System.Reflection;
 using System.Collections.Generic;
@@ -732,7 +733,8 @@ namespace DataControls
                 foreach (var c in value)
                 {
                     // Characters are collected into the key until '='. Later '=' characters belong
-                    // to the value, and key text is not trimmed.
+                    // to the value. The key, and a value that is not quoted, are trimmed when
+                    // stored.
                     if (colon)
                     {
                         if (c == '=')
@@ -765,7 +767,7 @@ namespace DataControls
                         // literal one.
                         if (quote)
                             val = val.Substring(0, val.Length - 1);
-                        this[key] = val;
+                        this[key.Trim()] = quote ? val : val.Trim();
                         colon = true;
                         quote = lastQuote = false;
                         key = string.Empty;
@@ -778,7 +780,7 @@ namespace DataControls
                 }
                 // Stores a final pair that has no trailing ';'.
                 if (!colon)
-                    this[key] = quote && lastQuote ? val.Substring(0, val.Length - 1) : val;
+                    this[key.Trim()] = quote && lastQuote ? val.Substring(0, val.Length - 1) : val.Trim();
 
                 this.EndUpdate();
             }
@@ -859,9 +861,11 @@ namespace DataControls
                 if (_Aliases.ContainsKey(key))
                 {
                     var pi = _Aliases[key];
-                    // The text is converted to the property type, so "yes" for a bool or "abc" for
-                    // an int throws FormatException. The property setter raises its own change, so
-                    // this path returns before OnChange.
+                    // The text is converted to the property type, so "abc" for an int throws
+                    // FormatException; a bool also takes yes, no and sspi. The property setter
+                    // raises its own change, so this path returns before OnChange.
+                    if (pi.PropertyType == typeof(bool) && value is string && Regex.IsMatch((string)value, "^(yes|no|sspi)$", RegexOptions.IgnoreCase))
+                        value = string.Compare((string)value, "no", true) != 0;
                     value = Convert.ChangeType(value, pi.PropertyType);
                     pi.SetValue(this, value, _NullArray);
                     return;

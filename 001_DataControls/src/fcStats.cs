@@ -6,7 +6,7 @@ namespace DataControls {
 
 	/// <summary>
 	/// Keeps, per chosen column, a table of each distinct value and how many source rows hold it.
-	/// Deletions and column edits update it live.
+	/// Added and deleted rows, column edits and rejected changes update it live.
 	/// </summary>
 	public class fcStats {
 
@@ -23,6 +23,8 @@ namespace DataControls {
 			view = new DataView[source.Columns.Count];
 			source.RowDeleting += new System.Data.DataRowChangeEventHandler(source_RowDeleting);
 			source.ColumnChanging += new System.Data.DataColumnChangeEventHandler(source_ColumnChanging);
+			source.RowChanging += new System.Data.DataRowChangeEventHandler(source_RowChanging);
+			source.RowChanged += new System.Data.DataRowChangeEventHandler(source_RowChanged);
 		}
 
 		/// <summary>
@@ -103,9 +105,46 @@ namespace DataControls {
 			}
 		}
 
+		/// <summary>
+		/// A rejected change takes back the counts of the current values the row held; the values
+		/// it returns to are counted again in source_RowChanged.
+		/// </summary>
+		private void source_RowChanging(object sender, System.Data.DataRowChangeEventArgs e) {
+			if (e.Action != DataRowAction.Rollback || e.Row.RowState == DataRowState.Deleted) return;
+			foreach (DataColumn dc in source.Columns) {
+				if (cache[dc.Ordinal] == null) continue;
+				foreach (DataRowView drv in view[dc.Ordinal].FindRows(e.Row[dc, DataRowVersion.Current])) {
+					int c = Convert.ToInt32(drv[1]);
+					if (c <= 1) drv.Delete();
+					else drv[1] = c - 1;
+					break;
+				}
+			}
+		}
+
+		/// <summary>
+		/// A row is counted once it is in the table: when it is added, or when a rejected change
+		/// leaves it there.
+		/// </summary>
+		private void source_RowChanged(object sender, System.Data.DataRowChangeEventArgs e) {
+			if ((e.Action != DataRowAction.Add && e.Action != DataRowAction.Rollback) || e.Row.RowState == DataRowState.Detached) return;
+			foreach (DataColumn dc in source.Columns) {
+				DataTable tbl = cache[dc.Ordinal];
+				if (tbl == null) continue;
+				object value = e.Row[dc];
+				int c = 1;
+				foreach (DataRowView drv in view[dc.Ordinal].FindRows(value)) {
+					c += Convert.ToInt32(drv[1]);
+					drv[1] = c;
+				}
+				if (c == 1) tbl.Rows.Add(new object[] {value, c});
+			}
+		}
+
 		private void source_ColumnChanging(object sender, System.Data.DataColumnChangeEventArgs e) {
 			DataTable tbl = cache[e.Column.Ordinal];
-			if (tbl == null) return;
+			// A new row is counted when it is added, not while its columns are set.
+			if (tbl == null || e.Row.RowState == DataRowState.Detached) return;
 			DataView dw = view[e.Column.Ordinal];
 			object value = e.Row[e.Column];
 			int c = 0;

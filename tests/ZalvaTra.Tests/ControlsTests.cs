@@ -403,5 +403,15 @@ namespace ZalvaTra.Tests
             view.SelectedItem = name;
             Assert.False(number.Visible);
         }
+
+        [Fact]
+        public void PropertyViewMapsTheNodesLeftAfterADispose()
+        {
+            var view = Show(new fcPropertyView2());
+            var parent = new fcPropertyViewNode2(view, new fcRowGuid(Guid.NewGuid()), "Parent");
+            parent.Add(new fcRowGuid(Guid.NewGuid()), "Child");
+            view.Dispose(parent);
+            Assert.Equal(new object[] { parent }, view.Map().Values.Cast<object>());
+        }
     }
 }

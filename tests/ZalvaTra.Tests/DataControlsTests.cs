@@ -34,6 +34,13 @@ namespace ZalvaTra.Tests
             Assert.Equal("rep", copy.UserName);
             Assert.Equal("a;b\"c=d", copy.Password);
             Assert.Equal(0, copy.ConnectTimeoutSeconds);
+
+            // Spaces around the separators, and yes, no or sspi for a flag, are read too.
+            var spaced = new fcSqlConnectionString("Data Source = db2; Initial Catalog = Shop; Trusted_Connection = sspi; Pooling = no");
+            Assert.Equal("db2", spaced.Server);
+            Assert.Equal("Shop", spaced.Database);
+            Assert.True(spaced.TrustedConnection);
+            Assert.False(spaced.Pooling);
         }
 
         [Fact]
@@ -85,6 +92,62 @@ namespace ZalvaTra.Tests
             var copy = Cashflow.Deserialize(stream);
             Assert.Equal(2, copy.Count);
             Assert.Equal(cf.PV(0.05), copy.PV(0.05), 9);
+        }
+
+        [Fact]
+        public void LongTermCashflowWritesEveryYear()
+        {
+            var data = new System.Data.DataSet();
+            var master = data.Tables.Add("MasterData");
+            master.Columns.Add("AppraisalID", typeof(Guid));
+            master.Columns.Add("DateIntoMgmt", typeof(DateTime));
+            foreach (string name in "OpeningLoan ResidualCapValue rentUnits interRentedUnits kWInterRentedUnits outrightSaleUnits nBHomebuyUnits kWNBHomebuyUnits comRentedUnits comSalesUnits otherUnits totalNoUnits acquisition works devInterest devFees totalCapEx grant otherCapReceipts totalCapInc".Split(' '))
+                master.Columns.Add(name, typeof(double)).DefaultValue = 0.0;
+            Guid id = Guid.NewGuid();
+            var unit = master.NewRow();
+            unit["AppraisalID"] = id;
+            unit["DateIntoMgmt"] = new DateTime(2020, 3, 15);
+            unit["OpeningLoan"] = 1000.0;
+            master.Rows.Add(unit);
+            var flows = data.Tables.Add("appCashflowData");
+            flows.Columns.Add("AppraisalID", typeof(Guid));
+            flows.Columns.Add("YearNo", typeof(int));
+            flows.Columns.Add("CapitalIncome", typeof(double));
+            flows.Columns.Add("RevenueIncome", typeof(double));
+            flows.Rows.Add(id, 1, 0.0, 1200.0);
+            flows.Rows.Add(id, 2, 0.0, 1200.0);
+
+            // Years end in March; the last rent falls on the second year-end, and that year is
+            // written too.
+            Cashflow.ComputeLongTermCashflow(data, 5, 1, 5, 2, 5, 2, 0.05, false, 0, 0, 3);
+            var years = data.Tables["DetailData"].Rows;
+            Assert.Equal(2, years.Count);
+            Assert.Equal(new DateTime(2022, 3, 31), years[1]["YearEnd"]);
+        }
+
+        [Fact]
+        public void StatisticsCountAddedRowsAndUndoRejectedChanges()
+        {
+            var table = new System.Data.DataTable();
+            table.Columns.Add("Fruit");
+            table.Rows.Add("Apple");
+            table.AcceptChanges();
+            var stats = new fcStats(table);
+            var counts = stats["Fruit"];
+            var pear = table.NewRow();
+            pear["Fruit"] = "Pear";
+            table.Rows.Add(pear);
+            table.Rows[0]["Fruit"] = "Pear";
+            Assert.Equal(2, (int)counts.Select("Value = 'Pear'")[0]["Count"]);
+            Assert.Empty(counts.Select("Value = 'Apple'"));
+            // A row that is never added is not counted.
+            table.NewRow()["Fruit"] = "Kiwi";
+            Assert.Empty(counts.Select("Value = 'Kiwi'"));
+
+            // Rejecting puts Apple back and drops the added row.
+            table.RejectChanges();
+            Assert.Equal(1, (int)counts.Select("Value = 'Apple'")[0]["Count"]);
+            Assert.Empty(counts.Select("Value = 'Pear'"));
         }
 
         [Fact]

@@ -83,7 +83,10 @@ namespace ZalvaTra.Tests
         {
             Database("Owners");
             string query = server.ConnectionString("Owners").Replace("User ID=reporter", "User ID=drabetro query");
-            Assert.NotNull(new fcSql(query).MetaData);
+            fcSql reader = new fcSql(query);
+            Assert.NotNull(reader.MetaData);
+            // Reading the metadata leaves the query login in place.
+            Assert.Equal(true, reader.Safe);
             Assert.True(new fcSql(query).Execute("create table Orders(Id int primary key)"));
             Assert.True(new fcSql(server.ConnectionString("Owners")).Execute("create table [archive].[Old](Id int)\r\ninsert [archive].[Old](Id) values (7)"));
             DataSet meta = new fcSql(server.ConnectionString("Owners")).MetaData;
@@ -209,6 +212,7 @@ namespace ZalvaTra.Tests
             fcSql db = Database("Script");
             db.Execute("create table Customers(Id int primary key, Name nvarchar(40) not null)");
             db.Execute("create table Orders(Id int primary key, CustomerId int references Customers(Id), Total money)");
+            db.Execute("create table [Order Lines](Id int)");
             using (var connection = new System.Data.SqlClient.SqlConnection(server.ConnectionString("Script")))
             {
                 connection.Open();
@@ -220,6 +224,18 @@ namespace ZalvaTra.Tests
                 // A foreign key stands whole in its own statement, not bare in the table body.
                 Assert.DoesNotContain("FK_Orders_Customers", schema.tables["Orders"].ToString());
                 Assert.Contains("Constraint FK_Orders_Customers\r\n\t\tForeign key (CustomerId)\r\n\t\tReferences Customers (Id)", schema.tables["Orders"].constraints["FK_Orders_Customers"].CreateStatement);
+                Assert.Contains("Create Table [Order Lines]\r\n", schema.tables["Order Lines"].ToString());
+
+                // A default bound with sp_bindefault is an object without a sysconstraints row.
+                DataSet manifest = new DataSet();
+                foreach (string name in new[] { "systypes", "sysconstraints", "sysobjects", "syscolumns", "syscomments", "sysindexes", "sysindexkeys", "sysforeignkeys" })
+                {
+                    DataTable table = fcSchema.GetData("select * from " + name, connection);
+                    table.TableName = name;
+                    manifest.Tables.Add(table);
+                }
+                manifest.Tables["sysobjects"].Rows.Add(999, "DF_Zero", "D ");
+                Assert.NotNull(new fcSchema(manifest).tables["Customers"]);
             }
         }
 
@@ -414,11 +430,8 @@ namespace ZalvaTra.Tests
         public void ManifestSyncExportsLocalTablesAndRows()
         {
             fcSql db = Database("Stock");
+            // The first sync starts without a local sync table.
             DataSet local = new DataSet("Stock");
-            DataTable synch = local.Tables.Add("_Synch");
-            synch.Columns.Add("_ID", typeof(Guid));
-            synch.Columns.Add("_TS", typeof(DateTime));
-            synch.Columns.Add("Sequence", typeof(int)).AutoIncrement = true;
             DataTable items = local.Tables.Add("Items");
             items.Columns.Add("_ID", typeof(Guid));
             items.Columns.Add("_TS", typeof(DateTime));
@@ -434,6 +447,10 @@ namespace ZalvaTra.Tests
             manifest.SyncWithServer();
             Assert.Equal("Bolt", db.GetFirstRow("select Name from Items")[0]);
             Assert.Equal(2.71828, Convert.ToDouble(db.GetFirstRow("select Weight from Items")[0]));
+            Assert.Equal(1, db.GetRows("select * from _synch").Count);
+            // A second sync goes through the sync table the first one made.
+            manifest.SyncWithServer();
+            Assert.Equal(1, db.GetRows("select * from Items").Count);
             Assert.Equal(1, db.GetRows("select * from _synch").Count);
         }
     }

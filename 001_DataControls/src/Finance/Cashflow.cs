@@ -1068,6 +1068,9 @@ namespace DataControls.Finance
 			rate1end = EndOfMonth( startOfYear, (rate1endYear * 12) - 12 );
 			rate2end = EndOfMonth( startOfYear, (rate2endYear * 12) - 12 );
 			rate3end = EndOfMonth( startOfYear, (lastYear * 12) - 12 );
+			// An empty entry one month after the last year-end makes the loop below run through
+			// that year-end, so the final year is written even when no transaction follows it.
+			summary.Add( 0, EndOfMonth( rate3end, 1 ) );
 			
 			annualInterestCharge = 0.0;
 			monthlyInterestCharge = 0.0;
