@@ -264,11 +264,18 @@ namespace SelveVik
                                     #region Create the left margin
                                     foreach (DataRow item in rows)
                                     {
-                                        if (!questionsProcessed.Contains(fqName))
+                                        // A year beyond the rows recorded so far gets a row below
+                                        // the question's last one.
+                                        if (!questionsProcessed.Contains(fqName) || rowCounter >= positions[fqName].Count)
                                         {
                                             // Advancing i skips the inserted row so the outer loop
-                                            // does not treat it as a bound row.
+                                            // does not treat it as a bound row. Rows recorded
+                                            // further down move one place.
                                             i++;
+                                            foreach (List<int> recorded in positions.Values)
+                                                for (int p = 0; p < recorded.Count; p++)
+                                                    if (recorded[p] >= i)
+                                                        recorded[p]++;
                                             row = InsertRowBelow(row);
                                             positions[fqName].Add(i);
 
@@ -303,6 +310,9 @@ namespace SelveVik
                                             row = Controls[i] as XRTableRow;
                                         }
 
+                                        // Records of this block without an answer for this year
+                                        // keep blank cells, so each record stays in its column.
+                                        padCells(row, (firstTime ? j - (NumColumns * OnBeforePrintNotCancelledCounter) : NumColumns) + 1, cellProp);
                                         string value = FormatValue(item["aaAnswer"].ToString(), formatString);
 
                                         if (firstTime)
@@ -349,6 +359,15 @@ namespace SelveVik
 
                                         rowCounter++;
                                     }
+                                    // Year rows this record has no answer for get a blank cell.
+                                    for (int p = rowCounter; p < positions[fqName].Count; p++)
+                                    {
+                                        XRTableRow blank = Controls[positions[fqName][p]] as XRTableRow;
+                                        if (firstTime)
+                                            padCells(blank, j - (NumColumns * OnBeforePrintNotCancelledCounter) + 2, cellProp);
+                                        else
+                                            blank.Cells[j - (NumColumns * OnBeforePrintNotCancelledCounter) + 1].Text = string.Empty;
+                                    }
                                     questionsProcessed.Add(fqName);
                                     #endregion
                                 }
@@ -359,6 +378,9 @@ namespace SelveVik
                                         (Controls[p] as XRTableRow).Cells[j - (NumColumns * OnBeforePrintNotCancelledCounter) + 1].Text = string.Empty;
                                 }
                             }
+                            // The outer loop goes on below the question's last year row.
+                            if (positions[fqName].Count > 0)
+                                i = positions[fqName][positions[fqName].Count - 1];
                         }
                         bindingIndex++;
                     }
@@ -395,6 +417,15 @@ namespace SelveVik
                 return string.Format(format, d);
             }
             return value;
+        }
+
+        /// <summary>
+        /// Adds blank cells in the data cells' style until the row holds count cells.
+        /// </summary>
+        private static void padCells(XRTableRow row, int count, CellProps cellProp)
+        {
+            while (row.Cells.Count < count)
+                row.Cells.Add(new XRTableCell() { Width = cellProp.Width, Height = cellProp.Height, BorderWidth = cellProp.BorderWidth, Borders = cellProp.Borders, BorderColor = cellProp.BorderColor, BackColor = cellProp.BackColor });
         }
     }
 }

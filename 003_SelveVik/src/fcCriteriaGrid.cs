@@ -837,7 +837,8 @@ namespace SelveVik
 			{
 				try
 				{
-					if(value.Length > 0)
+					// A column of unknown type takes any text.
+					if(value.Length > 0 && column.Type != null)
 						Convert.ChangeType(value.Replace(",",""), column.Type);
 				}
 				catch(Exception ex)

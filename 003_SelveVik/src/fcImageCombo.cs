@@ -368,10 +368,10 @@ namespace SelveVik
 		public void Popup()
 		{
 			//
-			// If _originalText is null, then this must be the first Popup
-			// of this life cycle
+			// A Popup that opens the list starts a new life cycle: Escape
+			// goes back to the state from here
 			//
-			if (_originalText == null)
+			if (!IsDropDownListVisible)
 			{
 				_originalIndex = _curIndex;
 				_originalText = _curText;
@@ -601,8 +601,8 @@ namespace SelveVik
 		}
 
 		/// <summary>
-		/// Escape handler: puts back the state from the first Popup and raises SelectedValueChanged
-		/// even if nothing changed.
+		/// Escape handler: puts back the state from the Popup that opened the list and raises
+		/// SelectedValueChanged even if nothing changed.
 		/// </summary>
 		private void Restore()
 		{

@@ -2134,7 +2134,12 @@ namespace SelveVik
 				}
 				catch (Exception)
 				{
-					ReportLayoutStringRepx = value;
+					// Text starting with '<' comes back here through ReportLayout, so it is
+					// loaded as a layout directly.
+					if (value.StartsWith("<"))
+						this.ReportLoadLayoutRepx(new MemoryStream(Encoding.UTF8.GetBytes(value)));
+					else
+						ReportLayoutStringRepx = value;
 					return;
 				}
 			}

@@ -639,7 +639,7 @@ namespace SelveVik
                 }
                 xslIf.AddAttribute("test", condition);
                 // The matched rule's colours are emitted as CSS text inside the xsl:attribute
-                // named "style". Because this attribute is added to the element last, it replaces
+                // named "style". Because it is set after the element's own attributes, it replaces
                 // any style attribute the element had when the rule fires.
                 xslIf.SetValue(string.Format("\r\ncolor:{0};\r\n{1}\r\n", getRGBStringFromColor(f.Formatting.ForeColor),
                     (f.Formatting.BackColor.A != 0 ? ("background-color:" + getRGBStringFromColor(f.Formatting.BackColor) + ";") : "")));
@@ -694,8 +694,8 @@ namespace SelveVik
                                 forEach.After = "}";
                                 fcXmlElement ifElem = new fcXmlElement("xsl:if", forEach);
                                 ifElem.AddAttribute("test", valuePath);
-                                fcXmlElement valuef = new fcXmlElement("xsl:value-of", ifElem);
-                                valuef.AddAttribute("select", "concat('&quot;', " + labelPath + @", '&quot;', ' : ', " + valuePath + ", ',')");
+                                fcXmlElement valuef = addChartLabel(ifElem, labelPath, allTemplates);
+                                valuef.AddAttribute("select", "concat('&quot;', ' : ', " + valuePath + ", ',')");
 
                                 if (i > 0)
                                 {
@@ -742,8 +742,8 @@ namespace SelveVik
                                 forEach.After = "}";
                                 fcXmlElement ifElem = new fcXmlElement("xsl:if", forEach);
                                 ifElem.AddAttribute("test", valuePath);
-                                fcXmlElement valuef = new fcXmlElement("xsl:value-of", ifElem);
-                                valuef.AddAttribute("select", "concat('&quot;', " + labelPath + @", '&quot;', ' : ', " + valuePath + ")");
+                                fcXmlElement valuef = addChartLabel(ifElem, labelPath, allTemplates);
+                                valuef.AddAttribute("select", "concat('&quot;', ' : ', " + valuePath + ")");
                                 // A comma follows each pair but the last.
                                 fcXmlElement comma = new fcXmlElement("xsl:if", ifElem);
                                 comma.AddAttribute("test", "last() > position()");
@@ -913,7 +913,10 @@ namespace SelveVik
 
                         //conditional checked
                         fcXmlElement conditionalIf = new fcXmlElement("xsl:if", inputAttr);
-                        conditionalIf.AddAttribute("test", "boolean('" + getXPathFromControl(check, currentContext) + "')");
+                        // Bound data reads true or 1 when set; string() of an empty path is the
+                        // context node's own text, so an unbound box stays unticked.
+                        string checkPath = getXPathFromControl(check, currentContext);
+                        conditionalIf.AddAttribute("test", "string(" + checkPath + ") = 'true' or string(" + checkPath + ") = '1'");
                         fcXmlElement checkedAttr = new fcXmlElement("xsl:attribute", conditionalIf);
                         checkedAttr.AddAttribute("name", "checked");
 
@@ -1069,10 +1072,10 @@ namespace SelveVik
 
             //add the style to the style collection
             styles.Add("." + newClass, style);
-            // The conditional style attribute is appended as the last child. For elements with
-            // earlier child elements, XSLT rejects an attribute added after children.
+            // The conditional style attribute goes first, because XSLT takes no attribute after
+            // an element's content.
             if (elem != null)
-                elem.AddElement(xslAttr);
+                elem.InsertElementAtStart(xslAttr);
             return elem;
         }
 
@@ -1295,6 +1298,36 @@ namespace SelveVik
             fcXmlElement applyTemplate = new fcXmlElement("xsl:call-template");
             applyTemplate.AddAttribute("name", templateToCall);
             parent.AddElement(applyTemplate);
+        }
+
+        /// <summary>
+        /// Writes a chart label as the opening quote of a script string and the label through the
+        /// jsLabel template, which the first call adds to the stylesheet. That template writes
+        /// markup characters as entities and doubles backslashes, because the chart script puts
+        /// the label into the page as markup; line breaks become spaces. Returns the
+        /// xsl:value-of that follows the label.
+        /// </summary>
+        private static fcXmlElement addChartLabel(fcXmlElement parent, string labelPath, List<fcXmlElement> allTemplates)
+        {
+            new fcXmlElement("xsl:value-of", parent).AddAttribute("select", "'&quot;'");
+            fcXmlElement call = new fcXmlElement("xsl:call-template", parent).AddAttribute("name", "jsLabel");
+            new fcXmlElement("xsl:with-param", call).AddAttribute("name", "text").AddAttribute("select", "translate(" + labelPath + ", '&#10;&#13;', '  ')");
+            if (!allTemplates.Exists(t => t.GetAttribute("name") != null && t.GetAttribute("name").Value == "jsLabel"))
+            {
+                fcXmlElement template = new fcXmlElement("xsl:template").AddAttribute("name", "jsLabel");
+                new fcXmlElement("xsl:param", template).AddAttribute("name", "text");
+                fcXmlElement any = new fcXmlElement("xsl:if", template).AddAttribute("test", "$text != ''");
+                new fcXmlElement("xsl:variable", any).AddAttribute("name", "c").AddAttribute("select", "substring($text, 1, 1)");
+                fcXmlElement choose = new fcXmlElement("xsl:choose", any);
+                foreach (string c in new[] { "&amp;", "&lt;", "&gt;", "&quot;" })
+                    new fcXmlElement("xsl:when", choose).AddAttribute("test", "$c = '" + c + "'").SetValue("&amp;" + c.Substring(1));
+                new fcXmlElement("xsl:when", choose).AddAttribute("test", "$c = '\\'").SetValue("\\\\");
+                new fcXmlElement("xsl:value-of", new fcXmlElement("xsl:otherwise", choose)).AddAttribute("select", "$c");
+                fcXmlElement next = new fcXmlElement("xsl:call-template", any).AddAttribute("name", "jsLabel");
+                new fcXmlElement("xsl:with-param", next).AddAttribute("name", "text").AddAttribute("select", "substring($text, 2)");
+                allTemplates.Add(template);
+            }
+            return new fcXmlElement("xsl:value-of", parent);
         }
 
         /// <summary>

@@ -111,6 +111,11 @@ namespace ZalvaTra.Tests
             fcReportNode reloaded = new fcReportNode();
             reloaded.ReportLayout = blank.ReportLayout;
             Assert.Equal("Title", ((XtraReport)reloaded.Report).Bands[0].Controls[0].Text);
+
+            // XML that is not a save file is taken as a layout, once.
+            fcReportNode other = new fcReportNode();
+            other.ReportLayout = Encoding.UTF8.GetBytes("<Layout/>");
+            Assert.Equal(0, ((XtraReport)other.Report).Bands.Count);
         }
 
         [Fact]
@@ -216,8 +221,18 @@ namespace ZalvaTra.Tests
             XRLabel plain = new XRLabel { Name = "plain", Top = 40 };
             plain.DataBindings.Add("Text", null, "code");
             footer.Controls.Add(plain);
+            // A check box is ticked by the value true only.
+            XRCheckBox let = new XRCheckBox { Name = "let", Top = 60 };
+            let.DataBindings.Add("Checked", null, "Appraisal.Unit/cBusinessAppraisal.let");
+            detail.Controls.Add(let);
+            // Chart labels reach the script as text.
+            XRChart chart = new XRChart { Name = "chart", Top = 80 };
+            DevExpress.XtraCharts.Series series = new DevExpress.XtraCharts.Series("Area", DevExpress.XtraCharts.ViewType.Bar) { ArgumentDataMember = "Appraisal.Unit/cBusinessAppraisal.code" };
+            series.ValueDataMembers.Add("Appraisal.Unit/cBusinessAppraisal.area");
+            chart.Series.Add(series);
+            footer.Controls.Add(chart);
 
-            string xml = "<cBusinessAppraisal><Unit><kind>A</kind><code>K1</code><name>North</name><area>5</area></Unit><Unit><kind>A</kind><code>K2</code><name>South</name><area>9</area></Unit><Unit><kind>A</kind><code>K3</code><name>East</name><area>5</area></Unit></cBusinessAppraisal>";
+            string xml = "<cBusinessAppraisal><Unit><kind>A</kind><code>K1</code><name>North</name><area>5</area><let>false</let></Unit><Unit><kind>A</kind><code>K2</code><name>South</name><area>9</area><let>true</let></Unit><Unit><kind>A</kind><code>K&quot;3&lt;b&gt;</code><name>East</name><area>5</area><let>false</let></Unit></cBusinessAppraisal>";
             MemoryStream htmlXslt = new MemoryStream(), excelXslt = new MemoryStream();
             node.ReportSaveLayoutXsltHtml(htmlXslt);
             node.ReportSaveLayoutXsltExcel(excelXslt);
@@ -227,6 +242,9 @@ namespace ZalvaTra.Tests
             Assert.Contains(">9<", html);
             Assert.Contains(">2<", html);
             Assert.True(html.IndexOf("East") < html.IndexOf("North"));
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(html, "checked"));
+            Assert.Contains("\"K&quot;3&lt;b&gt;\" : 5", html);
+            Assert.DoesNotContain("K\"3<b>", html);
             // A path is relative only below whole segments of its context.
             MethodInfo relative = typeof(fcReportNode).Assembly.GetType("SelveVik.XtraReportXsltBuilder").GetMethod("getRelativeXPath", BindingFlags.NonPublic | BindingFlags.Static);
             Assert.Equal("OrderLines/Qty", relative.Invoke(null, new object[] { "OrderLines/Qty", "Order" }));
@@ -250,6 +268,57 @@ namespace ZalvaTra.Tests
         }
 
         [Fact]
+        public void CriteriaGridTakesAnyTextForAColumnOfUnknownType()
+        {
+            using (System.Windows.Forms.Form form = new System.Windows.Forms.Form())
+            {
+                fcCriteriaGrid grid = new fcCriteriaGrid { Dock = System.Windows.Forms.DockStyle.Fill };
+                form.Controls.Add(grid);
+                form.Show();
+                fcFilterCriteria criteria = new fcFilterCriteria();
+                criteria.Append(new fcReportColumn { Name = "Margin", CustomSqlExpression = "Total - Cost" });
+                grid.Columns = criteria;
+                var view = (DevExpress.XtraGrid.Views.Grid.GridView)ControlsTests.Field(grid, "gridView1");
+                view.FocusedRowHandle = 0;
+                view.FocusedColumn = (DevExpress.XtraGrid.Columns.GridColumn)ControlsTests.Field(grid, "colInclude");
+                view.ShowEditor();
+                ((System.Windows.Forms.Control)ControlsTests.Field(view, "editor")).Text = "high";
+                Assert.True(view.PostEditor());
+            }
+        }
+
+        [Fact]
+        public void VariesByYearTableListsTheYearsOfEachRecord()
+        {
+            DataSet data = new DataSet();
+            data.Tables.Add("Units").Columns.Add("ID");
+            data.Tables["Units"].Rows.Add("A");
+            data.Tables["Units"].Rows.Add("B");
+            DataTable years = data.Tables.Add("UnitTypesVariesByYear");
+            years.Columns.AddRange(new[] { new DataColumn("aaAppraisalTenureID"), new DataColumn("aqFqName"), new DataColumn("aaToYear", typeof(int)), new DataColumn("aaAnswer") });
+            // The first unit has no yearly answers; the second has two.
+            years.Rows.Add("B", "Rent", 5, "100");
+            years.Rows.Add("B", "Rent", 10, "120");
+            XtraReport report = new XtraReport { DataSource = data, DataMember = "Units" };
+            DetailBand detail = new DetailBand();
+            report.Bands.Add(detail);
+            VariesByYearTable table = new VariesByYearTable();
+            XRTableRow rent = new XRTableRow();
+            XRTableCell answer = new XRTableCell { Width = 80 };
+            answer.DataBindings.Add("Text", null, "Units.Rent");
+            rent.Cells.Add(new XRTableCell { Width = 80, Text = "Rent" });
+            rent.Cells.Add(answer);
+            table.Rows.Add(rent);
+            detail.Controls.Add(table);
+            report.CreateDocument();
+
+            Assert.Equal(3, table.Rows.Count);
+            Assert.Equal("6 to 10", table.Rows[2].Cells[0].Text);
+            Assert.Equal("", table.Rows[2].Cells[1].Text);
+            Assert.Equal("120", table.Rows[2].Cells[2].Text);
+        }
+
+        [Fact]
         public void ImageComboFindsEachOfThreeOptions()
         {
             fcImageCombo combo = new fcImageCombo();
@@ -266,6 +335,20 @@ namespace ZalvaTra.Tests
                     combo.SelectedText = fruit;
                     Assert.Equal(fruit.ToUpper(), combo.SelectedItem);
                 }
+            }
+
+            // Escape in a list opened again goes back to the pick made before that opening.
+            using (System.Windows.Forms.Form form = new System.Windows.Forms.Form())
+            {
+                form.Controls.Add(combo);
+                form.Show();
+                combo.SelectedText = "Apple";
+                combo.Popup();
+                combo.SelectedText = "Banana";
+                combo.Popdown();
+                combo.Popup();
+                CallPrivate(combo, "imageListBox_KeyDown", null, new System.Windows.Forms.KeyEventArgs(System.Windows.Forms.Keys.Escape));
+                Assert.Equal("BANANA", combo.SelectedItem);
             }
         }
 
