@@ -115,7 +115,7 @@ namespace ZalvaTra.Tests
             // XML that is not a save file is taken as a layout, once.
             fcReportNode other = new fcReportNode();
             other.ReportLayout = Encoding.UTF8.GetBytes("<Layout/>");
-            Assert.Equal(0, ((XtraReport)other.Report).Bands.Count);
+            Assert.Empty(((XtraReport)other.Report).Bands);
         }
 
         [Fact]
