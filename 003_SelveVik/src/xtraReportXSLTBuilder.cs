@@ -653,9 +653,9 @@ namespace SelveVik
                     {
                         //get the type of graph based on the name of the first series
                         XRChart chart = control as XRChart;
-                        // Only the first series' view decides the chart kind. This reads Series[0]
-                        // before the Count check below, so a chart with no series throws here.
-                        string seriesViewName = chart.Series[0].View.ToString().ToLower();
+                        // Only the first series' view decides the chart kind; a chart with no series
+                        // has none and gives no element.
+                        string seriesViewName = chart.Series.Count > 0 ? chart.Series[0].View.ToString().ToLower() : "";
 
                         if (seriesViewName.StartsWith("bar") && chart.Series.Count > 0)
                         {

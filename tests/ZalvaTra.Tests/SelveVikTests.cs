@@ -231,6 +231,8 @@ namespace ZalvaTra.Tests
             series.ValueDataMembers.Add("Appraisal.Unit/cBusinessAppraisal.area");
             chart.Series.Add(series);
             footer.Controls.Add(chart);
+            // A chart without series yet is left out.
+            footer.Controls.Add(new XRChart { Name = "empty", Top = 100 });
 
             string xml = "<cBusinessAppraisal><Unit><kind>A</kind><code>K1</code><name>North</name><area>5</area><let>false</let></Unit><Unit><kind>A</kind><code>K2</code><name>South</name><area>9</area><let>true</let></Unit><Unit><kind>A</kind><code>K&quot;3&lt;b&gt;</code><name>East</name><area>5</area><let>false</let></Unit></cBusinessAppraisal>";
             MemoryStream htmlXslt = new MemoryStream(), excelXslt = new MemoryStream();
