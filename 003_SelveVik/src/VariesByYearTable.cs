@@ -244,6 +244,9 @@ namespace SelveVik
                             // records.
                             for (int j = OnBeforePrintCounter; j < OnBeforePrintCounter + NumColumns; j++)
                             {
+                                // The record's place in this block; its data cell follows the
+                                // header cell, at column + 1.
+                                int column = j - (NumColumns * OnBeforePrintNotCancelledCounter);
                                 if (myDataSet.Tables[dataMember].Rows.Count > j)
                                 {
                                     DataRow myRow = myDataSet.Tables[dataMember].Rows[j];
@@ -312,7 +315,7 @@ namespace SelveVik
 
                                         // Records of this block without an answer for this year
                                         // keep blank cells, so each record stays in its column.
-                                        padCells(row, (firstTime ? j - (NumColumns * OnBeforePrintNotCancelledCounter) : NumColumns) + 1, cellProp);
+                                        padCells(row, (firstTime ? column : NumColumns) + 1, cellProp);
                                         string value = FormatValue(item["aaAnswer"].ToString(), formatString);
 
                                         if (firstTime)
@@ -354,7 +357,7 @@ namespace SelveVik
                                             // Cell index within the row: e.g. 4 columns, second
                                             // printing pass (counter 1), j = 4..7 maps to cells
                                             // 1..4; +1 skips the header cell.
-                                            row.Cells[j - (NumColumns * OnBeforePrintNotCancelledCounter) + 1].Text = value;
+                                            row.Cells[column + 1].Text = value;
                                         }
 
                                         rowCounter++;
@@ -364,9 +367,9 @@ namespace SelveVik
                                     {
                                         XRTableRow blank = Controls[positions[fqName][p]] as XRTableRow;
                                         if (firstTime)
-                                            padCells(blank, j - (NumColumns * OnBeforePrintNotCancelledCounter) + 2, cellProp);
+                                            padCells(blank, column + 2, cellProp);
                                         else
-                                            blank.Cells[j - (NumColumns * OnBeforePrintNotCancelledCounter) + 1].Text = string.Empty;
+                                            blank.Cells[column + 1].Text = string.Empty;
                                     }
                                     questionsProcessed.Add(fqName);
                                     #endregion
@@ -375,7 +378,7 @@ namespace SelveVik
                                 {
                                     //Blank the ones that don't have data
                                     foreach (int p in positions[fqName])
-                                        (Controls[p] as XRTableRow).Cells[j - (NumColumns * OnBeforePrintNotCancelledCounter) + 1].Text = string.Empty;
+                                        (Controls[p] as XRTableRow).Cells[column + 1].Text = string.Empty;
                                 }
                             }
                             // The outer loop goes on below the question's last year row.
