@@ -1099,9 +1099,9 @@ namespace DataControls
 				Index x = new Index();
 				x.indexid = Convert.ToInt32(r["indid"]);
 
-				// Index id 0 is the heap row and 255 the text/image storage row, not real indexes,
-				// so both are skipped.
-				if( x.indexid == 0 || x.indexid == 255 ) continue;
+				// Index id 0 is the heap row, 255 the text/image storage row and a row with status
+				// bit 64 a set of statistics, not real indexes, so all are skipped.
+				if( x.indexid == 0 || x.indexid == 255 || (Convert.ToInt32(r["status"]) & 64) != 0 ) continue;
 
 				int tabid = Convert.ToInt32(r["id"]);
 				Table tab = tables[tabid];

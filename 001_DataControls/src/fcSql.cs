@@ -91,7 +91,8 @@ namespace DataControls
             {
                 if (_conn == null)
                 {
-                    _conn = new SqlConnection(ConnectionString);
+                    // Made by the Connection getter, which fills in the login's default password.
+                    _conn = Connection;
                 }
                 if (value)
                 {
@@ -157,28 +158,32 @@ namespace DataControls
             // The first action handles the first result set, and each later action first advances
             // to the next one. If the batch returns fewer result sets than actions, this returns
             // false with no error recorded.
-            foreach (Action<SqlDataReader> rowAction in rowActions)
+            // The reader is closed on every return, which frees the connection for the next command.
+            using (reader)
             {
-                if (!firstTime)
+                foreach (Action<SqlDataReader> rowAction in rowActions)
                 {
-                    if (!reader.NextResult())
-                        return false;
-                }
-                firstTime = false;
-                    
-                while (reader.Read())
-                {
-                    try
+                    if (!firstTime)
                     {
-                        rowAction(reader);
-                    }
-                    catch (Exception x)
-                    {
-                        _lastError = x;
-                        // With ignoreExceptions set, a failing row is skipped and only the last
-                        // such exception is kept in _lastError.
-                        if (!ignoreExceptions)
+                        if (!reader.NextResult())
                             return false;
+                    }
+                    firstTime = false;
+                    
+                    while (reader.Read())
+                    {
+                        try
+                        {
+                            rowAction(reader);
+                        }
+                        catch (Exception x)
+                        {
+                            _lastError = x;
+                            // With ignoreExceptions set, a failing row is skipped and only the last
+                            // such exception is kept in _lastError.
+                            if (!ignoreExceptions)
+                                return false;
+                        }
                     }
                 }
             }
@@ -853,7 +858,7 @@ order by	r.name, f.name, keyno, rkey
                         {
                             case 34: colType = typeof(byte[]); break;       // image
                             case 36: colType = typeof(Guid); break;         // uniqueidentifier
-                            case 48: colType = typeof(sbyte); break;        // tinyint
+                            case 48: colType = typeof(byte); break;        // tinyint
                             case 52: colType = typeof(short); break;        // smallint
                             case 56: colType = typeof(int); break;        // int
                             case 58: colType = typeof(DateTime); break;          // smalldatetime
@@ -869,7 +874,7 @@ order by	r.name, f.name, keyno, rkey
                             case 127: colType = typeof(long); break;        // bigint
                             case 165: colType = typeof(byte[]); break;        // VarBinary
                             case 173: colType = typeof(byte[]); break;        // Binary
-                            case 189: colType = typeof(DateTime); break;       // timeStamp
+                            case 189: colType = typeof(byte[]); break;       // timeStamp
 
                             default: break;                
                         }

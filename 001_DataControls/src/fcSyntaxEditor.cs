@@ -700,12 +700,15 @@ namespace DataControls
 		for(int i=l;i<r;i++) if(this.markup[i].readOnly) return;
 		// Line endings are reduced to '\n' because Parse starts a new row only at '\n'.
 		string str = value.Replace("\r\n","\n").Replace("\n\r","\n").Replace('\r','\n');
+		TextInfo[] old = this.markup;
 		base.Text = L + str + R;
 		this.selectionLength = 0;
 		// The caret goes after the inserted text with nothing selected. Parse must run before the
 		// SelectionStart setter, which reads caret coordinates from markup.
 		this.selectionStart  = l + str.Length;
 		this.Parse();
+		// Protected characters stay protected; those after the edit move with their text.
+		for(int i=0;i<old.Length;i++) if(old[i].readOnly) this.markup[i < l ? i : i - r + l + str.Length].readOnly = true;
 		this.SelectionStart  = this.selectionStart;
 		this.Invalidate();
 	    }
@@ -787,7 +790,8 @@ namespace DataControls
 	    set
 	    {
 		// Marks or clears every character in the selection. The flags are held in markup entries,
-		// which the next Parse replaces with fresh ones.
+		// which the next Parse replaces with fresh ones; an edit through SelectedText carries
+		// them over.
 		int l = this.selectionLength < 0 ? this.selectionStart+this.selectionLength : this.selectionStart;
 		int r = this.selectionLength < 0 ? this.selectionStart : this.selectionStart+this.selectionLength;
 		if(l  < 0              ) l = 0;

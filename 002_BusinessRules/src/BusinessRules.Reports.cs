@@ -2217,7 +2217,7 @@ namespace BusinessRules
             {
                 if (ProcArgs[i] == null)
                 {
-                    c[i].Value = "NULL";
+                    c[i].Value = DBNull.Value;
                 }
                 else if (Operators.CompareString(ProcArgs[i].GetType().Name, "DateTime", false) == 0) // Format date ever so slightly
                 {
@@ -2293,7 +2293,7 @@ namespace BusinessRules
             {
                 if (ProcArgs[n] == null)
                 {
-                    c[n].Value = "NULL";
+                    c[n].Value = DBNull.Value;
                 }
                 else if (Operators.CompareString(ProcArgs[n].GetType().Name, "DateTime", false) == 0) // Format date ever so slightly
                 {
@@ -2540,7 +2540,7 @@ namespace BusinessRules
                         var dValue = Conversions.ToDouble(value);
                         if (double.IsNaN(dValue))
                             return ("null");
-                        return (Conversions.ToDouble(value).ToString());
+                        return (Conversions.ToDouble(value).ToString(System.Globalization.CultureInfo.InvariantCulture));
                     }
                 }
                 if (Information.IsDate(RuntimeHelpers.GetObjectValue(value)))
@@ -3082,8 +3082,11 @@ namespace BusinessRules
         {
             // Folder(s) - - - - - - - FileName - - - - - - - - - - -    Mode - - - -     File Store      -
 
+            // The store makes no folders itself, so the setting's folders are made first.
+            IsolatedStorageFile store = GetUserStore();
+            store.CreateDirectory("Lanmenia Development Services\\" + sKey);
             return new IsolatedStorageFileStream("Lanmenia Development Services\\" + sKey + "\\" + sString,
-                (FileMode)Conversions.ToInteger(Interaction.IIf(forWriting, FileMode.Create, FileMode.OpenOrCreate)), GetUserStore());
+                (FileMode)Conversions.ToInteger(Interaction.IIf(forWriting, FileMode.Create, FileMode.OpenOrCreate)), store);
         }
         #endregion
 

@@ -821,7 +821,7 @@ namespace SelveVik
 		//---------------------------------------------------------------
 		private void txtMultiline_Validating(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			string text = this.gridView1.EditingValue.ToString();
+			string text = Convert.ToString(this.gridView1.EditingValue);
 			// Splitting on both '\r' and '\n' leaves an empty entry between the two characters of
 			// each CRLF. Such entries are skipped by the length check below.
 			string[] values = text.Split(new char[]{'\r','\n'});

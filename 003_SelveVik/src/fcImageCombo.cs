@@ -552,7 +552,7 @@ namespace SelveVik
 			var type = p.GetType();
 			// Looked up on the first option's type only; options of other types get the same
 			// PropertyInfo.
-			_displayProp = type.GetProperty(_displayMember);
+			_displayProp = _displayMember == null ? null : type.GetProperty(_displayMember);
 		}
 
 		private void ParseOptions()
@@ -574,29 +574,24 @@ namespace SelveVik
 		{
 			if (_options.Count > 0)
 			{
-				var oldDisplayProp = _displayProp;
-
 				if (_displayFormula == null)
 				{
 					FindDisplayProp(_options[0].Value);
 				}
 
-				// Texts are rebuilt only when the property changes; a new formula alone, once a
-				// property is cached, leaves old texts.
-				if (oldDisplayProp != _displayProp)
+				// Each caller has just changed the member or a formula, so texts and images are
+				// always rebuilt.
+				foreach (var item in _options)
 				{
-					foreach (var item in _options)
+					item.Display = ToString(item.Value);
+					if (_imageFormula != null)
 					{
-						item.Display = ToString(item.Value);
-						if (_imageFormula != null)
-						{
-							item.ImageIndex = _imageFormula(item.Value);
-						}
+						item.ImageIndex = _imageFormula(item.Value);
 					}
-
-					// Display texts changed, so re-sort to keep FindItem's binary search valid.
-					SortItems();
 				}
+
+				// Display texts changed, so re-sort to keep FindItem's binary search valid.
+				SortItems();
 			}
 		}
 

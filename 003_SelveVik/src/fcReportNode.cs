@@ -384,7 +384,7 @@ namespace SelveVik
 				return null;
 			}
 			Type sourceType = source.GetType();
-			if (sourceType == targetType || sourceType.IsSubclassOf(targetType))
+			if (targetType.IsAssignableFrom(sourceType))
 			{
 				return source;
 			}
@@ -2508,7 +2508,11 @@ namespace SelveVik
                 DataView dv = DataView;
                 if (dv == null || dv.Table == null || dv.Table.Rows.Count == 0 || dv.Table.Rows.Count == fcSqlReportFilter.maxPreviewRows + 1)
 				{
-					GenerateData(-1);
+					DataTable generated = GenerateData(-1);
+					if (generated != null)
+					{
+						DataView = generated.DefaultView;
+					}
 				}
 				if (IsPrecompiled)
 				{

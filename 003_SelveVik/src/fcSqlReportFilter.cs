@@ -765,6 +765,9 @@ namespace SelveVik
                 foreach( int col in blobCols )
                 {
                     Byte[] b= items[col] as Byte[];
+                    // A database null stays as it is.
+                    if( b == null )
+                        continue;
                     if( b.Length > 9 && b[0]=='B' && b[1]=='Z' && b[2]=='h' )
                     {
                         try
@@ -1042,7 +1045,7 @@ namespace SelveVik
                     return i.ToString();
                 }        
                 if( t == typeof( double ) )
-                    return double.Parse( value ).ToString("0.0000000");
+                    return double.Parse( value ).ToString("0.0000000", System.Globalization.CultureInfo.InvariantCulture);
                 if( t == typeof( Int32 ) )
                     return Int32.Parse( value ).ToString();
                 if( t == typeof( Byte ) )
@@ -1073,9 +1076,9 @@ namespace SelveVik
                     else
                         return "'"+ value[0] + "'";
                 if( t == typeof( float ) )
-                    return float.Parse( value ).ToString("0.00000");
+                    return float.Parse( value ).ToString("0.00000", System.Globalization.CultureInfo.InvariantCulture);
                 if( t == typeof( decimal ) )
-                    return decimal.Parse( value ).ToString();
+                    return decimal.Parse( value ).ToString(System.Globalization.CultureInfo.InvariantCulture);
                 // Other types become a trimmed, quoted string with quotes doubled: "O'Neil " gives
                 // 'O''Neil'.
                 return "'"+value.Trim().Replace("'", "''")+"'";
@@ -2948,9 +2951,12 @@ namespace SelveVik
         /// </summary>
         private void PopulateFilteredFieldList(object state)
         {
-            System.Text.RegularExpressions.Regex regex= new System.Text.RegularExpressions.Regex(
+            System.Text.RegularExpressions.Regex regex;
+            // Text that is not yet a whole expression, such as an open parenthesis, filters nothing.
+            try { regex= new System.Text.RegularExpressions.Regex(
                 state as string, System.Text.RegularExpressions.RegexOptions.IgnoreCase
-            );
+            ); }
+            catch( ArgumentException ) { return; }
 
             // Columns
             DataTable data= new DataTable("FilteredColumns");
@@ -3171,10 +3177,11 @@ namespace SelveVik
 			System.Drawing.Point loc= this.tvFields.PointToClient(System.Windows.Forms.Control.MousePosition);
             DevExpress.XtraTreeList.TreeListHitInfo hit= this.tvFields.CalcHitInfo(loc);
             this.tvFields.FocusedNode= hit.Node;
-            aTreeNode node = this.tvFields.FocusedNode.Tag as aTreeNode;
+            // Off any node there is nothing to locate, remove or join.
+            aTreeNode node = hit.Node == null ? null : this.tvFields.FocusedNode.Tag as aTreeNode;
             this.mnuLocateInFilterGrid.Enabled = false;
             this.mnuRemoveFromResults.Enabled = false;
-            if( node.Checked )
+            if( node != null && node.Checked )
             {
                 this.mnuLocateInFilterGrid.Enabled = true;
                 this.mnuRemoveFromResults.Enabled = true;
@@ -3182,7 +3189,7 @@ namespace SelveVik
             // The join type submenu is removed and re-added so it appears last, and only for table
             // nodes.
             this.mnuTreeContext.MenuItems.Remove(this.mnuJoinType);
-            if( node.SourceColumn != null )
+            if( node == null || node.SourceColumn != null )
                 return;
             this.mnuTreeContext.MenuItems.Add( this.mnuJoinType );
         }

@@ -321,9 +321,8 @@ namespace SelveVik
             //default
             fcXmlElement xmlRowDefault = null;
             // A new spreadsheet row starts for the first control and whenever this control sits
-            // lower than the previous one. Otherwise the cell is appended to the last row. With
-            // the Left-first order above, controls at the same height but further right usually
-            // come after a higher Top and so open a new row.
+            // lower than the previous one. Otherwise the cell is appended to the last row, so
+            // controls at the same height share one row, left to right.
             if (rows.Count == 0 || lastTop < control.Top)
             {
                 xmlRowDefault = parent.AddElement(new fcXmlElement("ss:Row"));
@@ -1180,8 +1179,9 @@ namespace SelveVik
                         if (select.StartsWith(contextString))
                         {
                             // Strips the enclosing context so the select is relative. For example,
-                            // select "Orders/Lines" under context "Orders" gives "./Lines".
-                            select = "./" + select.Substring(contextString.Length + 1);
+                            // select "Orders/Lines" under context "Orders" gives "./Lines", and the
+                            // context itself, a second group on the same table, gives ".".
+                            select = select == contextString ? "." : "./" + select.Substring(contextString.Length + 1);
                         }
                         parent.AddAttribute("select", select);
                         contextString = contextStack[contextStack.Count - 1];
@@ -2242,7 +2242,7 @@ function lineChart(color1, values1, color2, values2) {
         guideString += getLabelStringForYValue(this.max + this.max % this.yInterval)
         hiddenSpan.innerHTML = '###'
         var howMany = Math.floor(this.width / hiddenSpan.offsetWidth)
-        for (var i = 1; i < values.length-1; i += Math.round(values.length/howMany))
+        for (var i = 1; i < values.length-1; i += Math.max(1, Math.round(values.length/howMany)))
             guideString += getLabelStringForXValue(i, values)
         return guideString
     }

@@ -124,7 +124,7 @@ DELETE FROM temp.syscolumns; INSERT INTO temp.syscolumns
       WHEN lower(p.type) LIKE 'ntext%' THEN 99 WHEN lower(p.type) LIKE 'text%' THEN 35 WHEN lower(p.type) LIKE 'image%' THEN 34 WHEN lower(p.type) LIKE 'varbinary%' THEN 165 WHEN lower(p.type) LIKE 'binary%' THEN 173
       WHEN lower(p.type) LIKE 'smalldatetime%' THEN 58 WHEN lower(p.type) LIKE '%date%' THEN 61 WHEN lower(p.type) LIKE 'uniqueidentifier%' THEN 36 WHEN lower(p.type) LIKE 'bit%' THEN 104
       WHEN lower(p.type) LIKE 'money%' THEN 60 WHEN lower(p.type) LIKE 'decimal%' THEN 106 WHEN lower(p.type) LIKE 'numeric%' THEN 108 WHEN lower(p.type) LIKE 'real%' THEN 59
-      WHEN lower(p.type) LIKE 'sql_variant%' THEN 98 WHEN lower(p.type) LIKE 'xml%' THEN 241 WHEN lower(p.type) LIKE 'integer%' THEN 56 ELSE 62 END,
+      WHEN lower(p.type) LIKE 'timestamp%' OR lower(p.type) LIKE 'rowversion%' THEN 189 WHEN lower(p.type) LIKE 'sql_variant%' THEN 98 WHEN lower(p.type) LIKE 'xml%' THEN 241 WHEN lower(p.type) LIKE 'integer%' THEN 56 ELSE 62 END,
     CASE WHEN p.type LIKE '%(%' THEN CAST(substr(p.type, instr(p.type, '(') + 1) AS INTEGER) * (CASE WHEN lower(p.type) LIKE 'n%' THEN 2 ELSE 1 END) ELSE 8 END,
     CASE WHEN p.""notnull"" OR p.pk THEN 0 ELSE 8 END, 0, 0, 0, 0, CASE WHEN p.""notnull"" OR p.pk THEN 0 ELSE 1 END
   FROM main.sqlite_master m JOIN pragma_table_info(m.name) p WHERE m.type IN ('table','view') AND m.name NOT LIKE 'sqlite%';

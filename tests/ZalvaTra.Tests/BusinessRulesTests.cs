@@ -14,6 +14,15 @@ namespace ZalvaTra.Tests
             Assert.Equal("null", DataAccess.SafeSqlValue(null));
             Assert.Equal("1", DataAccess.SafeSqlValue(true));
             Assert.Equal("42", DataAccess.SafeSqlValue(42));
+            // SQL takes a point for the decimals, whatever the machine's culture.
+            System.Globalization.CultureInfo culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("1.5", DataAccess.SafeSqlValue(1.5));
+                Assert.Equal("1.5000000", SelveVik.fcSqlReportFilter.FormatFilterValue("1,5", typeof(double)));
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
             object day = new DateTime(2024, 5, 6);
             Assert.Equal("'2024/05/06'", DataAccess.SafeSqlDate(ref day));
             object time = new DateTime(2024, 5, 6, 7, 8, 9);

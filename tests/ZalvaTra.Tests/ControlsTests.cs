@@ -337,6 +337,17 @@ namespace ZalvaTra.Tests
             Assert.Equal(7, editor.SelectionStart);
             Raise(editor, "MoveEnd", false, false);
             Assert.Equal(11, editor.SelectionStart);
+
+            // Protected text stays protected when text is typed before it.
+            editor.SelectionStart = 7;
+            editor.SelectionLength = 4;
+            editor.SelectionProtected = true;
+            editor.SelectionStart = 0;
+            editor.SelectionLength = 0;
+            editor.SelectedText = "x";
+            editor.SelectionStart = 8;
+            editor.SelectionLength = 4;
+            Assert.True(editor.SelectionProtected);
         }
 
         [Fact]

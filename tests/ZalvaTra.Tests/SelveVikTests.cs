@@ -170,6 +170,9 @@ namespace ZalvaTra.Tests
             Assert.Contains("Hello export", Encoding.UTF8.GetString(node.Export_RTF().ToArray()));
             Assert.Contains("Hello export", Encoding.UTF8.GetString(node.Export_Text().ToArray()));
             Assert.Contains("Hello export", Encoding.UTF8.GetString(node.Export_XLS().ToArray()));
+            // An argument for a parameter of interface type is passed on as it is.
+            System.Collections.ArrayList handlers = new System.Collections.ArrayList();
+            Assert.Same(handlers, typeof(fcReportNode).GetMethod("CoerceType", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { handlers, typeof(System.Collections.IList) }));
         }
 
         private static string Transform(string xslt, string xml)
@@ -256,6 +259,14 @@ namespace ZalvaTra.Tests
             Assert.Contains("South", excel);
             // Rows run top to bottom, whatever their left.
             Assert.True(excel.IndexOf("North") < excel.IndexOf("K1"));
+
+            // A second group level on the same table loops over each of its rows.
+            GroupHeaderBand outer = new GroupHeaderBand { Name = "outer", Level = 1 };
+            outer.GroupFields.Add(new GroupField("Appraisal.Unit/cBusinessAppraisal.kind"));
+            report.Bands.Add(outer);
+            MemoryStream nested = new MemoryStream();
+            node.ReportSaveLayoutXsltHtml(nested);
+            Assert.Contains("East", Transform(Encoding.UTF8.GetString(nested.ToArray()), xml));
         }
 
         [Fact]
@@ -286,6 +297,11 @@ namespace ZalvaTra.Tests
                 view.ShowEditor();
                 ((System.Windows.Forms.Control)ControlsTests.Field(view, "editor")).Text = "high";
                 Assert.True(view.PostEditor());
+                // A null editing value validates as no text.
+                view.HideEditor();
+                System.ComponentModel.CancelEventArgs leave = new System.ComponentModel.CancelEventArgs();
+                ControlsTests.Raise(grid, "txtMultiline_Validating", null, leave);
+                Assert.False(leave.Cancel);
             }
         }
 
@@ -352,6 +368,15 @@ namespace ZalvaTra.Tests
                 CallPrivate(combo, "imageListBox_KeyDown", null, new System.Windows.Forms.KeyEventArgs(System.Windows.Forms.Keys.Escape));
                 Assert.Equal("BANANA", combo.SelectedItem);
             }
+
+            // A member, a cleared member, an image formula and a display formula set after the options rebuild their texts.
+            combo.DisplayMember = "Length";
+            combo.DisplayMember = null;
+            combo.ImageFormula = o => 0;
+            combo.DisplayFormula = o => "x" + o;
+            combo.SelectedText = "";
+            combo.SelectedText = "xAPPLE";
+            Assert.Equal("APPLE", combo.SelectedItem);
         }
 
         [Fact]

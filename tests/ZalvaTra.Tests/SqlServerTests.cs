@@ -70,11 +70,17 @@ namespace ZalvaTra.Tests
         {
             fcSql db = Database("Shop");
             db.Execute("create table Customers(Id int primary key, Name nvarchar(40))");
-            db.Execute("create table Orders(Id int primary key, CustomerId int references Customers(Id), Total int)");
-            DataSet meta = new fcSql(server.ConnectionString("Shop")).MetaData;
+            db.Execute("create table Orders(Id int primary key, CustomerId int references Customers(Id), Total int, Qty tinyint, Version timestamp)");
+            fcSql shop = new fcSql(server.ConnectionString("Shop"));
+            DataSet meta = shop.MetaData;
+            // A reader left early is closed, so the connection takes the next command.
+            Assert.False(shop.Process("select 1", false, r => { throw new InvalidOperationException(); }));
+            Assert.True(shop.Execute("insert Orders(Id, Qty) values (1, 200)"));
             DataTable orders = meta.Tables.Cast<DataTable>().Single(t => (string)t.ExtendedProperties["name"] == "Orders");
-            Assert.Equal(new[] { "Id", "CustomerId", "Total" }, orders.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+            Assert.Equal(new[] { "Id", "CustomerId", "Total", "Qty", "Version" }, orders.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             Assert.Equal(typeof(int), orders.Columns["Total"].DataType);
+            Assert.Equal(typeof(byte), orders.Columns["Qty"].DataType);
+            Assert.Equal(typeof(byte[]), orders.Columns["Version"].DataType);
             Assert.Contains(meta.Relations.Cast<DataRelation>(), r => r.ParentTable.ExtendedProperties["name"].Equals("Customers") && r.ChildColumns[0].ColumnName == "CustomerId");
         }
 
@@ -88,6 +94,10 @@ namespace ZalvaTra.Tests
             // Reading the metadata leaves the query login in place.
             Assert.Equal(true, reader.Safe);
             Assert.True(new fcSql(query).Execute("create table Orders(Id int primary key)"));
+            // A first Execute without a password connects with the login's default one.
+            fcSql bare = new fcSql(query.Replace("Password=secret;", ""));
+            Assert.True(bare.Execute("select 1"));
+            Assert.NotEmpty(bare.Password);
             Assert.True(new fcSql(server.ConnectionString("Owners")).Execute("create table [archive].[Old](Id int)\r\ninsert [archive].[Old](Id) values (7)"));
             DataSet meta = new fcSql(server.ConnectionString("Owners")).MetaData;
             Assert.Equal(new[] { "[drabetro sequel].Orders", "archive.Old" }, meta.Tables.Cast<DataTable>().Select(t => t.TableName).OrderBy(n => n, StringComparer.Ordinal));
@@ -192,6 +202,12 @@ namespace ZalvaTra.Tests
             ControlsTests.Raise(tree, "contextMenu1_Popup", null, EventArgs.Empty);
             Assert.False(((System.Windows.Forms.MenuItem)ControlsTests.Field(tree, "mnuRename")).Enabled);
             Assert.False(((System.Windows.Forms.MenuItem)ControlsTests.Field(tree, "mnuDelete")).Enabled);
+
+            // A database's new label is saved as no report, and with nothing selected no report is made.
+            ControlsTests.Raise(tree, "tvFolders_AfterLabelEdit", folders, new System.Windows.Forms.NodeLabelEditEventArgs(database, "Renamed"));
+            folders.SelectedNode = null;
+            Assert.Null(tree.CreateReport("Gamma", true));
+            Assert.Equal(new[] { "Alpha" }, fcReportNode.EnumerateReports(new fcSql(cs), typeof(fcReportNode)).Cast<fcReportNode>().Select(n => n.Text));
         }
 
         [Fact]
@@ -204,6 +220,11 @@ namespace ZalvaTra.Tests
             var args = new Microsoft.VisualBasic.Collection { 5, "five" };
             Assert.Equal(0, access.ExecCmd("Touch", ref args));
             Assert.Equal("five", db.GetTable("select Name from Touched where Id = 5").Rows[0][0]);
+            // A null argument reaches the procedure as a database null.
+            var nulls = new Microsoft.VisualBasic.Collection { 6, null };
+            access.ExecCmd("Touch", ref nulls);
+            access.ExecCmdGuid("Touch", ref nulls);
+            Assert.Equal(2, db.GetTable("select Id from Touched where Name is null").Rows.Count);
         }
 
         [Fact]
@@ -235,7 +256,11 @@ namespace ZalvaTra.Tests
                     manifest.Tables.Add(table);
                 }
                 manifest.Tables["sysobjects"].Rows.Add(999, "DF_Zero", "D ");
-                Assert.NotNull(new fcSchema(manifest).tables["Customers"]);
+                // Statistics are listed in sysindexes too, but are no index.
+                object customers = manifest.Tables["sysobjects"].Select("name = 'Customers'")[0]["id"];
+                manifest.Tables["sysindexes"].Rows.Add(customers, 2, "_WA_Sys_Name", 64);
+                manifest.Tables["sysindexkeys"].Rows.Add(customers, 2, 2, 1);
+                Assert.DoesNotContain("_WA_Sys_Name", new fcSchema(manifest).tables["Customers"].ToString());
             }
         }
 
@@ -290,6 +315,11 @@ namespace ZalvaTra.Tests
             node.Columns[0].Order = fcReportColumn.SortOrder.Descending;
             DataTable rows = node.GenerateData(10);
             Assert.Equal(new object[] { 250, "Ann", 150, "Bob" }, rows.Rows.Cast<DataRow>().SelectMany(r => new[] { r[0], r[1] }).ToArray());
+
+            // A preview of a report without rows fetches them for the report.
+            node.LoadAll();
+            Assert.True(node.ShowPreview());
+            Assert.Equal(2, node.DataView.Count);
         }
 
         [Fact]
@@ -339,6 +369,14 @@ namespace ZalvaTra.Tests
             ControlsTests.Raise(filter, "checkOrUncheckFields", true);
             Assert.Contains("Name", filter.ReportNode.Columns.Select(c => c.Name));
             Assert.DoesNotContain("Code", filter.ReportNode.Columns.Select(c => c.Name));
+
+            // Quick-find text that is no whole expression yet, a right click off the nodes and a null blob are passed over.
+            ControlsTests.Raise(filter, "PopulateFilteredFieldList", "Na(");
+            ControlsTests.Raise(filter, "mnuTreeContext_Popup", null, EventArgs.Empty);
+            DataTable blobs = new DataTable();
+            blobs.Columns.Add("Layout", typeof(byte[]));
+            blobs.Rows.Add(DBNull.Value);
+            filter.DecompressStrings(blobs);
         }
 
         [Fact]

@@ -65,12 +65,13 @@ namespace SelveVik.syraVel {
 
 			// Now open the last key on the specified path.
 			name = names[names.Length - 1];
-			// 63 is the access mask used for writing and 25 for reading throughout this class.
-			int access = (write ? 63 : 25);
+			// 0x6003F is the access mask used for writing and 0x20019 for reading throughout this class:
+			// 63 and 25 with READ_CONTROL, and WRITE_DAC for writing, so Security can be read and set.
+			int access = (write ? 0x6003F : 0x20019);
 			if (Win32.RegOpenKeyEx(parent.hKey, name, 0, access, out hKey) == 0) {
 				readOnly = !write;
 			} else if (write) {
-				access = 25;
+				access = 0x20019;
 				Win32.RegOpenKeyEx(parent.hKey, name, 0, access, out hKey);
 				readOnly = true;
 			}
@@ -80,11 +81,11 @@ namespace SelveVik.syraVel {
 			this.parent = parent;
 			name = subKey;
 
-			int access = (write ? 63 : 25);
+			int access = (write ? 0x6003F : 0x20019);
 			if (Win32.RegOpenKeyEx(parent.hKey, subKey, 0, access, out hKey) == 0) {
 				readOnly = !write;
 			} else if (write) {
-				access = 25;
+				access = 0x20019;
 				Win32.RegOpenKeyEx(parent.hKey, subKey, 0, access, out hKey);
 				readOnly = true;
 			}
@@ -133,7 +134,7 @@ namespace SelveVik.syraVel {
 					IntPtr newhKey = IntPtr.Zero;
 					int disposition = 0;
 
-					Win32.RegCreateKeyEx(result.hKey, name, 0, (string)null, 0, 63, 0, out newhKey, out disposition);
+					Win32.RegCreateKeyEx(result.hKey, name, 0, (string)null, 0, 0x6003F, 0, out newhKey, out disposition);
 
 					if (newhKey == IntPtr.Zero) return null;
 
@@ -179,7 +180,7 @@ namespace SelveVik.syraVel {
 				if (!IsOpen) return;
 				
 				IntPtr newKey = IntPtr.Zero;
-				int access = (value ? 25 : 63);
+				int access = (value ? 0x20019 : 0x6003F);
 				// We reopen the hKey with the requested access.
 				// Root keys have no parent, so a new handle to the key itself is opened.
 				if (parent == null) Win32.RegOpenKeyEx(hKey, (string)null, 0, access, out newKey);

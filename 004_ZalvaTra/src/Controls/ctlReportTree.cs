@@ -656,6 +656,7 @@ namespace ZalvaTra.Controls
 
         public fcReportNode CreateReport(string name, bool force)
         {
+            if (!(this.tvFolders.SelectedNode is fcReportNode)) return null;
             SwitchDatabase(this.tvFolders.SelectedNode);
             fcReportNode ri = new fcReportNode();
             if (this.tvFolders.SelectedNode is DatabaseNode)
@@ -876,7 +877,8 @@ namespace ZalvaTra.Controls
 			try
 			{
 				TreeNode node = e.Node;
-				if (node is fcReportNode)
+				// A database node is not a report record, so its label is not saved.
+				if (node is fcReportNode && !(node is DatabaseNode))
 				{
 						Rename(node as fcReportNode,e.Label);
 				}
