@@ -3199,6 +3199,9 @@ namespace SelveVik
 			System.Drawing.Point loc= this.tvFields.PointToClient(System.Windows.Forms.Control.MousePosition);
 			DevExpress.XtraTreeList.TreeListHitInfo hit= this.tvFields.CalcHitInfo(loc);
 			this.tvFields.FocusedNode= hit.Node;
+			// Off any node there is nothing to tick.
+			if( hit.Node == null )
+				return;
             this.checkOrUncheckFields(true);
         }
 

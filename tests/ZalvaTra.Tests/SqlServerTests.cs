@@ -370,9 +370,10 @@ namespace ZalvaTra.Tests
             Assert.Contains("Name", filter.ReportNode.Columns.Select(c => c.Name));
             Assert.DoesNotContain("Code", filter.ReportNode.Columns.Select(c => c.Name));
 
-            // Quick-find text that is no whole expression yet, a right click off the nodes and a null blob are passed over.
+            // Quick-find text that is no whole expression yet, a right or double click off the nodes and a null blob are passed over.
             ControlsTests.Raise(filter, "PopulateFilteredFieldList", "Na(");
             ControlsTests.Raise(filter, "mnuTreeContext_Popup", null, EventArgs.Empty);
+            ControlsTests.Raise(filter, "tvFields_DoubleClick", null, EventArgs.Empty);
             DataTable blobs = new DataTable();
             blobs.Columns.Add("Layout", typeof(byte[]));
             blobs.Rows.Add(DBNull.Value);
