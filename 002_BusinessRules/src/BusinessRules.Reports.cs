@@ -2540,7 +2540,7 @@ namespace BusinessRules
                         var dValue = Conversions.ToDouble(value);
                         if (double.IsNaN(dValue))
                             return ("null");
-                        return (Conversions.ToDouble(value).ToString(System.Globalization.CultureInfo.InvariantCulture));
+                        return (dValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
                     }
                 }
                 if (Information.IsDate(RuntimeHelpers.GetObjectValue(value)))

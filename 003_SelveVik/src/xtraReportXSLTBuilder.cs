@@ -1181,7 +1181,7 @@ namespace SelveVik
                             // Strips the enclosing context so the select is relative. For example,
                             // select "Orders/Lines" under context "Orders" gives "./Lines", and the
                             // context itself, a second group on the same table, gives ".".
-                            select = select == contextString ? "." : "./" + select.Substring(contextString.Length + 1);
+                            select = getRelativeXPath(select, contextString);
                         }
                         parent.AddAttribute("select", select);
                         contextString = contextStack[contextStack.Count - 1];
