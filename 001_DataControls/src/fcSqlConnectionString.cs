@@ -545,8 +545,8 @@ namespace DataControls
 
         #region Abstracted Properties (SQL Server)
         /// <summary>
-        /// Parses the Address form "protocol:server,port\instance". For example,
-        /// "tcp:db1,1500\\sql" gives "db1". A null Address throws here.
+        /// Parses the Address form "protocol:server\instance,port". For example,
+        /// "tcp:db1\\sql,1500" gives "db1". A null Address throws here.
         /// </summary>
         [DefaultValue("localhost")]
         public string Server
@@ -625,8 +625,8 @@ namespace DataControls
                 if (s == null)
                     return null;
                 var ix = s.IndexOf('\\');
-                // Everything after the first backslash is the instance name.
-                return ix < 0 ? null : s.Substring(ix + 1);
+                // Everything after the first backslash, up to any comma, is the instance name.
+                return ix < 0 ? null : s.Substring(ix + 1).Split(',')[0];
             }
             set
             {
@@ -636,7 +636,7 @@ namespace DataControls
 
 
         /// <summary>
-        /// Builds "protocol:server,port\instance". Port 1433, or a port of 0 or less, is left out.
+        /// Builds "protocol:server\instance,port". Port 1433, or a port of 0 or less, is left out.
         /// </summary>
         public void SetAddress(string protocol, string serverNameOrIPaddress, int tcpPort, string serviceInstance)
         {
@@ -646,17 +646,17 @@ namespace DataControls
                 sb.AppendFormat("{0}:", protocol);
             }
             sb.Append(serverNameOrIPaddress);
-            // Skips adding the port when the server text already holds ",port". For example, the
-            // server "db1,1500" with port 1500 stays "db1,1500".
-            if (tcpPort > 0 && tcpPort != 1433 && !sb.ToString().Contains(string.Format(",{0}", tcpPort)))
-            {
-                sb.AppendFormat(",{0}", tcpPort);
-            }
             // The instance is appended unless the server text already ends with it, so parts that
             // were already folded into the server are not doubled.
             if (serviceInstance != null && serviceInstance.Length > 0 && !serverNameOrIPaddress.EndsWith(serviceInstance))
             {
                 sb.AppendFormat(@"\{0}", serviceInstance);
+            }
+            // Skips adding the port when the server text already holds ",port". For example, the
+            // server "db1,1500" with port 1500 stays "db1,1500".
+            if (tcpPort > 0 && tcpPort != 1433 && !sb.ToString().Contains(string.Format(",{0}", tcpPort)))
+            {
+                sb.AppendFormat(",{0}", tcpPort);
             }
             this.Address = sb.ToString();
         }

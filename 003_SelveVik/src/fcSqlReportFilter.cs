@@ -1849,7 +1849,10 @@ namespace SelveVik
             set {
                 // Detaches from the previous node before switching.
                 if( this.node != null )
+                {
                     node.BaseTableChanged -= this.node_BaseTableChanged;
+                    node.Columns.ListChanged -= this.Columns_Changed;
+                }
                 this.node= value;
                 if( node == null )
                     return;
@@ -2506,11 +2509,14 @@ namespace SelveVik
                     }
                     else
                         idfield= param.AssociatedTable.PrimaryKey[0].ColumnName;
-                    // The first string column serves as the label and the primary key, or else the
-                    // first Guid column, as the key. Afterwards AssociatedTable holds the fetched
-                    // two-column table, and later calls build their query from its columns.
+                    // The first string column, or the key when there is none, serves as the label,
+                    // and the primary key, or else the first Guid column, as the key. Afterwards
+                    // AssociatedTable holds the fetched two-column table, and later calls build
+                    // their query from its columns.
                     if( idfield != "" )
                     {
+                        if( label == null )
+                            label= idfield;
                         string tableName= param.AssociatedTable.TableName;
                         fcSql sqlData = new fcSql( param.SqlConnection );
                         param.AssociatedTable = sqlData.GetTable( "select " + label +","+ idfield +" from " + tableName );
@@ -2648,6 +2654,8 @@ namespace SelveVik
                             idfield= param.AssociatedTable.PrimaryKey[0].ColumnName;
                         if( idfield != "" )
                         {
+                            if( label == null )
+                                label= idfield;
                             string tableName= param.AssociatedTable.TableName;
                             fcSql sqlData = new fcSql( param.SqlConnection );
                             param.AssociatedTable = sqlData.GetTable( "select " + label +","+ idfield +" from " + tableName );
@@ -2655,7 +2663,7 @@ namespace SelveVik
                             param.AssociatedField = idfield;
                             foreach( DataRow dr in param.AssociatedTable.Rows )
                             {
-                                lb.Items.Add( dr[label] as string );
+                                lb.Items.Add( "" + dr[label] );
                             }
                             lb.DataColumn = param.AssociatedTable.Columns[ param.AssociatedField ];
 

@@ -370,7 +370,8 @@ namespace SelveVik
             // control names must be unique per prefix.
             Dictionary<string, string> styles = new Dictionary<string, string>();
             // The scripts dictionary holds one entry per chart kind ("bar", "pie", "line") plus
-            // "onload". A second chart of the same kind makes scripts.Add throw.
+            // "onload". A second chart of the same kind reuses the first one's script, so it is
+            // drawn at the first chart's size.
             Dictionary<string, string> scripts = new Dictionary<string, string>();
 
             List<fcXmlElement> templates = new List<fcXmlElement>();
@@ -658,7 +659,8 @@ namespace SelveVik
 
                         if (seriesViewName.StartsWith("bar") && chart.Series.Count > 0)
                         {
-                            scripts.Add("bar", getBarChartJS(control.Width / 3, control.Height / 3));
+                            if (!scripts.ContainsKey("bar"))
+                                scripts.Add("bar", getBarChartJS(control.Width / 3, control.Height / 3));
 
                             StringBuilder jsBuilder = new StringBuilder("\ndocument.getElementById('" + newClass + "').innerHTML = barChart(");
 
@@ -714,7 +716,8 @@ namespace SelveVik
                         }
                         else if (seriesViewName.StartsWith("pie"))
                         {
-                            scripts.Add("pie", getPieChartJS(control.Width / 3, control.Height / 3));
+                            if (!scripts.ContainsKey("pie"))
+                                scripts.Add("pie", getPieChartJS(control.Width / 3, control.Height / 3));
                             StringBuilder jsBuilder = new StringBuilder("\ndocument.getElementById('" + newClass + "').innerHTML = pieChart(");
 
                             //For every pie series in the chart add the data arrays to the jsBuilder
@@ -767,7 +770,8 @@ namespace SelveVik
                         }
                         else if (seriesViewName.StartsWith("line"))
                         {
-                            scripts.Add("line", getLineChartJS(control.Width / 3, control.Height / 3));
+                            if (!scripts.ContainsKey("line"))
+                                scripts.Add("line", getLineChartJS(control.Width / 3, control.Height / 3));
                             StringBuilder jsBuilder = new StringBuilder("\ndocument.getElementById('" + newClass + "').innerHTML = lineChart(");
 
                             //For every series in the chart add the data arrays to the jsBuilder
@@ -1089,7 +1093,7 @@ namespace SelveVik
         }
 
         /// <summary>
-        /// Columns whose type name is Double or Integer map to Excel Number; everything else,
+        /// Columns of type Double, Int16, Int32 or Int64 map to Excel Number; everything else,
         /// including unbound controls, maps to String.
         /// </summary>
         private static string getExcelDataTypeFromControl(XRControl control, XtraReport report)
@@ -1099,7 +1103,9 @@ namespace SelveVik
             switch (dataType.Name.ToLower())
             {
                 case "double":
-                case "integer":
+                case "int16":
+                case "int32":
+                case "int64":
                     return "Number";
                 default:
                     return "String";

@@ -35,6 +35,12 @@ namespace ZalvaTra.Tests
             Assert.Equal("a;b\"c=d", copy.Password);
             Assert.Equal(0, copy.ConnectTimeoutSeconds);
 
+            // The instance comes before the port.
+            var named = new fcSqlConnectionString(@"Data Source=db1\sql,1500");
+            Assert.Equal("sql", named.Instance);
+            named.Port = 1501;
+            Assert.Equal(@"db1\sql,1501", named.Address);
+
             // Spaces around the separators, and yes, no or sspi for a flag, are read too.
             var spaced = new fcSqlConnectionString("Data Source = db2; Initial Catalog = Shop; Trusted_Connection = sspi; Pooling = no");
             Assert.Equal("db2", spaced.Server);

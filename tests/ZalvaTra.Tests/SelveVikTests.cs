@@ -192,7 +192,7 @@ namespace ZalvaTra.Tests
             XtraReport report = (XtraReport)node.Report;
             report.DataMember = "Appraisal.Unit/cBusinessAppraisal";
             DataSet data = new DataSet();
-            data.Tables.Add("Unit/cBusinessAppraisal").Columns.AddRange(new[] { new DataColumn("name"), new DataColumn("code") });
+            data.Tables.Add("Unit/cBusinessAppraisal").Columns.AddRange(new[] { new DataColumn("name"), new DataColumn("code"), new DataColumn("area", typeof(int)) });
             report.DataSource = data;
             DetailBand detail = new DetailBand { Name = "detail" };
             report.Bands.Add(detail);
@@ -234,6 +234,11 @@ namespace ZalvaTra.Tests
             series.ValueDataMembers.Add("Appraisal.Unit/cBusinessAppraisal.area");
             chart.Series.Add(series);
             footer.Controls.Add(chart);
+            // A second chart of the same kind draws with the first one's script.
+            XRChart again = new XRChart { Name = "again", Top = 90 };
+            again.Series.Add(new DevExpress.XtraCharts.Series("Area", DevExpress.XtraCharts.ViewType.Bar) { ArgumentDataMember = series.ArgumentDataMember });
+            again.Series[0].ValueDataMembers.Add("Appraisal.Unit/cBusinessAppraisal.area");
+            footer.Controls.Add(again);
             // A chart without series yet is left out.
             footer.Controls.Add(new XRChart { Name = "empty", Top = 100 });
 
@@ -250,6 +255,7 @@ namespace ZalvaTra.Tests
             Assert.Single(System.Text.RegularExpressions.Regex.Matches(html, "checked"));
             Assert.Contains("\"K&quot;3&lt;b&gt;\" : 5", html);
             Assert.DoesNotContain("K\"3<b>", html);
+            Assert.Contains("again').innerHTML = barChart(", html);
             // A path is relative only below whole segments of its context.
             MethodInfo relative = typeof(fcReportNode).Assembly.GetType("SelveVik.XtraReportXsltBuilder").GetMethod("getRelativeXPath", BindingFlags.NonPublic | BindingFlags.Static);
             Assert.Equal("OrderLines/Qty", relative.Invoke(null, new object[] { "OrderLines/Qty", "Order" }));
@@ -257,6 +263,8 @@ namespace ZalvaTra.Tests
 
             string excel = Transform(Encoding.UTF8.GetString(excelXslt.ToArray()), xml);
             Assert.Contains("South", excel);
+            // Integer columns are numbers.
+            Assert.Contains("Type=\"Number\"", excel);
             // Rows run top to bottom, whatever their left.
             Assert.True(excel.IndexOf("North") < excel.IndexOf("K1"));
 

@@ -344,6 +344,15 @@ namespace ZalvaTra.Tests
             twice.SetFuncParams((Dictionary<int, DataColumn>)scalar.ExtendedProperties["colids"]);
             twice.SetFuncParam(new fcReportNode.FuncParam("@value", "21"));
             Assert.Equal(42, twice.GenerateData(10).Rows[0][0]);
+
+            // A key table without a text column lists its keys for a key parameter.
+            db.Execute("create table Tags(Id uniqueidentifier primary key, Weight int)");
+            db.Execute("insert Tags(Id, Weight) values ('11111111-1111-1111-1111-111111111111', 3)");
+            db.Execute("create function ByTag(@TagId uniqueidentifier) returns @result table (Id int) as begin insert @result select Id from Orders return end");
+            fcSqlReportFilter filter = new fcSqlReportFilter { DataSource = cs };
+            filter.ReportNode = new fcReportNode { SqlConnection = cs, DataSpec = "ByTag:Id" };
+            System.Windows.Forms.GridItem item = ((System.Windows.Forms.PropertyGrid)ControlsTests.Field(filter, "pgFuncParams")).SelectedGridItem;
+            Assert.Equal(new[] { "11111111-1111-1111-1111-111111111111" }, item.PropertyDescriptor.Converter.GetStandardValues((System.ComponentModel.ITypeDescriptorContext)item).Cast<string>());
         }
 
         [Fact]
@@ -378,6 +387,11 @@ namespace ZalvaTra.Tests
             blobs.Columns.Add("Layout", typeof(byte[]));
             blobs.Rows.Add(DBNull.Value);
             filter.DecompressStrings(blobs);
+
+            // A report shown before no longer drives the tree.
+            fcReportNode first = filter.ReportNode;
+            filter.ReportNode = new fcReportNode { SqlConnection = cs, DataSpec = "People:Id" };
+            Assert.Null(first.AddColumn("Name").SourceNode);
         }
 
         [Fact]
